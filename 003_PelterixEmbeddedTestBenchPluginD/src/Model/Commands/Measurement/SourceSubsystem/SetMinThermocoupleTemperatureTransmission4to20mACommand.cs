@@ -1,0 +1,20 @@
+using UnitsNet;
+
+namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SourceSubsystem;
+
+/// <summary>
+/// Lower temperature for the 4 to 20 mA thermocouple output. The unit and the range are validated.
+/// </summary>
+internal sealed class SetMinThermocoupleTemperatureTransmission4to20mACommand : Command
+{
+    private readonly Temperature minimumTemperature;
+
+    public SetMinThermocoupleTemperatureTransmission4to20mACommand(Temperature minimumTemperature) : base("SOUR:TCO:REFJ:TMIN4")
+    {
+        ThrowHelper.ThrowOnInvalidTemperatureUnit(minimumTemperature, nameof(minimumTemperature));
+
+        ThrowHelper.ThrowOnTemperatureOutOfRange(minimumTemperature, nameof(minimumTemperature));
+
+        this.minimumTemperature = minimumTemperature;
+    }
+}

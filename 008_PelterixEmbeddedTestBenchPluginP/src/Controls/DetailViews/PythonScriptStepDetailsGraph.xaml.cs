@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Pelterix.EmbeddedTestBench.Plugin.Python.Model;
+using Pelterix.EmbeddedTestBench.Plugin.Python.Model.Helper;
+using OxyPlot;
+using OxyPlot.Legends;
+using OxyPlot.Series;
+
+namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
+{
+    /// <summary>
+    /// Interaction logic for PythonScriptStepDetailsGraph.xaml
+    /// </summary>
+    public partial class PythonScriptStepDetailsGraph
+    {
+        [CLSCompliant( false )]
+        public PlotModel GraphPlotModel { get; private set; }
+
+        /// <summary>
+        /// Builds the graph from the headers and lines already held by the result; later lines,
+        /// headers and resets come in through the overrides.
+        /// </summary>
+        public PythonScriptStepDetailsGraph( PythonDetailResult result ) : base( result )
+        {
+            InitializeComponent();
+            // Set before the model is created; the binding of Model to GraphPlotModel is read only
+            // once, so the model must exist before the view renders it.
+            DataContext    = this; // this is needed for correct binding
+            GraphPlotModel = new PlotModel { Title = "Graph" };
+            FillGraph( result );
+        }
+
+        private void CreateGraphLegend()
+        {
+            GraphPlotModel.Legends.Add( new Legend() { LegendTitle = "Legend", LegendPosition = LegendPosition.RightBottom, LegendBackground = OxyColors.LightGray } );
+            GraphPlotModel.IsLegendVisible = true;
+        }
+
+        private void CreateLineSeries( IReadOnlyList<ColumnHeader> columnHeaders )
+        {
+            foreach ( ColumnHeader columnHeader in columnHeaders )
+            {
+                LineSeries lineSeries = new LineSeries
+                {
+                    Title = columnHeader.Header,
+                    Color = OxyColor.FromArgb( columnHeader.GraphColor.A, columnHeader.GraphColor.R, columnHeader.GraphColor.G, columnHeader.GraphColor.B )
+                };
+                GraphPlotModel.Series.Add( lineSeries );
+            }
+        }
+
+        private void AddLineSeriesData( IReadOnlyList<SinglePythonDataLine> pythonDataLines )
+        {
+            ElementCollection<Series> series = GraphPlotModel.Series;
+            for ( int j = 0; j < pythonDataLines.Count; j++ )
+            {
+                string[] valuesPerRow = pythonDataLines[j].IndividualLineValues();
+                for ( int i = 0; i < GraphPlotModel.Series.Count; i++ )
+                {
+                    if ( series[i] is LineSeries lineSeries )
+                    {
+                        // Parsed with the invariant culture, so the script must write a dot as
+                        // decimal separator; a value that is not a number throws a
+                        // FormatException.
+                        double y = Convert.ToDouble( valuesPerRow[i], CultureInfo.InvariantCulture );
+                        lineSeries.Points.Add( new DataPoint( j, y ) );
+                    }
+                }
+            }
+        }
+
+        private void FillGraphData( IReadOnlyList<ColumnHeader> columnHeaders, IReadOnlyList<SinglePythonDataLine> pythonDataLines )
+        {
+            CreateLineSeries( columnHeaders );
+            AddLineSeriesData( pythonDataLines );
+        }
+
+        private void FillGraph( PythonDetailResult result )
+        {
+            FillGraphData( result.Headers, result.Data );
+            CreateGraphLegend();
+        }
+
+        protected override void OnLineAdded( object sender, LineAddedEventArgs e )
+        {
+            SinglePythonDataLine value = e?.Line;
+            // Blank lines are skipped so they neither throw on parsing nor shift the X positions.
+            if ( value is null || value.IsNullOrWhiteSpace )
+                return;
+            string[]        values = value.IndividualLineValues();
+            var elementCollection = GraphPlotModel.Series;
+            for ( int i = 0; i < elementCollection.Count; i++ )
+            {
+                if ( elementCollection[i] is LineSeries lineSeries )
+                {
+                    double y = Convert.ToDouble( values[i], CultureInfo.InvariantCulture );
+                    // X continues from the point count of each series, so live lines follow on
+                    // after the lines loaded in the constructor.
+                    lineSeries.Points.Add( new DataPoint( lineSeries.Points.Count, y ) );
+                }
+            }
+            // Changes to series points are only drawn after the model is invalidated with data
+            // update set to true.
+            GraphPlotModel.InvalidatePlot( true ); // necessary to update graph 
+        }
+
+        protected override void OnHeaderReceived( object sender, HeaderReceivedEventArgs e )
+        {
+            ArgumentNullException.ThrowIfNull( e, nameof( e ) );
+            // Legend and series are dropped together before rebuilding, so no old column keeps a
+            // line or a second legend is added.
+            GraphPlotModel.Legends.Clear();
+            GraphPlotModel.Series.Clear();
+
+            IReadOnlyList<ColumnHeader> headers = e.Headers;
+            CreateLineSeries( headers );
+            CreateGraphLegend();
+
+            GraphPlotModel.InvalidatePlot( true ); // necessary to update graph 
+        }
+
+        protected override void OnReset( object sender, EventArgs eventArgs )
+        {
+            GraphPlotModel.Legends.Clear();
+            GraphPlotModel.Series.Clear();
+
+            GraphPlotModel.InvalidatePlot( true ); // necessary to update graph 
+        }
+    }
+}
