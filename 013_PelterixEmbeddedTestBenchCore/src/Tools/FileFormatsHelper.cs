@@ -5,7 +5,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tools;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.Tools.FileFormatsHelper;
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.Core.Tools
 {

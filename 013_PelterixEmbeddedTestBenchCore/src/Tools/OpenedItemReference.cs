@@ -7,7 +7,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Tools;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.Resources;
 
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.Core.Tools;
 

@@ -4,7 +4,7 @@ using Pelterix.EmbeddedTestBench.Core.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common.Localizable;
 
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.Core.Interfaces.Attributes.Tests;
 

@@ -27,7 +27,7 @@ using Pelterix.EmbeddedTestBench.Plugin.Python.Model.Helper;
 using Pelterix.EmbeddedTestBench.Plugin.Python.Resources;
 using OxyPlot;
 using OxyPlot.Series;
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
 {

@@ -11,7 +11,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tools;
 using Pelterix.EmbeddedTestBench.Core.Resources;
 
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.Core.Tools.FileFormatsHelper;
 

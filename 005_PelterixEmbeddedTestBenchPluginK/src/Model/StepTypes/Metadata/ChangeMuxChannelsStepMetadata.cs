@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;

@@ -1,5 +1,5 @@
 using Pelterix.EmbeddedTestBench.Core.Attributes.Types;
-using static Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common.Localizable;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
