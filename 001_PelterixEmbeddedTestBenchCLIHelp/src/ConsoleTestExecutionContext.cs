@@ -1,4 +1,5 @@
 using System.CommandLine;
+using System.CommandLine.IO;
 
 using Pelterix.EmbeddedTestBench.CLI.Resources;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
@@ -51,6 +52,21 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
     }
 
     /// <summary>
+    /// End of input can answer no prompt, so the run is cancelled instead of asking forever.
+    /// </summary>
+    private string ReadLine()
+    {
+        string? userInput = System.Console.ReadLine();
+        if (userInput is null)
+        {
+            console.Error.WriteLine(Texts.InputEnded);
+            throw new System.OperationCanceledException();
+        }
+
+        return userInput;
+    }
+
+    /// <summary>
     /// Keeps reading lines until Validate returns null or empty; the value is set only after it
     /// passes validation. A cancelled token ends the loop without setting anything, and the caller
     /// then throws.
@@ -59,8 +75,8 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
     {
         while (!cancellationToken.IsCancellationRequested)
         {
-            // ReadLine returns null at end of input; the null is passed to Validate unchanged.
-            string? userInput = System.Console.ReadLine();
+            // At end of input ReadLine cancels the run.
+            string? userInput = ReadLine();
             string validationResult = requestableValue.Validate(userInput);
 
             if (string.IsNullOrEmpty(validationResult))
@@ -190,7 +206,7 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
         bool selectableFound = false;
         while (!selectableFound)
         {
-            string? userInput = System.Console.ReadLine();
+            string? userInput = ReadLine();
 
             if (int.TryParse(userInput, out int number))
             {
@@ -244,8 +260,7 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
 
             foreach (ISelectableValue selectable in radioButtonValues)
             {
-                // The selectableOutput result is not passed to the format below; only the index
-                // and display text are printed.
+                // Same four values as in the checkbox list, since both share the template.
                 string selectableOutput = selectable.ExpectedSelection switch
                 {
                     true => Texts.ExpectedSelectionTrue,
@@ -257,6 +272,8 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
 
                 console.Out.WriteLine(string.Format(CultureInfo.InvariantCulture, outputText,
                     valueIndexDisplay++,
+                    selectable.IsSelected ? Texts.ExpectedSelectionTrue : Texts.ExpectedSelectionFalse,
+                    selectableOutput,
                     selectable.DisplayText));
             }
 
@@ -266,7 +283,7 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
                 string.Format(CultureInfo.InvariantCulture,
                     Texts.SelectRadioButtonValueInstruction, radioButtonValues.Count));
 
-            string? userInput = System.Console.ReadLine();
+            string? userInput = ReadLine();
 
             if (int.TryParse(userInput, out int number))
             {
@@ -356,7 +373,7 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
                 console.Out.WriteLine();
             }
 
-            string? userInput = System.Console.ReadLine();
+            string? userInput = ReadLine();
 
             if (int.TryParse(userInput, out int number))
             {
@@ -426,10 +443,10 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
         console.Out.WriteLine(StringLUT.EnterOkToContinue);
 
         // Only input that equals the Ok key after upper-casing continues, e.g. "ok" matches when
-        // the key is "OK". At end of input this loop keeps spinning until the token is cancelled.
+        // the key is "OK". At end of input ReadLine cancels the run.
         while (!cancellationToken.IsCancellationRequested)
         {
-            string? userInput = System.Console.ReadLine();
+            string? userInput = ReadLine();
             if (StringLUT.Ok == userInput?.ToUpper(CultureInfo.InvariantCulture))
             {
                 break;
@@ -452,9 +469,8 @@ internal sealed class ConsoleTestExecutionContext : ITestExecutionContext
         {
             console.Out.WriteLine(repeatOnDemandQuestionFilled);
             // Trimmed and upper-cased invariantly so that " y " matches an upper-case key no
-            // matter which culture is set. A null from end of input never matches, and the loop
-            // keeps asking.
-            response = System.Console.ReadLine()?.Trim()?.ToUpperInvariant();
+            // matter which culture is set. At end of input ReadLine cancels the run.
+            response = ReadLine()?.Trim()?.ToUpperInvariant();
             if (response == Texts.Key_Yes)
             {
                 return true;

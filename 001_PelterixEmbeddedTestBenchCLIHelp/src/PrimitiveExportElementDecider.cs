@@ -4,6 +4,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Cases;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Specifications;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
+using Enums = Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.CLI.Helper;
 
@@ -21,7 +22,7 @@ internal sealed class PrimitiveExportElementDecider : IExportElementDecider
 
     public PrimitiveExportElementDecider()
     {
-        CurrentExportType = Enums.ExportType.Report;
+        CurrentExportType = Enums.ExportType.TestPlan;
         ExportHardware = true;
         ExportKeys = true;
     }

@@ -44,10 +44,23 @@ internal sealed class SlimTestExecutionEngine : ISignalAwaiter
         await Console.Out.WriteLineAsync(Texts.ManualTestStepNeedsUserInteraction).ConfigureAwait(false);
 
         // Once cancellation is requested the condition stays true, but Task.Delay then throws
-        // OperationCanceledException, so the loop does not spin.
-        while (!Console.KeyAvailable || cancellationToken.IsCancellationRequested)
+        // OperationCanceledException, so the loop does not spin. Redirected input has no keys
+        // (KeyAvailable throws there): a line of it confirms the step, and its end cancels the run.
+        while (!Console.IsInputRedirected && !Console.KeyAvailable || cancellationToken.IsCancellationRequested)
         {
             await Task.Delay(waitTimeSpan, cancellationToken).ConfigureAwait(false);
+        }
+
+        if (Console.IsInputRedirected && Console.ReadLine() is null)
+        {
+            await Console.Error.WriteLineAsync(Texts.InputEnded).ConfigureAwait(false);
+            throw new OperationCanceledException();
+        }
+
+        // The key is taken, so it does not reach the next prompt.
+        if (!Console.IsInputRedirected)
+        {
+            Console.ReadKey(true);
         }
 
         cancellationToken.ThrowIfCancellationRequested();

@@ -124,10 +124,12 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper
 
         private static Option<FileInfo> CreateTemplateFileNameOption()
         {
+            // Not required by the parser: the parameter check asks for it only for the FastReport
+            // exports.
             var option = new Option<FileInfo>("--FastReportTemplate", Resources.Texts.TemplateFileNameArgumentDescription)
             {
                 AllowMultipleArgumentsPerToken = false,
-                IsRequired = true
+                IsRequired = false
             };
             // "-frt" and "-xsd" are not in alreadyUsedArgumentNames, so HasCollission does not
             // report them.
@@ -141,7 +143,7 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper
             var option = new Option<FileInfo>("--Xsd", Resources.Texts.XsdFileNameArgumentDescription)
             {
                 AllowMultipleArgumentsPerToken = false,
-                IsRequired = true
+                IsRequired = false
             };
             option.AddAlias("-xsd");
 

@@ -6,6 +6,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Providers;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.Helper;
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.TestStepTypes;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.TestStepTypes.Metadata;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant;

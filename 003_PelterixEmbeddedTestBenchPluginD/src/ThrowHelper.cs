@@ -57,7 +57,7 @@ internal static class ThrowHelper
             roundedMinimumValue, roundedMaximumValue);
     }
 
-    public static void ThrowOnInvalidTemperatureUnit(Temperature temperature, string paramName)
+    public static void ThrowOnInvalidTemperatureUnit(this Temperature temperature, string? paramName = null)
     {
         // Only Celsius, Fahrenheit and Kelvin pass; every other UnitsNet temperature unit is
         // rejected.
@@ -72,7 +72,28 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnTransmissionVoltageOutOfRange(ElectricPotential transmissionVoltage, string? paramName = null)
+    public static void ThrowOnTemperatureOutOfRange(this Temperature temperature, string? paramName = null)
+    {
+        // UnitsNet compares across units, so an input in Fahrenheit or Kelvin is checked against
+        // the same limits. The limits are shown in the input's unit.
+        if (temperature < Constants.MinimumTemperature || temperature > Constants.MaximumTemperature)
+        {
+            Temperature minimumTemperatureInUnit = Constants.MinimumTemperature.ToUnit(temperature.Unit);
+            Temperature maximumTemperatureInUnit = Constants.MaximumTemperature.ToUnit(temperature.Unit);
+
+            string minimumTemperatureString = minimumTemperatureInUnit.ToString("s2", Thread.CurrentThread.CurrentCulture);
+            string maximumTemperatureString = maximumTemperatureInUnit.ToString("s2", Thread.CurrentThread.CurrentCulture);
+
+            string exceptionMessage = string.Format(Thread.CurrentThread.CurrentCulture, ExceptionMessages.NumberNotInRangeFormat, minimumTemperatureString, maximumTemperatureString);
+
+            if (paramName is null)
+                throw new ArgumentException(exceptionMessage);
+
+            throw new ArgumentOutOfRangeException(paramName, temperature, exceptionMessage);
+        }
+    }
+
+    public static void ThrowOnTransmissionVoltageOutOfRange(this ElectricPotential transmissionVoltage, string? paramName = null)
     {
         // UnitsNet compares across units, so 500 mV and 0.5 V test the same. Both bounds are
         // inclusive.
@@ -91,7 +112,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnRangeTransmissionVoltageOutOfRange(ElectricPotential rangeTransmissionVoltage, string? paramName)
+    public static void ThrowOnRangeTransmissionVoltageOutOfRange(this ElectricPotential rangeTransmissionVoltage, string? paramName = null)
     {
         // The range limits are separate from the transmission limits and are checked
         // independently.
@@ -108,7 +129,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnInvalidCurrentUnit(ElectricCurrent current, string paramName)
+    public static void ThrowOnInvalidCurrentUnit(this ElectricCurrent current, string? paramName = null)
     {
         var electricCurrentUnit = current.Unit;
 
@@ -124,7 +145,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnTransmissionCurrentOutOfRange(ElectricCurrent transmissionCurrent, string? paramName = null)
+    public static void ThrowOnTransmissionCurrentOutOfRange(this ElectricCurrent transmissionCurrent, string? paramName = null)
     {
         // Inclusive bounds, compared across units by UnitsNet.
         if (transmissionCurrent < Constants.MinimumTransmissionCurrent
@@ -140,7 +161,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnRangeTransmissionCurrentOutOfRange(ElectricCurrent rangeTransmissionCurrent, string? paramName)
+    public static void ThrowOnRangeTransmissionCurrentOutOfRange(this ElectricCurrent rangeTransmissionCurrent, string? paramName = null)
     {
         if (rangeTransmissionCurrent < Constants.MinimumRangeTransmissionCurrent
             || rangeTransmissionCurrent > Constants.MaximumRangeTransmissionCurrent)
@@ -155,7 +176,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnInvalidResistanceUnit(ElectricResistance resistance, string paramName)
+    public static void ThrowOnInvalidResistanceUnit(this ElectricResistance resistance, string? paramName = null)
     {
         // Only Gigaohm is rejected here, so every other UnitsNet resistance unit passes this
         // check.
@@ -165,7 +186,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnTransmissionResistanceOutOfRange(ElectricResistance electricResistance, string? paramName = null)
+    public static void ThrowOnTransmissionResistanceOutOfRange(this ElectricResistance electricResistance, string? paramName = null)
     {
         // Inclusive bounds; the comparison works regardless of the unit the caller used.
         if (electricResistance < Constants.MinimumTransmissionResistance
@@ -181,7 +202,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnRangeTransmissionResistanceOutOfRange(ElectricResistance rangeTransmissionResistance, string? paramName)
+    public static void ThrowOnRangeTransmissionResistanceOutOfRange(this ElectricResistance rangeTransmissionResistance, string? paramName = null)
     {
         if (rangeTransmissionResistance < Constants.MinimumRangeTransmissionResistance
             || rangeTransmissionResistance > Constants.MaximumRangeTransmissionResistance)
@@ -196,7 +217,7 @@ internal static class ThrowHelper
         }
     }
 
-    public static void ThrowOnLeadResistanceOutOfRange(int leadResistance, string paramName)
+    public static void ThrowOnLeadResistanceOutOfRange(this int leadResistance, string? paramName = null)
     {
         // Lead resistance is a plain integer from 1 to 99 inclusive, so 0 and 100 both throw.
         if (leadResistance < 1 || leadResistance > 99)

@@ -23,20 +23,20 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			thermocoupleTemperatureRange =
 				new Dictionary<ThermocoupleModel, (Temperature min, Temperature max)>
 				{
-					{ ThermocoupleModel.Type_A, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
-					{ ThermocoupleModel.Type_B, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
-					{ ThermocoupleModel.Type_C, (Temperature.FromDegreesCelsius(99.5), Temperature.FromDegreesCelsius(1820)) },
-					{ ThermocoupleModel.Type_D, (Temperature.FromDegreesCelsius(-209.9), Temperature.FromDegreesCelsius(1200)) },
-					{ ThermocoupleModel.Type_E, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(399.9)) },
-					{ ThermocoupleModel.Type_G, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(999.9)) },
-					{ ThermocoupleModel.Type_J, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1371.9)) },
-					{ ThermocoupleModel.Type_K, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(599.9)) },	
-					{ ThermocoupleModel.Type_L, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(899.9)) },
-					{ ThermocoupleModel.Type_N, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1299.9)) },
-					{ ThermocoupleModel.Type_R, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(1400)) },
-					{ ThermocoupleModel.Type_S, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2314.9)) },
-					{ ThermocoupleModel.Type_T, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
-					{ ThermocoupleModel.Type_U, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
+					{ ThermocoupleModel.TcTypeM, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
+					{ ThermocoupleModel.TcTypeB, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
+					{ ThermocoupleModel.TcTypeC, (Temperature.FromDegreesCelsius(99.5), Temperature.FromDegreesCelsius(1820)) },
+					{ ThermocoupleModel.TcTypeD, (Temperature.FromDegreesCelsius(-209.9), Temperature.FromDegreesCelsius(1200)) },
+					{ ThermocoupleModel.TcTypeE, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(399.9)) },
+					{ ThermocoupleModel.TcTypeG2, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(999.9)) },
+					{ ThermocoupleModel.TcTypeJ, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1371.9)) },
+					{ ThermocoupleModel.TcTypeK, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(599.9)) },	
+					{ ThermocoupleModel.TcTypeL, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(899.9)) },
+					{ ThermocoupleModel.TcTypeN, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1299.9)) },
+					{ ThermocoupleModel.TcTypeR, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(1400)) },
+					{ ThermocoupleModel.TcTypeS, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2314.9)) },
+					{ ThermocoupleModel.TcTypeT, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
+					{ ThermocoupleModel.TcTypeU, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
 				};
 
 		#endregion
@@ -68,7 +68,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// digits get a localized message here. Digits above 15 are left to Math.Round, which
 		/// throws.
 		/// </summary>
-		public static ElectricPotential Round(ElectricPotential electricPotential, int digits)
+		public static ElectricPotential Round(ElectricPotential electricPotential, int digits = UiDefaults.ElectricalRoundingDigits)
 		{
 			if (digits < 0)
 			{
@@ -83,7 +83,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// <summary>
 		/// Same rounding rule as the ElectricPotential overload.
 		/// </summary>
-		public static ElectricCurrent Round(ElectricCurrent electricCurrent, int digits)
+		public static ElectricCurrent Round(ElectricCurrent electricCurrent, int digits = UiDefaults.ElectricalRoundingDigits)
 		{
 			if (digits < 0)
 			{
@@ -98,7 +98,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// <summary>
 		/// Same rounding rule as the ElectricPotential overload.
 		/// </summary>
-		public static ElectricResistance Round(ElectricResistance electricResistance, int digits)
+		public static ElectricResistance Round(ElectricResistance electricResistance, int digits = UiDefaults.ElectricalRoundingDigits)
 		{
 			if (digits < 0)
 			{
@@ -132,7 +132,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 
 			// As(quantity.Unit) yields the number in its own unit, so no conversion takes place.
-			return quantity.As(quantity.Unit).DoubleWithOptionalNumberDecimalSeparator(addNumberDecimalSeparator);
+			return NumberStringHelper.DoubleWithOptionalNumberDecimalSeparator(quantity.As(quantity.Unit), addNumberDecimalSeparator);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			return string.Format(Thread.CurrentThread.CurrentCulture, ExceptionMessages.NumberNotInRangeFormat, minimumResistanceString, maximumResistanceString);
 		}
 
-		public static void ThrowOnInvalidTemperatureUnit(Temperature temperature, string paramName)
+		public static void ThrowOnInvalidTemperatureUnit(Temperature temperature, string paramName = null)
 		{
 			// Only Celsius, Fahrenheit and Kelvin pass. Every other TemperatureUnit is rejected.
 			switch (temperature.Unit)
@@ -76,7 +76,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnTemperatureOutOfRange(Temperature temperature, string paramName)
+		public static void ThrowOnTemperatureOutOfRange(Temperature temperature, string paramName = null)
 		{
 			// UnitsNet compares across units, so an input in Fahrenheit or Kelvin is checked
 			// correctly whatever unit the constants are held in.
@@ -105,7 +105,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// Uses per-model limits from Helper instead of the device-wide constants. A model missing
 		/// from that table throws KeyNotFoundException before any comparison.
 		/// </summary>
-		public static void ThrowOnThermocoupleTemperatureOutOfRange(ThermocoupleModel thermocoupleModel, Temperature temperature, string paramName)
+		public static void ThrowOnThermocoupleTemperatureOutOfRange(ThermocoupleModel thermocoupleModel, Temperature temperature, string paramName = null)
 		{
 			Temperature minimumTemperature = Helper.MinimumTemperature(thermocoupleModel);
 			Temperature maximumTemperature = Helper.MaximumTemperature(thermocoupleModel);
@@ -130,7 +130,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnTransmissionVoltageOutOfRange(ElectricPotential transmissionVoltage, string paramName)
+		public static void ThrowOnTransmissionVoltageOutOfRange(ElectricPotential transmissionVoltage, string paramName = null)
 		{
 			if (transmissionVoltage < Constants.MinimumTransmissionVoltage || transmissionVoltage > Constants.MaximumTransmissionVoltage)
 			{
@@ -148,7 +148,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// <summary>
 		/// Has its own limit pair, separate from the plain transmission voltage limits.
 		/// </summary>
-		public static void ThrowOnRangeTransmissionVoltageOutOfRange(ElectricPotential rangeTransmissionVoltage, string paramName)
+		public static void ThrowOnRangeTransmissionVoltageOutOfRange(ElectricPotential rangeTransmissionVoltage, string paramName = null)
 		{
 			if (rangeTransmissionVoltage < Constants.MinimumRangeTransmissionVoltage || rangeTransmissionVoltage > Constants.MaximumRangeTransmissionVoltage)
 			{
@@ -163,7 +163,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnInvalidCurrentUnit(ElectricCurrent current, string paramName)
+		public static void ThrowOnInvalidCurrentUnit(ElectricCurrent current, string paramName = null)
 		{
 			// Only microampere through megaampere pass. Smaller units such as nanoampere, and
 			// every other ElectricCurrentUnit member, are rejected.
@@ -180,7 +180,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnTransmissionCurrentOutOfRange(ElectricCurrent transmissionCurrent, string paramName)
+		public static void ThrowOnTransmissionCurrentOutOfRange(ElectricCurrent transmissionCurrent, string paramName = null)
 		{
 			if (transmissionCurrent < Constants.MinimumTransmissionCurrent || transmissionCurrent > Constants.MaximumTransmissionCurrent)
 			{
@@ -198,7 +198,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// <summary>
 		/// Has its own limit pair, separate from the plain transmission current limits.
 		/// </summary>
-		public static void ThrowOnRangeTransmissionCurrentOutOfRange(ElectricCurrent rangeTransmissionCurrent, string paramName)
+		public static void ThrowOnRangeTransmissionCurrentOutOfRange(ElectricCurrent rangeTransmissionCurrent, string paramName = null)
 		{
 			if (rangeTransmissionCurrent < Constants.MinimumRangeTransmissionCurrent || rangeTransmissionCurrent > Constants.MaximumRangeTransmissionCurrent)
 			{
@@ -213,7 +213,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnInvalidResistanceUnit(ElectricResistance resistance, string paramName)
+		public static void ThrowOnInvalidResistanceUnit(ElectricResistance resistance, string paramName = null)
 		{
 			// Gigaohm is the only rejected unit. Every other ElectricResistanceUnit passes.
 			if (resistance.Unit == ElectricResistanceUnit.Gigaohm)
@@ -222,7 +222,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			}
 		}
 
-		public static void ThrowOnTransmissionResistanceOutOfRange(ElectricResistance electricResistance, string paramName)
+		public static void ThrowOnTransmissionResistanceOutOfRange(ElectricResistance electricResistance, string paramName = null)
 		{
 			if (electricResistance < Constants.MinimumTransmissionResistance || electricResistance > Constants.MaximumTransmissionResistance)
 			{
@@ -240,7 +240,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// <summary>
 		/// Has its own limit pair, separate from the plain transmission resistance limits.
 		/// </summary>
-		public static void ThrowOnRangeTransmissionResistanceOutOfRange(ElectricResistance rangeTransmissionResistance, string paramName)
+		public static void ThrowOnRangeTransmissionResistanceOutOfRange(ElectricResistance rangeTransmissionResistance, string paramName = null)
 		{
 			if (rangeTransmissionResistance < Constants.MinimumRangeTransmissionResistance || rangeTransmissionResistance > Constants.MaximumRangeTransmissionResistance)
 			{
@@ -259,7 +259,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 		/// Takes a plain integer with no unit. Accepted values are 1 to 99 inclusive, so 0 and 100
 		/// fail. The message carries no formatted limits.
 		/// </summary>
-		public static void ThrowOnLeadResistanceOutOfRange(int leadResistance, string paramName)
+		public static void ThrowOnLeadResistanceOutOfRange(int leadResistance, string paramName = null)
 		{
 			if (leadResistance is < 1 or > 99)
 			{

@@ -11,7 +11,7 @@ internal static class UiDefaults
     public const int TemperatureRoundingDigits = 2;
     public const int ElectricalRoundingDigits = 3;
 
-    public const ThermocoupleModel DefaultThermocouple = ThermocoupleModel.TypeK;
+    public const ThermocoupleModel DefaultThermocouple = ThermocoupleModel.TcTypeK;
 
     public const RtdType DefaultRtdType = RtdType.Pt100;
 

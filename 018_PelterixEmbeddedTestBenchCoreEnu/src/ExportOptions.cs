@@ -11,6 +11,11 @@ namespace Pelterix.EmbeddedTestBench.Core.Enums
         None,
         TestPlan,
         Pdf,
-        All
+        All,
+        // Flags the command line combines (default Html | Pdf); explicit bits so they combine.
+        Html = 4,
+        FastReport = 8,
+        FastReportAndSave = 16,
+        SaveInputFileToOutputFolder = 32
     }
 }

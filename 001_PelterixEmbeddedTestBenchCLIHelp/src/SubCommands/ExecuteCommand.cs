@@ -22,6 +22,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.TestExecutions;
 using Pelterix.EmbeddedTestBench.Core.Tools;
+using Enums = Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 
 namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
 {
@@ -98,12 +99,12 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
                     IsRequired = commandLineArgument.IsRequired,
                     AllowMultipleArgumentsPerToken = false,
                 };
-                // The validator receives the token value, which is null when the option was given
-                // without a value. A valid result still has its message traced, and returning null
-                // tells the parser there is no error.
+                // The validator receives the value token (a.Token is the option's name), which is
+                // null when the option was given without a value. A valid result still has its
+                // message traced, and returning null tells the parser there is no error.
                 argument.AddValidator(a =>
                 {
-                    var result = commandLineArgument.ValidateArgumentValue(a.Token?.Value);
+                    var result = commandLineArgument.ValidateArgumentValue(a.Tokens.FirstOrDefault()?.Value);
                     if (result.IsValid)
                     {
                         Trace.TraceInformation(result.ValidationMessage);
@@ -544,7 +545,7 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
 
             // Any export option needs an output folder, since both saving and the PDF export write
             // into it.
-            if (exportOptions != ExportOptions.Nothing && outputFolder == null)
+            if (exportOptions != ExportOptions.None && outputFolder == null)
             {
                 console.Out.WriteLine(Texts.OutputFolderNotProvided);
                 return ParameterCheckResult.FolderNotProvided;

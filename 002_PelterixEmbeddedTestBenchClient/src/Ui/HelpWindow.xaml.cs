@@ -54,7 +54,7 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
             try
             {
                 string markdown = File.ReadAllText(file);
-                Viewer.Document = Markdown.ToFlowDocument(markdown, BuildPipeline());   
+                Viewer.Document = Markdig.Wpf.Markdown.ToFlowDocument(markdown, BuildPipeline());   
             }
             catch(FileNotFoundException fnfError)
             {

@@ -46,24 +46,24 @@ public sealed class MeasurementFunctionComboBox : ComboBoxWithItemsBase<Digistan
                                                    StringLUT.MeasurementFunction_Voltage ),
                                               new( DigistantMeasurementFunction.Current,
                                                    StringLUT.MeasurementFunction_Current ),
-                                              new( DigistantMeasurementFunction.InternalThermocouple,
+                                              new( DigistantMeasurementFunction.ThermocoupleMeasurementInternalReferenceJunction,
                                                    StringLUT
                                                       .MeasurementFunction_InternalThermocouple ),
                                               new( DigistantMeasurementFunction
-                                                      .ThermocoupleManualReferenceJunction,
+                                                      .ThermocoupleMeasurementManualReferenceJunction,
                                                    StringLUT
                                                       .MeasurementFunction_ThermocoupleManualReferenceJunction ),
                                               new( DigistantMeasurementFunction
-                                                      .ThermocoupleExternalReferenceJunction,
+                                                      .ThermocoupleMeasurementExternalReferenceJunction,
                                                    StringLUT
                                                       .MeasurementFunction_ThermocoupleExternalReferenceJunction ),
-                                              new( DigistantMeasurementFunction.Thermocouple4to20mA,
+                                              new( DigistantMeasurementFunction.ThermocoupleMeasurement4to20mA,
                                                    StringLUT
                                                       .MeasurementFunction_Thermocouple4to20mA ),
-                                              new( DigistantMeasurementFunction.Thermocouple0to20mA,
+                                              new( DigistantMeasurementFunction.ThermocoupleMeasurement0to20mA,
                                                    StringLUT
                                                       .MeasurementFunction_Thermocouple0to20mA ),
-                                              new( DigistantMeasurementFunction.Rtd,
+                                              new( DigistantMeasurementFunction.TemperatureRtd,
                                                    StringLUT.MeasurementFunction_Rtd ),
                                               new( DigistantMeasurementFunction.Resistance,
                                                    StringLUT.MeasurementFunction_Resistance ),

@@ -48,26 +48,26 @@ public sealed class TransmissionFunctionComboBox
                                                new( DigistantTransmissionFunction.Current,
                                                     StringLUT.TransmissionFunction_Current ),
                                                new( DigistantTransmissionFunction
-                                                       .InternalThermocouple,
+                                                       .ThermocoupleSimulationWithoutReferenceJunction,
                                                     StringLUT
                                                        .TransmissionFunction_InternalThermocouple ),
                                                new( DigistantTransmissionFunction
-                                                       .ThermocoupleManualReferenceJunction,
+                                                       .ThermocoupleSimulationManualReferenceJunction,
                                                     StringLUT
                                                        .TransmissionFunction_ThermocoupleManualReferenceJunction ),
                                                new( DigistantTransmissionFunction
-                                                       .ThermocoupleExternalReferenceJunction,
+                                                       .ThermocoupleSimulationExternalReferenceJunction,
                                                     StringLUT
                                                        .TransmissionFunction_ThermocoupleExternalReferenceJunction ),
                                                new( DigistantTransmissionFunction
-                                                       .Thermocouple4to20mA,
+                                                       .ThermocoupleSimulation4to20mA,
                                                     StringLUT
                                                        .TransmissionFunction_Thermocouple4to20mA ),
                                                new( DigistantTransmissionFunction
-                                                       .Thermocouple0to20mA,
+                                                       .ThermocoupleSimulation0to20mA,
                                                     StringLUT
                                                        .TransmissionFunction_Thermocouple0to20mA ),
-                                               new( DigistantTransmissionFunction.Rtd,
+                                               new( DigistantTransmissionFunction.TemperatureRtd,
                                                     StringLUT.TransmissionFunction_Rtd ),
                                                new( DigistantTransmissionFunction.Resistance,
                                                     StringLUT.TransmissionFunction_Resistance ),

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows;
 
-using Pelterix.EmbeddedTestBench.Core.Exceptions;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
@@ -11,7 +10,6 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.UI;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.UI.PropertyEditors;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.UI.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.UI.Tools;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.UI.Validation;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
 using Pelterix.EmbeddedTestBench.Core.Providers.Composed;
@@ -25,6 +23,7 @@ using Pelterix.EmbeddedTestBench.Core.UI.Resources;
 using Pelterix.EmbeddedTestBench.Core.UI.Tests;
 
 using IMenuProvider = Pelterix.EmbeddedTestBench.Core.Interfaces.UI.IMenuProvider;
+using ExceptionMessages = Pelterix.EmbeddedTestBench.Core.Resources.ExceptionMessages;
 
 namespace Pelterix.EmbeddedTestBench.Core.UI.Plugin;
 
@@ -239,6 +238,18 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
         return null;
     }
 
+    private static IPlugin? FindAndCreatePlugin(Assembly assembly)
+    {
+        // Model-only plugins: exported IPlugin types that are not UI plugins, chosen by the same
+        // exactly-one rule as the UI plugins.
+        var pluginTypes = new List<Type>(
+            assembly.GetExportedTypes()
+                .Where(type => typeof(IPlugin).IsAssignableFrom(type) && !typeof(IUiPlugin).IsAssignableFrom(type)
+                               && !type.IsAbstract && !type.IsInterface));
+
+        return pluginTypes.Count == 1 ? CreatePlugin(pluginTypes[0], assembly.FullName!) : null;
+    }
+
     /// <summary>
     /// Loads the plugins. Should be called once in the constructor so that <see cref="LoadedPlugins" /> are available.
     /// </summary>
@@ -248,6 +259,10 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
         // decides which plugin wins a duplicate identifier.
         foreach (string pluginFolderPath in this.pluginFolderPaths)
         {
+            // A folder that holds a UI plugin is served by it (it wraps its model plugin); a folder
+            // with only a model plugin contributes that one.
+            var modelPluginsInFolder = new Dictionary<Assembly, IPlugin>();
+            var folderHasUiPlugin = false;
             var assembliesInFolder = Directory.GetFiles(
                 pluginFolderPath,
                 "*.dll",
@@ -266,8 +281,19 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
                     var assembly = LoadPluginAssemblyWithLoadContext(assemblyInFolder);
                     var uiPluginFromAssembly = FindAndCreateUiPlugin(assembly);
 
-                    if (uiPluginFromAssembly != null)
+                    if (uiPluginFromAssembly == null)
                     {
+                        var pluginFromAssembly = FindAndCreatePlugin(assembly);
+
+                        if (pluginFromAssembly != null)
+                        {
+                            modelPluginsInFolder.Add(assembly, pluginFromAssembly);
+                        }
+                    }
+                    else
+                    {
+                        folderHasUiPlugin = true;
+
                         // Identifiers must be unique among loaded UI plugins. A later assembly
                         // with an identifier already seen is reported to the user and skipped
                         // without being initialized, so the first one found keeps the identifier.
@@ -330,6 +356,25 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
                         EditorText.Error,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
+                }
+            }
+
+            foreach (var (assembly, plugin) in modelPluginsInFolder)
+            {
+                if (folderHasUiPlugin)
+                {
+                    plugin.Dispose();
+                    continue;
+                }
+
+                this.loadedPlugins.Add(assembly, plugin);
+                plugin.Initialize();
+
+                var settings = plugin.RetrieveSettings();
+
+                if (settings != null)
+                {
+                    this.pluginSettings.Add(settings);
                 }
             }
         }

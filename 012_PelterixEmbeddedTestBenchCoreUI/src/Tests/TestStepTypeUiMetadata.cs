@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using Pelterix.EmbeddedTestBench.Core.Attributes.Common;
-using Pelterix.EmbeddedTestBench.Core.Attributes.Tests.Types;
-using Pelterix.EmbeddedTestBench.Core.Exceptions;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common.Localizable;

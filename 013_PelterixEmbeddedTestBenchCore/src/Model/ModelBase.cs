@@ -95,7 +95,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model
 		}
 
 		protected void InvokePropertyChanging(string propertyName) => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
-		protected void InvokePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		protected void InvokePropertyChanged([CallerMemberName] string propertyName = null!) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
 		public void RemoveDirtyState()
 		{

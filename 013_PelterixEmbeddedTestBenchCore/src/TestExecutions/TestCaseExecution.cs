@@ -112,6 +112,7 @@ public sealed class TestCaseExecution : ModelBase, ITestCaseExecution
         if (TestCase.IsEnabled == false)
         {
             State = TestExecutionState.Skipped;
+            return;
         }
 
         ITestCaseExecutionRun currentRun = testCaseExecutionRuns[0];
@@ -147,7 +148,7 @@ public sealed class TestCaseExecution : ModelBase, ITestCaseExecution
                 {
                     RepeatMode.OnDemand => context.RepeatTestCaseOnDemand(TestCase.DisplayName),
                     RepeatMode.WithoutDemand => context.RepeatTestCaseWithoutDemand(TestCase.DisplayName, TestCase.StopRepeating),
-                    RepeatMode.Numbered => context.RepeatTeastCaseNumbered(TestCase.DisplayName, TestCase.SelectedRepetitions, pos),
+                    RepeatMode.NumberedRepetition => context.RepeatTeastCaseNumbered(TestCase.DisplayName, TestCase.SelectedRepetitions, pos),
                     _ => false
                 };
                 if (repeat)

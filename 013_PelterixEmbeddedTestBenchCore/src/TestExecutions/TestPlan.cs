@@ -62,7 +62,7 @@ public sealed class TestPlan : ModelBase, ITestPlan
 
             // A loop counts as active only for the time-span repeat mode. Count-based repeats
             // report false.
-            return testCase.Repeat && testCase.RepeatMode == Enums.Enums.RepeatMode.RepeatInDefinedTimeSpan;
+            return testCase.Repeat && testCase.RepeatMode == Enums.Enums.RepeatMode.WithoutDemand;
         }
     }
 
@@ -81,7 +81,7 @@ public sealed class TestPlan : ModelBase, ITestPlan
 
             // The same rule as the test case check applies here, taken from the first
             // specification with zero progress.
-            return testSpecification.Repeat && testSpecification.RepeatMode == Enums.Enums.RepeatMode.RepeatInDefinedTimeSpan;
+            return testSpecification.Repeat && testSpecification.RepeatMode == Enums.Enums.RepeatMode.WithoutDemand;
         }
     }
 
@@ -146,7 +146,7 @@ public sealed class TestPlan : ModelBase, ITestPlan
         }
 
         var currentTestCase = firstTestCaseExecution.TestCase;
-        if (currentTestCase.Repeat && currentTestCase.RepeatMode == Enums.Enums.RepeatMode.RepeatInDefinedTimeSpan)
+        if (currentTestCase.Repeat && currentTestCase.RepeatMode == Enums.Enums.RepeatMode.WithoutDemand)
         {
             // Only loops in RepeatInDefinedTimeSpan mode are flagged. Other repeat modes keep
             // running even when this is called.
@@ -177,7 +177,7 @@ public sealed class TestPlan : ModelBase, ITestPlan
 
         var currentTestSpecification = firstExecutableElement.TestSpecification;
         if (currentTestSpecification.Repeat
-            && currentTestSpecification.RepeatMode == Enums.Enums.RepeatMode.RepeatInDefinedTimeSpan)
+            && currentTestSpecification.RepeatMode == Enums.Enums.RepeatMode.WithoutDemand)
         {
             // The specification flag is set only for time-span repeating. The test case flags
             // above are set in every case.

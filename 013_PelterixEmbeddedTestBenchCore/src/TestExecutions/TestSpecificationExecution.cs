@@ -83,7 +83,7 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
         // The collection always starts with one run, and Reset and GetReferencedHardwareTypes
         // index runs[0], so it must never be emptied.
         runs = new ObservableCollection<ITestSpecificationExecutionRun>() { new TestSpecificationExecutionRun(this, $"First Run")};
-        state = TestExecutionState.None;
+        state = TestExecutionState.Pending;
     }
 
     /// <inheritdoc />
@@ -93,7 +93,7 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
         // repetition short.
         TestSpecification.StopRepeating = false;
         Progress = 0.0f;
-        State = TestExecutionState.None;
+        State = TestExecutionState.Pending;
         
         // The first run is reset in place rather than recreated; every retry run after it is
         // discarded.
@@ -139,9 +139,9 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
             // A cancelled run does not leave the loop; the repeat decision below still applies,
             // and the summary afterwards may overwrite Cancelled when every run is Skipped.
             if (currentRun.State == TestExecutionState.Cancelled) State = TestExecutionState.Cancelled;
-            else if (currentRun.State == TestExecutionState.Error)
+            else if (currentRun.State == TestExecutionState.Failed)
             {
-                State = TestExecutionState.Error;
+                State = TestExecutionState.Failed;
                 //repeat only if not an error was occured. Otherwise the automation process would
                 //run an infinite loop!
                 break;
@@ -157,7 +157,7 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
                         this.TestSpecification.DisplayName),
                     RepeatMode.WithoutDemand => context.RepeatTestSpecificationWithoutDemand(
                         this.TestSpecification.DisplayName, this.TestSpecification.StopRepeating),
-                    RepeatMode.Numbered => context.RepeatTeastSpecificationNumbered(
+                    RepeatMode.NumberedRepetition => context.RepeatTeastSpecificationNumbered(
                         this.TestSpecification.DisplayName, this.TestSpecification.SelectedRepetitions,
                         repeatCounter),
                     _ => false
@@ -186,10 +186,10 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
         } 
         /* If all runs are skipped or successful -> TestSpecificationExecution is successful */
         else if (this.runs.All(testStepExecution =>
-                     testStepExecution.State == TestExecutionState.Successful ||
+                     testStepExecution.State == TestExecutionState.Passed ||
                      testStepExecution.State == TestExecutionState.Skipped))
         {
-            State = TestExecutionState.Successful;
+            State = TestExecutionState.Passed;
         }
     }
     

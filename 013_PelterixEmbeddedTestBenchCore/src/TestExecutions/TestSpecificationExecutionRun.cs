@@ -107,7 +107,7 @@ public sealed class TestSpecificationExecutionRun : ModelBase, ITestSpecificatio
         // One execution per test case of the copy, built once here; Reset reuses these objects
         // instead of rebuilding them.
         this.testCaseExecutions = new List<ITestCaseExecution>(this.testSpecification.TestCases.Select(testCase => new TestCaseExecution(testCase)));
-        state = TestExecutionState.None;
+        state = TestExecutionState.Pending;
         this.displayName = displayName;
     }
 
@@ -117,7 +117,7 @@ public sealed class TestSpecificationExecutionRun : ModelBase, ITestSpecificatio
     {
         // Progress is a fraction from 0 to 1 here, while the parent sets 0 and 100.
         Progress = 0.0f;
-        State = TestExecutionState.None;
+        State = TestExecutionState.Pending;
 
         foreach (var testCaseExecution in testCaseExecutions)
         {
@@ -169,11 +169,11 @@ public sealed class TestSpecificationExecutionRun : ModelBase, ITestSpecificatio
             {
                 State = TestExecutionState.Cancelled;
             }
-            else if (currentTestCaseExecution.State == TestExecutionState.Error)
+            else if (currentTestCaseExecution.State == TestExecutionState.Failed)
             {
                 // An error stops the run; the remaining cases stay untouched, which keeps the
                 // checks below from overriding Error.
-                State = TestExecutionState.Error;
+                State = TestExecutionState.Failed;
                 break;
             }
         }
@@ -185,10 +185,10 @@ public sealed class TestSpecificationExecutionRun : ModelBase, ITestSpecificatio
         } 
         /* If all test cases are skipped or successful -> TestSpecificationExecutionRun is successful */
         else if (this.testCaseExecutions.All(testStepExecution =>
-                     testStepExecution.State == TestExecutionState.Successful ||
+                     testStepExecution.State == TestExecutionState.Passed ||
                      testStepExecution.State == TestExecutionState.Skipped))
         {
-            State = TestExecutionState.Successful;
+            State = TestExecutionState.Passed;
         }
     }
 

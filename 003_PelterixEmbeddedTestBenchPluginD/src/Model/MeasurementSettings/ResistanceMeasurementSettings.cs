@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.PlugIn.Function;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SenseSubsystem;
@@ -157,7 +156,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
 
             // The value is rounded to 3 decimals in its own unit, e.g. 100.12345 Ω becomes 100.123
             // Ω.
-            UnitsNet.ElectricResistance resistance = Helper.Round(measurementResult.MeasuredValue, 3);
+            UnitsNet.ElectricResistance resistance = Digistant.Helper.Round(measurementResult.MeasuredValue, 3);
 
             // Result text uses the current thread culture, while the configuration text uses the
             // invariant culture.

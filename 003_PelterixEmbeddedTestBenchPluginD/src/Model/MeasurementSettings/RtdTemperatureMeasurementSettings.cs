@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.PlugIn.Function;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SenseSubsystem;
@@ -229,7 +228,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
 
             // The result is converted to the output unit before it is rounded to 2 decimals. For
             // example, 293.456 K with Celsius output becomes 20.306 °C, shown as 20.31 °C.
-            Temperature temperature = Helper.Round(measurementResult.MeasuredValue.ToUnit(outputTemperatureUnit), 2);
+            Temperature temperature = Digistant.Helper.Round(measurementResult.MeasuredValue.ToUnit(outputTemperatureUnit), 2);
 
             // Result text uses the current thread culture.
             return string.Format(Thread.CurrentThread.CurrentCulture, StringLUT.ExportResults_TemperatureFormat,

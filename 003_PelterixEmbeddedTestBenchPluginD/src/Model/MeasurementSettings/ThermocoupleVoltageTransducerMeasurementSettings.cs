@@ -159,7 +159,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
                 // The stored result is converted to the unit chosen now, not the unit at measuring
                 // time, and then rounded to two decimals. For example, 296.6149 K shown in °C
                 // becomes 23.46 °C.
-                Temperature roundedTemperature = Helper.Round(measurementResult.MeasuredValue.ToUnit(outputTemperatureUnit), 2);
+                Temperature roundedTemperature = Digistant.Helper.Round(measurementResult.MeasuredValue.ToUnit(outputTemperatureUnit), 2);
                 return string.Format(CultureInfo.CurrentCulture, StringLUT.ExportResults_TemperatureFormat, roundedTemperature.ToString(CultureInfo.CurrentCulture));
             }
         }
@@ -194,7 +194,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
             // Units without a matching string are listed with an empty value instead of throwing.
             string tempUnitString = OutputTemperatureUnit switch
             {
-                TemperatureUnit.DegreeFahrenheit => StringLUT.DigistantUnit_Kelvin,
+                TemperatureUnit.DegreeFahrenheit => StringLUT.DigistantUnit_Fahrenheit,
                 TemperatureUnit.DegreeCelsius => StringLUT.DigistantUnit_Celsius,
                 TemperatureUnit.DegreeDelisle => string.Empty,
                 TemperatureUnit.DegreeNewton => string.Empty,

@@ -106,13 +106,13 @@ public sealed class DigistantMeasurementTestStepType : TestStepTypeBase
 
         if (digistantHardware is null)
         {
-            progress.Report(new TestExecutionProgress(0, Core.Enums.Enums.TestExecutionState.Error, StringLUT.NoDigistant));
+            progress.Report(new TestExecutionProgress(0, Core.Enums.Enums.TestExecutionState.Failed, StringLUT.NoDigistant));
             return;
         }
 
         if (digistantMeasurementSetting is null)
         {
-            progress.Report(new TestExecutionProgress(0, Core.Enums.Enums.TestExecutionState.Error, StringLUT.NoDigistantMeasurementSettings));
+            progress.Report(new TestExecutionProgress(0, Core.Enums.Enums.TestExecutionState.Failed, StringLUT.NoDigistantMeasurementSettings));
             return;
         }
         

@@ -163,7 +163,7 @@ public sealed class DigistantTransmissionTestStepType : TestStepTypeBase
         cancellationToken.ThrowIfCancellationRequested();
 
         // Properties:
-        _ = exporter.CreateStepPropertyKeyValueCaptionEntries(nameof(IDigistantTestStepType.DigistantHardware), StringLUT.PropertyDigistantHardware, DigistantHardware?.HardwareContainer?.DisplayName ?? string.Empty, cancellationToken);
+        exporter.CreateStepPropertyKeyValueCaptionEntries(nameof(IDigistantTestStepType.DigistantHardware), StringLUT.PropertyDigistantHardware, DigistantHardware?.HardwareContainer?.DisplayName ?? string.Empty, cancellationToken);
         ((IXmlExportable?) digistantTransmissionSetting)?.WriteToXml(decider, parameters, exporter, cancellationToken);
     }
 

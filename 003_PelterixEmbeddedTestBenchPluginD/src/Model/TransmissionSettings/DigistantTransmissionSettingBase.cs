@@ -11,7 +11,7 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
-using Pelterix.EmbeddedTestBench.Core.Utilities;
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.Exceptions;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Enumerations;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Resources;
@@ -74,7 +74,7 @@ public abstract class DigistantTransmissionSettingBase
     /// </summary>
     protected virtual int NumberOfRetries => 3;
 
-    protected void InvokePropertyChanged(string propertyName)
+    protected void InvokePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
@@ -94,12 +94,22 @@ public abstract class DigistantTransmissionSettingBase
 
         var commands = TransmissionCommands();
 
-        await digistantHardware.SendCommands(commands, NumberOfRetries).ConfigureAwait(false);
+        try
+        {
+            await digistantHardware.SendCommands(commands, NumberOfRetries).ConfigureAwait(false);
+        }
+        catch (Exception exception) when (exception is DigistantTransmissionException or IOException or InvalidDataException or TimeoutException or UnauthorizedAccessException or InvalidOperationException)
+        {
+            // A device error (NAK with its error buffer), a missing acknowledgement or a serial
+            // port that cannot be used fails the step with the reason.
+            progress.Report(new TestExecutionProgress(1, Core.Enums.Enums.TestExecutionState.Failed, exception.Message));
+            return;
+        }
 
         string progressReport = StringLUT.ProgressMessage_TransmissionFinished + " " + DetailedTransmissionDescription();
         // Reached only if SendCommands completes without throwing, so a failed send never reports
         // finished.
-        progress.Report(new TestExecutionProgress(1, Core.Enums.Enums.TestExecutionState.transmission_finished, progressReport));
+        progress.Report(new TestExecutionProgress(1, Core.Enums.Enums.TestExecutionState.Passed, progressReport));
     }
 
     #region ICanBeDirty Members

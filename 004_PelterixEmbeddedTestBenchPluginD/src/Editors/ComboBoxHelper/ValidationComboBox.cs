@@ -19,7 +19,7 @@ public sealed class ValidationComboBox : ComboBoxWithItemsBase<ValidationType>
 
     private static IReadOnlyCollection<ComboBoxItem<ValidationType>> PossibleValidationTypes() => new List<ComboBoxItem<ValidationType>>
         {
-            new(ValidationType.DontUse, StringLUT.Validator_DontUse),
+            new(ValidationType.None, StringLUT.Validator_DontUse),
             new(ValidationType.Percentage, StringLUT.Validator_Percentage),
             new(ValidationType.Absolute, StringLUT.Validator_Absolute),
         }.AsReadOnly();

@@ -1,4 +1,4 @@
-using ETB.Core.UI.Extensions;
+using Pelterix.EmbeddedTestBench.Core.Extensions;
 
 
 using UnitsNet;

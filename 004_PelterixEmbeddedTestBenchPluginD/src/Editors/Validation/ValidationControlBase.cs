@@ -177,7 +177,7 @@ public class ValidationControlBase<T> : UserControl, INotifyPropertyChanged wher
                 Validator = CreatePercentageValidator(setPoint, lowerPercentage, upperPercentage);
                 DisplayControlsForPercentageValidator = true;
                 break;
-            case ValidationType.AbsoluteValues:
+            case ValidationType.Absolute:
                 Validator = new AbsoluteValuesValidator<T>(lowerBorder, upperBorder);
                 DisplayControlsForAbsoluteValuesValidator = true;
                 break;
@@ -260,7 +260,7 @@ public class ValidationControlBase<T> : UserControl, INotifyPropertyChanged wher
         else if (newValidator is AbsoluteValuesValidator<T> absoluteValuesValidator)
         {
             DisplayControlsForAbsoluteValuesValidator = true;
-            validationType = ValidationType.AbsoluteValues;
+            validationType = ValidationType.Absolute;
             lowerBorder = absoluteValuesValidator.LowerBorder;
             upperBorder = absoluteValuesValidator.UpperBorder;
             InvokePropertyChanged("ValidationType");

@@ -12,7 +12,6 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
-using Pelterix.EmbeddedTestBench.Core.Model.Common;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
 using Pelterix.EmbeddedTestBench.Plugin.KeySight.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.KeySight.Resources;

@@ -10,7 +10,6 @@ using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
-using Pelterix.EmbeddedTestBench.Core.Model.Common;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
 using Pelterix.EmbeddedTestBench.Plugin.KeySight.Interfaces;
@@ -124,7 +123,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
 
             // Channel states are exported only as part of a test result definition. Other export
             // types get only the hardware name.
-            if (decider.CurrentExportType != Core.Enums.Enums.ExportType.TestResultDefinition)
+            if (decider.CurrentExportType != Core.Enums.Enums.ExportType.TestPlan)
             {
                 return;
             }

@@ -300,9 +300,12 @@ public sealed class PythonInformationRetriever
         if (versionText.StartsWith("Python ", StringComparison.Ordinal))
         {
             var versionString = versionText.Remove(0, "Python ".Length);
+            // The bare name is resolved against PATH, so the install path is the full path that
+            // "--PythonExecutable" compares with.
+            string installPath = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).Select(directory => Path.Combine(directory, pythonExecutable)).FirstOrDefault(File.Exists) ?? pythonExecutable;
             // For example, "3.11.4" gives Version 3.11.4 for both fields. A suffix such as
             // "3.12.0rc1" makes the Version constructor throw.
-            return new PythonInformation(new Version(versionString), new Version(versionString), "Python " + versionString, pythonExecutable, null);
+            return new PythonInformation(new Version(versionString), new Version(versionString), "Python " + versionString, installPath, null);
         }
 
         return null;

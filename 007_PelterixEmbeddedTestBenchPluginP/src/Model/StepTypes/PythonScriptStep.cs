@@ -245,7 +245,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
             exporter.CreateStepPropertyKeyValueCaptionEntries(nameof(this.ArgumentList), StringLUT.ArgumentList, builder.ToString(), cancellationToken);
 
             // Write detailed result
-            if (decider.CurrentExportType == Core.Enums.Enums.ExportType.Report)
+            if (decider.CurrentExportType == Core.Enums.Enums.ExportType.TestPlan)
             {
                 this.WriteResultsToXml(exporter, cancellationToken);
             }
@@ -417,12 +417,12 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
                         switch (exitCode)
                         {
                             case PythonScriptExitCode.Successfull:
-                                progress.Report(new TestExecutionProgress(1f, TestExecutionState.Succeeded, finalMessage));
+                                progress.Report(new TestExecutionProgress(1f, TestExecutionState.Passed, finalMessage));
 
                                 break;
 
                             case PythonScriptExitCode.Abort:
-                                progress.Report(new TestExecutionProgress(1f, TestExecutionState.Aborted, finalMessage));
+                                progress.Report(new TestExecutionProgress(1f, TestExecutionState.Cancelled, finalMessage));
 
                                 break;
 

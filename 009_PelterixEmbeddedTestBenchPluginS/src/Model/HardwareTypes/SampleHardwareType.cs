@@ -18,7 +18,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.HardwareTypes
     /// A port must be available, even if it is emulated using virtual software like com0com. The port must be named, configured and opened.
     /// </summary>
     [DataContract(IsReference = true)]
-    [HardwareType(referenceName: "{AA8EB109-F859-4957-859B-7A8229D1CC9B}", DisplayNameResourceType = typeof(StringLUT), DisplayNameResourceKey = "HWTYPE_Sample_DisplayName", DescriptionResourceKey = "HWTYPE_Sample_Description")]
+    [HardwareType(referenceName: "{00d37293-83f8-4228-8b4a-3b3e5e36185d}", DisplayNameResourceType = typeof(StringLUT), DisplayNameResourceKey = "HWTYPE_Sample_DisplayName", DescriptionResourceKey = "HWTYPE_Sample_Description")]
     public sealed class SampleHardwareType : HardwareTypeBase, ISampleHardwareType
     {
         /// <summary>

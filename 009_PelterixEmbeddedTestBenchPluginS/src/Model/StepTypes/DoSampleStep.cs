@@ -93,7 +93,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes
             // Status reporting
             if (doNumber > 100)
             {
-                progress.Report(new TestExecutionProgress(1f, Core.Enums.Enums.TestExecutionState.Success, demoString));
+                progress.Report(new TestExecutionProgress(1f, Core.Enums.Enums.TestExecutionState.Passed, demoString));
             }
             else
             {

@@ -17,8 +17,8 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls.SelectableValues;
 internal sealed partial class ButtonValuesDetailedResultsWindow
 {
     /// <summary>
-    /// Registered with SelectableValueButtonTestStepType, while the DetailsValue property below
-    /// reads and writes SelectableValueCheckboxTestStepType.
+    /// Registered with SelectableValueButtonTestStepType, matching the DetailsValue property
+    /// below.
     /// </summary>
     [ResultDetailsValueDependencyProperty]
     public static readonly DependencyProperty DetailsValueDependencyProperty =
@@ -37,9 +37,9 @@ internal sealed partial class ButtonValuesDetailedResultsWindow
 
     public string DescriptionText { get; }
 
-    public SelectableValueCheckboxTestStepType DetailsValue
+    public SelectableValueButtonTestStepType DetailsValue
     {
-        get => (SelectableValueCheckboxTestStepType)GetValue(DetailsValueDependencyProperty);
+        get => (SelectableValueButtonTestStepType)GetValue(DetailsValueDependencyProperty);
         set => SetValue(DetailsValueDependencyProperty, value);
     }
 

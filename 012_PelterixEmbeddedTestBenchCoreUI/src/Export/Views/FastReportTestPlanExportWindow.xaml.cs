@@ -7,6 +7,7 @@ using Pelterix.EmbeddedTestBench.Core.UI.Resources;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 
+using ExceptionMessages = Pelterix.EmbeddedTestBench.Core.Resources.ExceptionMessages;
 using ExportFormat = Pelterix.EmbeddedTestBench.Core.Enums.Enums.ExportFormat;
 using ExportType = Pelterix.EmbeddedTestBench.Core.Enums.Enums.ExportType;
 
@@ -136,7 +137,7 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
                                  fileExtension: ".pdf"),
             ExportFormat.Xml => (filter: EditorText.FastReportExportWindowGeneralXmlFilter,
                                  fileExtension: ".xml"),
-            _ => (string.Empty, string.Empty),
+            _ => (filter: string.Empty, fileExtension: string.Empty),
         };
 
         if (DisplaySaveFileDialogForExportFile(out var result, filter.filter, filter.fileExtension))
@@ -209,10 +210,10 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
 
         try
         {
-            // ConfigureAwait(false) lets the rest run off the UI thread, so the catch blocks may
-            // show their message boxes from a thread other than the window's.
+            // ConfigureAwait(true): the catch blocks show message boxes owned by this window, which
+            // only its own (UI) thread may do.
             await viewModel.ExportSelectionAsync(ExportType.TestPlan, viewModel.ExportHardware, viewModel.ExportKeys)
-                           .ConfigureAwait(false);
+                           .ConfigureAwait(true);
         }
         catch (FileNotFoundException fnfEx)
         {

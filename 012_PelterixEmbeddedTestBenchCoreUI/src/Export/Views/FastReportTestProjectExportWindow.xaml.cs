@@ -7,6 +7,7 @@ using Pelterix.EmbeddedTestBench.Core.UI.Resources;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 
+using ExceptionMessages = Pelterix.EmbeddedTestBench.Core.Resources.ExceptionMessages;
 using ExportFormat = Pelterix.EmbeddedTestBench.Core.Enums.Enums.ExportFormat;
 using ExportType = Pelterix.EmbeddedTestBench.Core.Enums.Enums.ExportType;
 
@@ -137,7 +138,7 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
                                  fileExtension: ".pdf"),
             ExportFormat.Xml => (filter: EditorText.FastReportExportWindowGeneralXmlFilter,
                                  fileExtension: ".xml"),
-            _ => (string.Empty, string.Empty),
+            _ => (filter: string.Empty, fileExtension: string.Empty),
         };
 
         if (DisplaySaveFileDialogForExportFile(out var result, filter.filter, filter.fileExtension))

@@ -86,21 +86,21 @@ internal sealed partial class TestRunnerSpecificationWindow : TestRunnerWindowBa
       // Column 2 = Step
       dataGridTestSteps.Columns[2].Header = EditorText.TestRunnerStep;
 
-      // Column 4: Begin Zeit
-      // Column 5: Ende Zeit
-      dataGridTestSteps.Columns[4].Header = EditorText.TestRunnerStartTime;
-      dataGridTestSteps.Columns[5].Header = EditorText.TestRunnerEndTime;
+      // Column 3: Begin Zeit
+      // Column 4: Ende Zeit
+      dataGridTestSteps.Columns[3].Header = EditorText.TestRunnerStartTime;
+      dataGridTestSteps.Columns[4].Header = EditorText.TestRunnerEndTime;
 
-      // Column 6 = Beschreibung
-      dataGridTestSteps.Columns[6].Header = EditorText.TestRunnerDescription;
+      // Column 5 = Beschreibung
+      dataGridTestSteps.Columns[5].Header = EditorText.TestRunnerDescription;
 
-      // Column 7 = Expected Result
-      dataGridTestSteps.Columns[7].Header = EditorText.TestRunnerExpectedResult;
+      // Column 6 = Expected Result
+      dataGridTestSteps.Columns[6].Header = EditorText.TestRunnerExpectedResult;
 
-      // Column 8 = Actual Result
-      dataGridTestSteps.Columns[8].Header = EditorText.TestRunnerActualResult;
+      // Column 7 = Actual Result
+      dataGridTestSteps.Columns[7].Header = EditorText.TestRunnerActualResult;
 
-      // Column 9 = Status
-      dataGridTestSteps.Columns[9].Header = EditorText.TestRunnerStatus;
+      // Column 8 = Status
+      dataGridTestSteps.Columns[8].Header = EditorText.TestRunnerStatus;
    }
 }

@@ -66,11 +66,9 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Keys
             get => isSelected;
             set
             {
-                // The event carries the field name "isSelected", not the property name, so
-                // listeners that match on "IsSelected" will not see it.
-                InvokePropertyChanging(nameof(isSelected));
+                InvokePropertyChanging(nameof(IsSelected));
                 isSelected = value;
-                InvokePropertyChanged(nameof(isSelected));
+                InvokePropertyChanged(nameof(IsSelected));
             }   
         }
 

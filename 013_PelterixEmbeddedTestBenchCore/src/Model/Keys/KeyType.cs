@@ -78,9 +78,9 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Keys
             get => isSelected;
             set
             {
-                InvokePropertyChanging(nameof(isSelected));
+                InvokePropertyChanging(nameof(IsSelected));
                 isSelected = value;
-                InvokePropertyChanged(nameof(isSelected));
+                InvokePropertyChanged(nameof(IsSelected));
             }
         }
 

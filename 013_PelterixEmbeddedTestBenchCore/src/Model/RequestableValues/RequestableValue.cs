@@ -2,7 +2,6 @@ using Pelterix.EmbeddedTestBench.Core.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
-using Pelterix.EmbeddedTestBench.Core.Model.Export;
 using Pelterix.EmbeddedTestBench.Core.Resources;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
@@ -399,7 +398,7 @@ public abstract class RequestableValue<T> : IRequestableValue, IXmlExportable, I
                 StringLUT.ExportCaption_Maximum, MaximumValue);
         }
         // The entered value is written only for step catalog exports.
-        if (decider.CurrentExportType == ExportType.StepCatalog)
+        if (decider.CurrentExportType == ExportType.TestPlan)
         {
             _ = sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, pattern,
                 StringLUT.ExportCaption_ValueEntered, RequestedValue);

@@ -164,7 +164,7 @@ public sealed class SelectableValue : ModelBase, ISelectableValue, IXmlExportabl
         
         // The actual selection is written only for AllData exports; other export types list only
         // the text and the expectation.
-        if (decider.CurrentExportType == Enums.Enums.ExportType.AllData)
+        if (decider.CurrentExportType == Enums.Enums.ExportType.TestPlan)
             sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_Selection, IsSelected ? Resources.StringLUT.Yes : Resources.StringLUT.No);
 
         exporter.CreateStepPropertyKeyValueCaptionEntries("SelectableValue", Resources.StringLUT.ExportCaption_SelectableValue, sb.ToString(), cancellationToken);

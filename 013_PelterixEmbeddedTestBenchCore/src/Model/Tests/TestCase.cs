@@ -596,7 +596,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
 
             // Test steps are written only for this export type. Other export types emit just the
             // case-level data and the key summaries.
-            if (decider.CurrentExportType == ExportType.SpecificationOfTestcase)
+            if (decider.CurrentExportType == ExportType.TestProject)
             {
                 // if this is the test spec of a testcase only, only write the relevant (== filtered by the decider) test steps
                 exporter.StartElement(nameof(this.TestSteps));

@@ -56,7 +56,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
         /// <param name="progress">The progress as a number between 0.0 and 1.0 inclusive.</param>
         /// <param name="statusMessage">An optional status message.</param>
         public TestExecutionProgress(float progress, [System.ComponentModel.Localizable(true)] string statusMessage)
-            : this(progress, TestExecutionState.Continue, statusMessage)
+            : this(progress, TestExecutionState.Running, statusMessage)
         {
         }
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Runtime.Serialization;
 using System.Xml.Schema;
-using Pelterix.EmbeddedTestBench.Core.Enums.Keys;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
@@ -262,6 +261,21 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             // Test specifications get this new project as their owner. The hardware, keys, key
             // types and key categories are copied without a project reference.
             notificationCollectionTestSpecification = new NotificationCollection<ITestSpecification>(testProject.notificationCollectionTestSpecification.Select(testSpecification => testSpecification.CreateDeepCopy(this)));
+            // Plugin steps share their hardware on copy, so the copied steps still point at this
+            // project's hardware; point them at the copies (same position), which the copied
+            // open/close hardware steps list.
+            var sourceHardwares = testProject.notificationCollectionHardware.ToList();
+            var copiedHardwares = notificationCollectionHardware.ToList();
+            foreach (var stepTypeObject in notificationCollectionTestSpecification.SelectMany(testSpecification => testSpecification.TestCases)
+                                                                                   .SelectMany(testCase => testCase.TestSteps)
+                                                                                   .Select(testStep => testStep.StepTypeObject))
+            {
+                var hardwareType = stepTypeObject.GetReferencedHardwareType();
+                int index = sourceHardwares.FindIndex(hardware => ReferenceEquals(hardware.HardwareTypeObject, hardwareType));
+                var property = index < 0 ? null : stepTypeObject.GetType().GetProperties()
+                    .FirstOrDefault(propertyInfo => propertyInfo.CanWrite && propertyInfo.GetIndexParameters().Length == 0 && ReferenceEquals(propertyInfo.GetValue(stepTypeObject), hardwareType));
+                property?.SetValue(stepTypeObject, copiedHardwares[index].HardwareTypeObject);
+            }
 
             Version = testProject.Version;
             

@@ -557,7 +557,7 @@ public sealed class TestSpecification : ModelBase, ITestSpecification
         exporter.WriteEndElement();
         // Test cases are written only for a full XML export; other export types get only the
         // header values and the key table.
-        if (decider.CurrentExportType == Enums.Enums.ExportType.XmlExport)
+        if (decider.CurrentExportType == Enums.Enums.ExportType.TestProject)
         {
             // TestCases
             exporter.StartElement("TestCases");

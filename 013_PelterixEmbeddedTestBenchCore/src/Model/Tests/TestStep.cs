@@ -1,5 +1,3 @@
-using Pelterix.EmbeddedTestBench.Core.Attributes.Common.Localizable;
-using Pelterix.EmbeddedTestBench.Core.Exceptions;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
@@ -420,6 +418,15 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
         public IHardwareType? GetReferencedHardwareType()
         {
             return stepTypeObject.GetReferencedHardwareType();
+        }
+
+        /// <summary>
+        /// The metadata of the step type, from the step type provider the program registered in
+        /// the <see cref="ServiceLocator"/>.
+        /// </summary>
+        public ITestStepTypeMetadata GetTestStepTypeMetadata()
+        {
+            return ServiceLocator.Get<ITestStepTypeProvider>().CachedValues.First(metadata => metadata.IsCompatible(stepTypeObject));
         }
     }
 }

@@ -108,10 +108,10 @@ internal abstract partial class FileWriterBase<T> : IFileWriter<T>
         using (StreamTransformationPipeline pipeline = new())
         {
             // The compression step is added before the encryption step.
-            if (this.SaveOptions.HasFlag(ProjectFileSaveOptions.Compress))
+            if (this.SaveOptions.HasFlag(ProjectFileSaveOptions.Compressed))
                 pipeline.AddTransformationStep(CompressStream);
 
-            if (this.SaveOptions.HasFlag(ProjectFileSaveOptions.Encrypt))
+            if (this.SaveOptions.HasFlag(ProjectFileSaveOptions.Encrypted))
                 pipeline.AddTransformationStep(EncryptStream);
 
             // ownsStream: false lets disposal flush the XML without closing bufferStream, which is

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.EnquiryCommands;
 using Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Validation;
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.Serialization;
 
 using UnitsNet;
 

@@ -1,4 +1,4 @@
-using Pelterix.EmbeddedTestBench.Core.Enums;
+using Enums = Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;

@@ -25,7 +25,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes.Metadata
             {
                 // Same GUID as the hardware property in GetMuxChannelStatusStepMetadata. Both name
                 // a property called MultiplexerHardware.
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.SET,
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Input,
                                                                 typeof(IMuxHardwareType),
                                                                 Guid.ParseExact("{6EC69E7A-0FBF-4BE8-BE83-FD76A7DA5BBF}", "B"),
                                                                 nameof(ChangeMuxChannelsStep.MultiplexerHardware),
@@ -35,7 +35,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes.Metadata
 
                 // This GUID is also shared with the Modules property of
                 // GetMuxChannelStatusStepMetadata, where it is an output (GET).
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.SET,
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Input,
                                                                 typeof(ObservableCollection<Mux34970AModule>),
                                                                 Guid.ParseExact("{2467EA2F-1267-4A6B-97EB-8902B35303EC}", "B"),
                                                                 nameof(ChangeMuxChannelsStep.Modules),

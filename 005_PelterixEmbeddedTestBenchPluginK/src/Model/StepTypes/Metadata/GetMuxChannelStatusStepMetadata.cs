@@ -23,7 +23,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes.Metadata
         {
             get
             {
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.SET,
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Input,
                                                                 typeof(IMuxHardwareType),
                                                                 Guid.ParseExact("{6EC69E7A-0FBF-4BE8-BE83-FD76A7DA5BBF}", "B"),
                                                                 nameof(GetMuxChannelStatusStep.MultiplexerHardware),
@@ -33,7 +33,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes.Metadata
 
                 // GET marks Modules as a result. It reuses the name, GUID and display texts of
                 // ChangeMuxChannelsStep's Modules property, which match this step's property name.
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.GET,
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Output,
                                                                 typeof(ObservableCollection<Mux34970AModule>),
                                                                 Guid.ParseExact("{2467EA2F-1267-4A6B-97EB-8902B35303EC}", "B"),
                                                                 nameof(ChangeMuxChannelsStep.Modules),

@@ -1,4 +1,4 @@
-using Pelterix.EmbeddedTestBench.Core.Enums;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
@@ -25,11 +25,11 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
                 // Each property is yielded fresh on every enumeration, so callers get new metadata
                 // objects each time; the GUIDs are the stable identity of the properties and must
                 // not change once steps are saved.
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.In, typeof(int), Guid.Parse("{2D022A70-B144-45D3-8227-941EDA4159FE}"), "DoSampleNumber", false, StringLUT.DoSampleNumber_DisplayName, StringLUT.STEP_PROP_DoSampleNumber_Description);
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.In, typeof(string), Guid.Parse("{7745E0BE-5500-4CA4-B657-5C996914325B}"), "DemoString", false, StringLUT.StuffStrings, StringLUT.STEP_PROP_StuffStrings_Description);
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Input, typeof(int), Guid.Parse("{2D022A70-B144-45D3-8227-941EDA4159FE}"), "DoSampleNumber", false, StringLUT.DoSampleNumber_DisplayName, StringLUT.STEP_PROP_DoSampleNumber_Description);
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Input, typeof(string), Guid.Parse("{7745E0BE-5500-4CA4-B657-5C996914325B}"), "DemoString", false, StringLUT.StuffStrings, StringLUT.STEP_PROP_StuffStrings_Description);
                 // Out direction marks this as the step's result value, unlike the two In inputs
                 // above.
-                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Out, typeof(string), Guid.Parse("{5929f73b-bfc9-4d70-9fdf-b3dc71b097db}"), "ResultString", false, StringLUT.ResultString, StringLUT.STEP_PROP_ResultString_Description);
+                yield return new SimpleTestStepPropertyMetadata(StepPropertyDirection.Output, typeof(string), Guid.Parse("{5929f73b-bfc9-4d70-9fdf-b3dc71b097db}"), "ResultString", false, StringLUT.ResultString, StringLUT.STEP_PROP_ResultString_Description);
             }
         }
 

@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;

@@ -1,4 +1,4 @@
-using Pelterix.EmbeddedTestBench.Core.Attributes.Types;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Common.Localizable;
@@ -142,7 +142,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
                         // already closed stay closed, and a Canceled report is sent with no text.
                         if (cancellationToken.IsCancellationRequested)
                         {
-                            progress.Report(new TestExecutionProgress(1f, TestExecutionState.Canceled, string.Empty));
+                            progress.Report(new TestExecutionProgress(1f, TestExecutionState.Cancelled, string.Empty));
                             return;
                         }
                         else
@@ -172,7 +172,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
                     // point reports Canceled instead of the results.
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        progress.Report(new TestExecutionProgress(1f, TestExecutionState.Canceled, string.Empty));
+                        progress.Report(new TestExecutionProgress(1f, TestExecutionState.Cancelled, string.Empty));
                         return;
                     }
                     if (item.Item2)
@@ -181,13 +181,13 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
                     }
                     else
                     {
-                        builder.AppendFormat(Thread.CurrentThread.CurrentCulture, pattern, item.Item1, StringLUT.Success, Environment.NewLine);
+                        builder.AppendFormat(Thread.CurrentThread.CurrentCulture, pattern, item.Item1, StringLUT.Failure, Environment.NewLine);
                     }
                 }
                 // Progress is always reported at 1, because the step reports a single final state.
                 if (result)
                 {
-                    progress.Report(new TestExecutionProgress(1f, TestExecutionState.Completed, builder.ToString()));
+                    progress.Report(new TestExecutionProgress(1f, TestExecutionState.Passed, builder.ToString()));
                 }
                 else
                 {

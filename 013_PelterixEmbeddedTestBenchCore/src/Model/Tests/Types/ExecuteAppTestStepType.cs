@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Attributes;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Resources;
@@ -98,18 +97,18 @@ public sealed class ExecuteAppTestStepType : TestStepTypeBase
 		// Start is never called with an empty file name.
 		if (string.IsNullOrWhiteSpace(AppName))
 		{
-			progress.Report(new TestExecutionProgress(0, TestExecutionState.Error, StringLUT.NoAppSelected));
+			progress.Report(new TestExecutionProgress(0, TestExecutionState.Failed, StringLUT.NoAppSelected));
 			return;
 		}
 		// Only a null argument string is rejected; an empty string is valid and starts the app
 		// without arguments.
 		if (arguments == null)
 		{
-			progress.Report(new TestExecutionProgress(0, TestExecutionState.Error, StringLUT.ArgumentsNull));
+			progress.Report(new TestExecutionProgress(0, TestExecutionState.Failed, StringLUT.ArgumentsNull));
 			return;
 		}
 
-		progress.Report(new TestExecutionProgress(0, TestExecutionState.Busy, string.Empty));
+		progress.Report(new TestExecutionProgress(0, TestExecutionState.Running, string.Empty));
 
 		// The process is also disposed in the Exited handler; the using declaration disposes it
 		// again when the method leaves.
@@ -144,15 +143,15 @@ public sealed class ExecuteAppTestStepType : TestStepTypeBase
 			if (ExpectedExitCode != null && process.ExitCode != ExpectedExitCode)
 			{
 				var message = string.Format(System.Globalization.CultureInfo.InvariantCulture, StringLUT.Step_ExecuteApp_Result_String_Format, process.ExitCode, ExpectedExitCode);
-				progress.Report(new TestExecutionProgress(1, TestExecutionState.Error, message));
+				progress.Report(new TestExecutionProgress(1, TestExecutionState.Failed, message));
 				return;
 			}
 
-			progress.Report(new TestExecutionProgress(1, TestExecutionState.Ready, StringLUT.Success));
+			progress.Report(new TestExecutionProgress(1, TestExecutionState.Passed, StringLUT.Success));
 		}
 		catch (System.IO.FileNotFoundException ex)
 		{
-			progress.Report(new TestExecutionProgress(1, TestExecutionState.Error, ex.Message));
+			progress.Report(new TestExecutionProgress(1, TestExecutionState.Failed, ex.Message));
 		}
 	}
 

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Attributes;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Resources;
@@ -39,7 +38,7 @@ public sealed class InfoTestStepType : TestStepTypeBase
 	{
 		// This step has no work of its own, so it reports completion with full progress and
 		// success at once.
-		progress.Report(new TestExecutionProgress(1, TestExecutionState.Ready, StringLUT.Success));
+		progress.Report(new TestExecutionProgress(1, TestExecutionState.Passed, StringLUT.Success));
 
 		// The step is synchronous, so it returns a completed task instead of being declared async.
 		return Task.CompletedTask;

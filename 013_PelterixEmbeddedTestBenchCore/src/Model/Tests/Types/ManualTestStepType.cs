@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Attributes;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Resources;
@@ -35,12 +34,12 @@ public sealed class ManualTestStepType : TestStepTypeBase
 		// The awaiter is taken before the Idle report, so it already exists when the operator sees
 		// the step waiting.
 		var awaiter = context.GetAwaiter();
-		progress.Report(new TestExecutionProgress(0, TestExecutionState.Idle, string.Empty));
+		progress.Report(new TestExecutionProgress(0, TestExecutionState.Waiting, string.Empty));
 		// Completion depends on the operator confirming through the context awaiter, and
 		// cancellation ends the wait through the token.
 		await awaiter.Wait(cancellationToken).ConfigureAwait(true);
 		// Success is reported only after the wait finishes; a cancelled wait skips this report.
-		progress.Report(new TestExecutionProgress(1, TestExecutionState.Ready, StringLUT.Success));
+		progress.Report(new TestExecutionProgress(1, TestExecutionState.Passed, StringLUT.Success));
 	}
 
 	/// <inheritdoc />

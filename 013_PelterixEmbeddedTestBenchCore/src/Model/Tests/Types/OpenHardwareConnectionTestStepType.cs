@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Export;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Attributes;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Resources;
@@ -125,7 +124,7 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 					// call that has already begun always runs to the end.
 					if (cancellationToken.IsCancellationRequested)
 					{
-						progress.Report(new TestExecutionProgress(1, TestExecutionState.Aborted, string.Empty));
+						progress.Report(new TestExecutionProgress(1, TestExecutionState.Cancelled, string.Empty));
 						return;
 					}
 
@@ -148,7 +147,7 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 			{
 				if (cancellationToken.IsCancellationRequested)
 				{
-					progress.Report(new TestExecutionProgress(1, TestExecutionState.Aborted, string.Empty));
+					progress.Report(new TestExecutionProgress(1, TestExecutionState.Cancelled, string.Empty));
 					return;
 				}
 
@@ -158,7 +157,7 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 				}
 				else
 				{
-					sb.AppendFormat(System.Threading.Thread.CurrentThread.CurrentCulture, rowFormat, result.Item1, StringLUT.Success);
+					sb.AppendFormat(System.Threading.Thread.CurrentThread.CurrentCulture, rowFormat, result.Item1, StringLUT.Failure);
 				}
 			}
 
@@ -166,11 +165,11 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 			// selected, "all" stays true and the message is empty.
 			if (all)
 			{
-				progress.Report(new TestExecutionProgress(1, TestExecutionState.Ready, sb.ToString()));
+				progress.Report(new TestExecutionProgress(1, TestExecutionState.Passed, sb.ToString()));
 			}
 			else
 			{
-				progress.Report(new TestExecutionProgress(1, TestExecutionState.Error, sb.ToString()));
+				progress.Report(new TestExecutionProgress(1, TestExecutionState.Failed, sb.ToString()));
 			}
 		}, cancellationToken);
 	}

@@ -141,7 +141,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             // Once the values have been requested the step always reports Success at full
             // progress; no value is checked against its limits here.
             progress.Report(
-                new TestExecutionProgress(1.0f, Enums.Enums.TestExecutionState.Success,
+                new TestExecutionProgress(1.0f, Enums.Enums.TestExecutionState.Passed,
                     new System.Text.StringBuilder().AppendFormat(CultureInfo.InvariantCulture,
                             StringLUT.Success.Format())
                         .ToString()));

@@ -164,7 +164,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             // The operator choice is read back from the IsSelected flags once this call returns.
             context.SelectButtonValues(Name, this.StepDescription, this.SelectedImage, this.SelectableValues, cancellationToken);
 
-            Enums.Enums.TestExecutionState executionState = Enums.Enums.TestExecutionState.Success;
+            Enums.Enums.TestExecutionState executionState = Enums.Enums.TestExecutionState.Passed;
             StringBuilder stringBuilder = new StringBuilder();
             // Only the first selected option counts; any later selected options are ignored.
             ISelectableValue? expectedSelect = this.SelectableValues.FirstOrDefault(o=> o.IsSelected == true);
@@ -173,7 +173,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             // than Failed.
             if (expectedSelect == null)
             {
-                executionState = Enums.Enums.TestExecutionState.Aborted;
+                executionState = Enums.Enums.TestExecutionState.Cancelled;
                 stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringLUT.TestStep_Aborted.Format());
              }
             else if (expectedSelect.IsSelected && expectedSelect.ExpectedSelection == false)

@@ -67,7 +67,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             if (timeSpan == TimeSpan.Zero)
             {
                 currentProgress = 1f;
-                currentExecutionState = TestExecutionState.Finished;
+                currentExecutionState = TestExecutionState.Passed;
             }
 
             var currentProgressMessage = "t-" + timeSpan.ToString(@"mm\:ss", Thread.CurrentThread.CurrentCulture);

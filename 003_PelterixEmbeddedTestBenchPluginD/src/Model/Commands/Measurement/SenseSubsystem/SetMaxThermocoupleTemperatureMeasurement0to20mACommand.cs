@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.UnitConversions;
 using UnitsNet;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SenseSubsystem
@@ -25,5 +26,10 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement
         }
 
         #endregion
+
+        protected override byte[] ParameterBytes()
+        {
+            return ToAsciiBytes(" " + DeviceUnits.ToDeviceText(this.maximumTemperature));
+        }
     }
 }

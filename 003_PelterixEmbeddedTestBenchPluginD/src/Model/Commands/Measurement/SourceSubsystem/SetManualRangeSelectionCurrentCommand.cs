@@ -19,4 +19,9 @@ internal sealed class SetManualRangeSelectionCurrentCommand : Command
 
         this.electricCurrent = electricCurrent;
     }
+
+    protected override byte[] ParameterBytes()
+    {
+        return ToAsciiBytes(" " + DeviceUnits.ToDeviceText(this.electricCurrent));
+    }
 }

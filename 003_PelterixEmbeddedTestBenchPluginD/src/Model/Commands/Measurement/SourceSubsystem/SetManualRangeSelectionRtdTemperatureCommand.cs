@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.UnitConversions;
 using UnitsNet;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SourceSubsystem;
@@ -16,5 +17,10 @@ internal sealed class SetManualRangeSelectionRtdTemperatureCommand : Command
         ThrowHelper.ThrowOnTemperatureOutOfRange(temperature, nameof(temperature));
 
         this.temperature = temperature;
+    }
+
+    protected override byte[] ParameterBytes()
+    {
+        return ToAsciiBytes(" " + DeviceUnits.ToDeviceText(this.temperature));
     }
 }

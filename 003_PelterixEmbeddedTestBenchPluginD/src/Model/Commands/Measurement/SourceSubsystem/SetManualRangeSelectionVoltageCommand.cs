@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.UnitConversions;
 using UnitsNet;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SourceSubsystem;
@@ -14,5 +15,10 @@ internal sealed class SetManualRangeSelectionVoltageCommand : Command
         ThrowHelper.ThrowOnRangeTransmissionVoltageOutOfRange(electricPotential, nameof(electricPotential));
 
         this.electricPotential = electricPotential;
+    }
+
+    protected override byte[] ParameterBytes()
+    {
+        return ToAsciiBytes(" " + DeviceUnits.ToDeviceText(this.electricPotential));
     }
 }

@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Plugin.Digistant.UnitConversions;
 using UnitsNet;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.Commands.Measurement.SourceSubsystem;
@@ -17,5 +18,10 @@ internal sealed class SetReferenceJunctionTemperatureForTransmissionCommand : Co
         ThrowHelper.ThrowOnTemperatureOutOfRange(referenceJunctionTemperature, nameof(referenceJunctionTemperature));
 
         this.referenceJunctionTemperature = referenceJunctionTemperature;
+    }
+
+    protected override byte[] ParameterBytes()
+    {
+        return ToAsciiBytes(" " + DeviceUnits.ToDeviceText(this.referenceJunctionTemperature));
     }
 }

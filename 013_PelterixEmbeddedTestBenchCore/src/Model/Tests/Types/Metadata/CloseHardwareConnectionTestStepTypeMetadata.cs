@@ -29,7 +29,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types.Metadata
                 // The single input property names the hardware list to close. The name is taken
                 // via nameof so that it matches the step's HardwareList property.
                 yield return new SimpleTestStepPropertyMetadata(
-                    Enums.Enums.StepPropertyDirection.In,
+                    Enums.Enums.StepPropertyDirection.Input,
                     typeof(ObservableHardwareList),
                     Guid.Parse(@"{229F24AC-D6EA-4F0C-ABBE-02C0508A9BD4}"),
                     nameof(CloseHardwareConnectionTestStepType.HardwareList),

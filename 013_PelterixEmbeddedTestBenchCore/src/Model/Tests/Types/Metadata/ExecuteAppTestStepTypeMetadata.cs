@@ -29,7 +29,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types.Metadata
                 // All three are inputs and are returned in the order app name, arguments, expected
                 // exit code.
                 yield return new SimpleTestStepPropertyMetadata(
-                    Enums.Enums.StepPropertyDirection.In,
+                    Enums.Enums.StepPropertyDirection.Input,
                     typeof(string),
                     Guid.Parse(@"{56b0d972-e368-47d7-878d-d39bdd807b9b}"),
                     nameof(ExecuteAppTestStepType.AppName),
@@ -37,7 +37,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types.Metadata
                     Resources.StringLUT.Step_ExecuteAppStep_Property_AppName_DisplayName,
                     Resources.StringLUT.Step_ExecuteAppStep_Property_AppName_Description);
                 yield return new SimpleTestStepPropertyMetadata(
-                    Enums.Enums.StepPropertyDirection.In,
+                    Enums.Enums.StepPropertyDirection.Input,
                     typeof(string),
                     Guid.Parse(@"{7745E0BE-5500-4CA4-B657-5C996914325B}"),
                     nameof(ExecuteAppTestStepType.Arguments),
@@ -46,7 +46,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types.Metadata
                     Resources.StringLUT.Step_ExecuteAppStep_Property_Arguments_Description);
                 // The nullable int type allows the expected exit code to be left unset.
                 yield return new SimpleTestStepPropertyMetadata(
-                    Enums.Enums.StepPropertyDirection.In,
+                    Enums.Enums.StepPropertyDirection.Input,
                     typeof(int?),
                     Guid.Parse(@"{2D022A70-B144-45D3-8227-941EDA4159FE}"),
                     nameof(ExecuteAppTestStepType.ExpectedExitCode),

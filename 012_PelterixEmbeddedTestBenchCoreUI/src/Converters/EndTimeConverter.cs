@@ -1,0 +1,17 @@
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Pelterix.EmbeddedTestBench.Core.UI.Converters;
+
+/// <summary>
+/// Shows the time a row ended, or nothing before it finished.
+/// </summary>
+public sealed class EndTimeConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        => value is DateTime time ? time.ToString("HH:mm:ss", culture) : string.Empty;
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        => throw new NotSupportedException();
+}

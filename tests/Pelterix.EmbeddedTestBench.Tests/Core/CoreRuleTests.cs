@@ -1,0 +1,111 @@
+using Pelterix.EmbeddedTestBench.Core;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
+using Pelterix.EmbeddedTestBench.Core.Model.SelectableValues;
+using Pelterix.EmbeddedTestBench.Core.Model.Tests;
+using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.TestExecutions;
+using Pelterix.EmbeddedTestBench.Core.Tools;
+using Xunit;
+
+namespace Pelterix.EmbeddedTestBench.Tests.Core;
+
+/// <summary>
+/// Rules the core jobs rest on.
+/// </summary>
+public sealed class CoreRuleTests
+{
+    private readonly IInternalPluginLoader loader = PluginLoaderProvider.GetPluginLoader();
+
+    public CoreRuleTests()
+    {
+        ServiceLocator.Set<ITestStepTypeProvider>(loader.GetTestStepTypeProvider());
+        ServiceLocator.Set<IHardwareTypeProvider>(loader.GetHardwareTypeProvider());
+    }
+
+    private sealed class Progress : IProgress<ITestExecutionProgress>
+    {
+        public ITestExecutionProgress? Last { get; private set; }
+        public void Report(ITestExecutionProgress value) => Last = value;
+    }
+
+    [Theory]
+    [InlineData("", TestExecutionState.Cancelled)]
+    [InlineData("No", TestExecutionState.Failed)]
+    [InlineData("Yes", TestExecutionState.Passed)]
+    public async Task RadioButton_StateFollowsThePick(string pick, TestExecutionState expected)
+    {
+        var step = new TestProject("P").TestSpecificationsAdd().AddNewTestCase("C").AddNewTestStep("Pick one");
+        var radio = new SelectableValueRadioButtonTestStepType(new[]
+        {
+            new SelectableValue { DisplayText = "Yes", ExpectedSelection = true },
+            new SelectableValue { DisplayText = "No", ExpectedSelection = false },
+        }, "?", null!, step);
+        var progress = new Progress();
+
+        await radio.ExecuteAsync(new TestContext { Pick = { pick } }, progress, CancellationToken.None);
+
+        Assert.Equal(expected, progress.Last!.State);
+    }
+
+    [Fact]
+    public void CreateFromTestProject_LeavesOutDisabledElements_AndKeepsTheProject()
+    {
+        var project = new TestProject("P");
+        var off = project.TestSpecificationsAdd("Off");
+        off.AddNewTestCase("C");
+        off.IsEnabled = false;
+        var mixed = project.TestSpecificationsAdd("Mixed");
+        mixed.AddNewTestCase("On").AddNewTestStep("S");
+        mixed.AddNewTestCase("Disabled").AddNewTestStep("S");
+        mixed.TestCases[1].IsEnabled = false;
+
+        var plan = TestPlan.CreateFromTestProject(project);
+
+        var execution = Assert.Single(plan.ExecutableElements);
+        Assert.Equal(new[] { "On" }, execution.TestSpecification.TestCases.Select(c => c.DisplayName));
+        Assert.Equal(2, project.TestSpecifications.Count);
+        Assert.Equal(2, mixed.TestCases.Count);
+    }
+
+    [Fact]
+    public void OpenHardwareStep_SelectionSurvivesSaveAndLoad()
+    {
+        var project = new TestProject("P");
+        project.AddEmptyHardware("HW");
+        var step = project.TestSpecificationsAdd().AddNewTestCase("C").AddNewTestStep("Open");
+        var open = new OpenHardwareConnectionTestStepType(step);
+        open.HardwareList.First().Selected = true;
+        step.StepTypeObject = open;
+        var path = Path.Combine(Directory.CreateTempSubdirectory("etb-core").FullName, "hw.etbprj");
+        using (var reference = new OpenedItemReference<TestProject>(project, path, ProjectFileSaveOptions.None, loader))
+        {
+            reference.Save(true, false);
+        }
+
+        using var loaded = new OpenedItemReference<TestProject>(path, loader);
+        var loadedProject = loaded.Load();
+
+        var loadedOpen = (OpenHardwareConnectionTestStepType)loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].StepTypeObject;
+        var selection = Assert.Single(loadedOpen.HardwareList);
+        Assert.True(selection.Selected);
+        Assert.Same(loadedProject.Hardwares[0], selection.Hardware);
+        Assert.Same(loadedOpen, loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].StepTypeObject);
+        Assert.Equal(Guid.Parse("{f61281cf-06a8-4db1-9475-4afbd9c20fc3}"), loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].GetTestStepTypeMetadata().ID);
+    }
+}
+
+internal static class ProjectExtensions
+{
+    /// <summary>
+    /// Adds an empty specification and returns it.
+    /// </summary>
+    public static Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Specifications.ITestSpecification TestSpecificationsAdd(this TestProject project, string name = "S")
+    {
+        project.AddEmptyTestSpecification(name);
+        return project.TestSpecifications[project.TestSpecifications.Count - 1];
+    }
+}

@@ -1,0 +1,96 @@
+using System.Text;
+using Pelterix.EmbeddedTestBench.Core;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Export;
+using Pelterix.EmbeddedTestBench.Core.Export.Decider;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
+using Pelterix.EmbeddedTestBench.Core.Model.Tests;
+using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.TestExecutions;
+using Pelterix.EmbeddedTestBench.Tests.Core;
+using Xunit;
+using ExportFormat = Pelterix.EmbeddedTestBench.Core.Enums.Enums.ExportFormat;
+
+namespace Pelterix.EmbeddedTestBench.Tests.Export;
+
+/// <summary>
+/// The PDF report of a run plan, exported through SimpleExporter with the parameters the command line passes and the
+/// example template and schema (examples/report.frx, examples/testplan.xsd).
+/// </summary>
+public sealed class PdfExportTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("etb-pdf").FullName;
+    private readonly IInternalPluginLoader loader = PluginLoaderProvider.GetPluginLoader();
+
+    public PdfExportTests()
+    {
+        ServiceLocator.Set<ITestStepTypeProvider>(loader.GetTestStepTypeProvider());
+        ServiceLocator.Set<IHardwareTypeProvider>(loader.GetHardwareTypeProvider());
+    }
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    private static string Example(string name)
+    {
+        var directory = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(directory!.FullName, "EmbeddedTestBench.slnx")))
+        {
+            directory = directory.Parent;
+        }
+
+        return Path.Combine(directory.FullName, "examples", name);
+    }
+
+    private async Task ExportRunPlan(string template)
+    {
+        var project = new TestProject("P");
+        project.AddEmptyTestSpecification("Power supply");
+        var testCase = project.TestSpecifications[0].AddNewTestCase("Voltage (5 V) check");
+        var wait = testCase.AddNewTestStep("Settle");
+        wait.StepTypeObject = new WaitTestStepType(TimeUnit.Milliseconds, 1, wait);
+        var plan = TestPlan.CreateFromTestProject(project);
+        var context = new TestContext();
+        await plan.ExecuteAsync(context, context, new TestExecutionTraceWriter(), new CurrentThreadProgressReporter(), CancellationToken.None);
+        var specRuns = plan.ExecutableElements.SelectMany(e => e.TestSpecificationExecutionRuns).ToList();
+        var cases = specRuns.SelectMany(r => r.TestCases).ToList();
+        var caseRuns = cases.SelectMany(c => c.TestCaseExecutionRuns).Cast<TestCaseExecutionRun>().ToList();
+        var decider = new BasicExportDecider(plan.ExecutableElements.Select(e => e.TestSpecification), plan.ExecutableElements, specRuns,
+            cases.Select(c => c.TestCase), cases, caseRuns, caseRuns.SelectMany(r => r.TestSteps.Select(s => s.TestStep)),
+            caseRuns.SelectMany(r => r.TestSteps), ExportType.TestPlan, true, true);
+
+        var parameters = new List<KeyValuePair<string, string>>
+        {
+            new(ExportParameterKey.ExportFilePath, folder),
+            new(ExportParameterKey.ExportFileName, "export.pdf"),
+            new(ExportParameterKey.FastReportTemplatePath, template),
+            new(ExportParameterKey.XmlFileName, "testplan_tmp.xml"),
+            new(ExportParameterKey.XsdFileName, Example("testplan.xsd")),
+            new(ExportParameterKey.CreateXsdFile, false.ToString()),
+        };
+        await new SimpleExporter().Export(loader, plan, ExportFormat.Pdf, decider, parameters, CancellationToken.None);
+    }
+
+    [Fact]
+    public async Task Export_RunPlanAsPdf_WritesThePlanRows()
+    {
+        await ExportRunPlan(Example("report.frx"));
+
+        var pdf = Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(folder, "export.pdf")));
+        Assert.StartsWith("%PDF-1.4", pdf);
+        Assert.Contains("(Power supply) Tj", pdf);
+        Assert.Contains("(Voltage \\(5 V\\) check) Tj", pdf);
+        Assert.Contains("(Settle) Tj", pdf);
+        Assert.Contains("(Passed) Tj", pdf);
+    }
+
+    [Fact]
+    public async Task Export_TemplateTableNotInTheData_ThrowsDataTableException()
+    {
+        var template = Path.Combine(folder, "other.frx");
+        File.WriteAllText(template, "<Report><Dictionary><XmlDataConnection /></Dictionary><Table Name=\"Measurement\" /></Report>");
+
+        await Assert.ThrowsAsync<FastReport.Utils.DataTableException>(() => ExportRunPlan(template));
+    }
+}

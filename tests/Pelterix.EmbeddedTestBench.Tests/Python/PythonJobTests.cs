@@ -1,0 +1,145 @@
+using System.Collections.ObjectModel;
+using System.Drawing;
+using Pelterix.EmbeddedTestBench.Core;
+using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
+using Pelterix.EmbeddedTestBench.Core.Export;
+using Pelterix.EmbeddedTestBench.Core.Export.Decider;
+using Pelterix.EmbeddedTestBench.Core.Interfaces;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.Model;
+using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
+using Pelterix.EmbeddedTestBench.Core.Model.Tests;
+using Pelterix.EmbeddedTestBench.Core.TestExecutions;
+using Pelterix.EmbeddedTestBench.Core.Tools;
+using Xunit;
+
+namespace Pelterix.EmbeddedTestBench.Tests.Python;
+
+/// <summary>
+/// The Python plugin as the loader loads it from Plugins/Python: a plan step "Python Script" runs
+/// examples/python/measure.py with the machine's python3, saved and loaded as the command-line program does.
+/// </summary>
+public sealed class PythonJobTests : IDisposable
+{
+    private const string PythonScriptStep = "{6C9596B7-9429-4041-96CC-F7F926240322}";
+    private static readonly IInternalPluginLoader Loader = PluginLoaderProvider.GetPluginLoader();
+    private readonly string folder = Directory.CreateTempSubdirectory("etb-python").FullName;
+    private readonly List<string> messages = new();
+
+    public PythonJobTests()
+    {
+        ServiceLocator.Set<ITestStepTypeProvider>(Loader.GetTestStepTypeProvider());
+        ServiceLocator.Set<IHardwareTypeProvider>(Loader.GetHardwareTypeProvider());
+    }
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    private static IPluginSettings Settings => Loader.GetPluginSettings().Single(s => s.GetType().Name == "PythonPluginSettings");
+
+    private async Task<(TestPlan Plan, TestStepExecution Step)> Run(params string[] arguments)
+    {
+        var project = new TestProject("P");
+        project.AddEmptyTestSpecification("S");
+        var step = project.TestSpecifications[0].AddNewTestCase("C").AddNewTestStep("Measure");
+        step.IsAbortOnFailure = false;
+        dynamic python = Loader.GetTestStepTypeProvider().GetFromCache(Guid.Parse(PythonScriptStep)).CreateTestStepType(step);
+        python.PythonScript = "python/measure.py";
+        python.DetailResultViewType = (dynamic)Enum.Parse(((object)python).GetType().Assembly.GetType("Pelterix.EmbeddedTestBench.Plugin.Python.Enums.DetailViewType")!, "TableAndGraph");
+        for (int i = 0; i < arguments.Length; i++) python.ArgumentList.Add(new SingleArgumentWrapper("argument", arguments[i], i));
+        step.StepTypeObject = python;
+
+        var path = Path.Combine(folder, "plan.etbtpl");
+        using (var reference = new OpenedItemReference<TestPlan>(TestPlan.CreateFromTestProject(project), path, ProjectFileSaveOptions.None, Loader))
+        {
+            reference.Save(true, false);
+        }
+
+        using var loaded = new OpenedItemReference<TestPlan>(path, Loader);
+        var plan = loaded.Load();
+        var reporter = new CurrentThreadProgressReporter();
+        reporter.ProgressChanged += (_, progress) => { lock (messages) messages.Add(progress.StatusMessage); };
+        var context = new Context();
+        await plan.ExecuteAsync(context, context, new TestExecutionTraceWriter(), reporter, CancellationToken.None);
+        var run = (TestCaseExecutionRun)plan.ExecutableElements[0].TestSpecificationExecutionRuns[0].TestCases[0].TestCaseExecutionRuns[0];
+        return (plan, (TestStepExecution)run.TestSteps[0]);
+    }
+
+    [Fact]
+    public async Task Plan_RunsTheScript_ItsLinesBecomeMessagesAndItsRowsAreExportedAsTableAndGraph()
+    {
+        var (plan, step) = await Run("3");
+
+        Assert.Equal(TestExecutionState.Passed, step.State);
+        Assert.Contains("Measuring 3 points", messages);
+        Assert.Contains("Measured 3 points up to 1.5 V", messages);
+        Assert.Equal(3, (int)((dynamic)step.TestStep.StepTypeObject).DetailResult.Data.Count);
+        var xml = await Export(plan);
+        Assert.Contains("1.500", xml);
+        Assert.Contains("Voltage", xml);
+        Assert.Contains("svg", xml);
+    }
+
+    [Fact]
+    public async Task Script_ExitingWithNonZeroCode_FailsTheStepWithItsErrorOutput()
+    {
+        var (_, step) = await Run("1", "2");
+
+        Assert.Equal(TestExecutionState.Failed, step.State);
+        Assert.Contains("measurement failed on purpose (exit code 2)", step.ActualResult);
+    }
+
+    [Fact]
+    public async Task PythonExecutableArgument_NamingTheInterpreterOnPath_PicksItsVersion()
+    {
+        var argument = Loader.LoadedPlugins.Single(p => p.Identifier == Guid.Parse("ced9b404-846f-4883-8da0-ac2ff566c736")).GetCliProvider().GetCommandLineArguments().Single();
+        var python3 = Environment.GetEnvironmentVariable("PATH")!.Split(':').Select(d => Path.Combine(d, "python3")).First(File.Exists);
+        var version = Settings.GetType().GetProperty("PythonVersion")!;
+        var found = version.GetValue(Settings);
+        version.SetValue(Settings, null);
+
+        Assert.True(argument.ValidateArgumentValue(python3).IsValid);
+        await argument.ExecuteArgument(python3, Loader.GetPluginSettings());
+
+        Assert.Equal(found, version.GetValue(Settings));
+    }
+
+    private async Task<string> Export(TestPlan plan)
+    {
+        var specRuns = plan.ExecutableElements.SelectMany(e => e.TestSpecificationExecutionRuns).ToList();
+        var cases = specRuns.SelectMany(r => r.TestCases).ToList();
+        var caseRuns = cases.SelectMany(c => c.TestCaseExecutionRuns).Cast<TestCaseExecutionRun>().ToList();
+        var decider = new BasicExportDecider(plan.ExecutableElements.Select(e => e.TestSpecification), plan.ExecutableElements, specRuns,
+            cases.Select(c => c.TestCase), cases, caseRuns, caseRuns.SelectMany(r => r.TestSteps.Select(s => s.TestStep)),
+            caseRuns.SelectMany(r => r.TestSteps), ExportType.TestPlan, true, true);
+        var parameters = new List<KeyValuePair<string, string>>
+        {
+            new(ExportParameterKey.ExportFilePath, folder),
+            new(ExportParameterKey.ExportFileName, "result.xml"),
+            new(ExportParameterKey.XmlFileName, "data.xml"),
+        };
+        await new SimpleExporter().Export(Loader, plan, ExportFormat.Xml, decider, parameters, CancellationToken.None);
+        return File.ReadAllText(Path.Combine(folder, "result.xml"));
+    }
+
+    /// <summary>Runs with the loader's plugin settings in examples/, the project folder the command line gives examples/python/*.etbtpl.</summary>
+    private sealed class Context : ITestExecutionContext, ISignalAwaiter
+    {
+        public string ProjectFolder { get; } = Path.Combine(AppContext.BaseDirectory, "../../../../../examples");
+        public IReadOnlyList<IPluginSettings> Settings => Loader.GetPluginSettings();
+        public ISignalAwaiter GetAwaiter() => this;
+        public Task Wait(CancellationToken cancellationToken) => Task.CompletedTask;
+        public void RequestValues(string title, IEnumerable<IRequestableValue> valuesToRequest, CancellationToken cancellationToken) { }
+        public void SelectCheckboxValues(string title, string descriptionText, Bitmap? image, ObservableCollection<ISelectableValue> selectableValues, CancellationToken cancellationToken) { }
+        public void SelectRadioButtonValues(string title, string stepDescription, Bitmap? selectedImage, ObservableCollection<ISelectableValue> radioButtonValues, CancellationToken cancellationToken) { }
+        public void SelectButtonValues(string name, string stepDescription, Bitmap? selectedImage, ObservableCollection<ISelectableValue> buttonValues, CancellationToken cancellationToken) { }
+        public bool RepeatTestSpecificationOnDemand(string specName) => false;
+        public bool RepeatTestCaseOnDemand(string caseName) => false;
+        public bool RepeatTestCaseWithoutDemand(string caseName, bool stopRepeating) => false;
+        public bool RepeatTeastCaseNumbered(string caseName, int selectedRepeats, int currentRepeat) => false;
+        public bool RepeatTestSpecificationWithoutDemand(string specificationName, bool stopRepeating) => false;
+        public bool RepeatTeastSpecificationNumbered(string caseName, int selectedRepeats, int currentRepeat) => false;
+        public void ShowFileContend(string title, string infoText, string fileContent, Bitmap? selectedImage, CancellationToken cancellationToken) { }
+    }
+}
