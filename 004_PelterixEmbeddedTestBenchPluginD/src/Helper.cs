@@ -23,20 +23,20 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 			thermocoupleTemperatureRange =
 				new Dictionary<ThermocoupleModel, (Temperature min, Temperature max)>
 				{
-					{ ThermocoupleModel.TcTypeM, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
-					{ ThermocoupleModel.TcTypeB, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
-					{ ThermocoupleModel.TcTypeC, (Temperature.FromDegreesCelsius(99.5), Temperature.FromDegreesCelsius(1820)) },
-					{ ThermocoupleModel.TcTypeD, (Temperature.FromDegreesCelsius(-209.9), Temperature.FromDegreesCelsius(1200)) },
-					{ ThermocoupleModel.TcTypeE, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(399.9)) },
-					{ ThermocoupleModel.TcTypeG2, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(999.9)) },
-					{ ThermocoupleModel.TcTypeJ, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1371.9)) },
-					{ ThermocoupleModel.TcTypeK, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(599.9)) },	
+					{ ThermocoupleModel.TcTypeR, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
+					{ ThermocoupleModel.TcTypeS, (Temperature.FromDegreesCelsius(-50), Temperature.FromDegreesCelsius(1766.9)) },
+					{ ThermocoupleModel.TcTypeB, (Temperature.FromDegreesCelsius(99.5), Temperature.FromDegreesCelsius(1820)) },
+					{ ThermocoupleModel.TcTypeJ, (Temperature.FromDegreesCelsius(-209.9), Temperature.FromDegreesCelsius(1200)) },
+					{ ThermocoupleModel.TcTypeT, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(399.9)) },
+					{ ThermocoupleModel.TcTypeE, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(999.9)) },
+					{ ThermocoupleModel.TcTypeK, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1371.9)) },
+					{ ThermocoupleModel.TcTypeU, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(599.9)) },	
 					{ ThermocoupleModel.TcTypeL, (Temperature.FromDegreesCelsius(-199.9), Temperature.FromDegreesCelsius(899.9)) },
 					{ ThermocoupleModel.TcTypeN, (Temperature.FromDegreesCelsius(-269.9), Temperature.FromDegreesCelsius(1299.9)) },
-					{ ThermocoupleModel.TcTypeR, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(1400)) },
-					{ ThermocoupleModel.TcTypeS, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2314.9)) },
-					{ ThermocoupleModel.TcTypeT, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
-					{ ThermocoupleModel.TcTypeU, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
+					{ ThermocoupleModel.TcTypeM, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(1400)) },
+					{ ThermocoupleModel.TcTypeC, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2314.9)) },
+					{ ThermocoupleModel.TcTypeD, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
+					{ ThermocoupleModel.TcTypeG2, (Temperature.FromDegreesCelsius(0), Temperature.FromDegreesCelsius(2315)) },
 				};
 
 		#endregion

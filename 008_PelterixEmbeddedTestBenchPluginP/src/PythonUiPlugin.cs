@@ -1,3 +1,4 @@
+using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.UI;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.UI.PropertyEditors;
@@ -6,6 +7,7 @@ using Pelterix.EmbeddedTestBench.Core.Providers;
 using Pelterix.EmbeddedTestBench.Core.UI;
 using Pelterix.EmbeddedTestBench.Core.UI.Helper;
 using Pelterix.EmbeddedTestBench.Core.UI.Providers;
+using Pelterix.EmbeddedTestBench.Plugin.Python.Model.Helper;
 using Pelterix.EmbeddedTestBench.Plugin.Python.Model.Interfaces;
 using Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls;
 using Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews;
@@ -113,6 +115,10 @@ public sealed class PythonUiPlugin : UiPluginBase
 
     /// <inheritdoc />
     public override ITestStepTypeUiProvider GetTestStepTypeUiProvider() => new PythonTestStepTypeUiProvider();
+
+    /// <inheritdoc />
+    /// Created here, so the provider's SourcePlugin (the calling assembly) is this UI plugin.
+    public override IAdditionalDataContractTypeProvider GetAdditionalDataContractTypeProvider() => new PythonDetailDataContractTypeProvider();
 
     /// <inheritdoc />
     public override IDetailedResultsGuidResolver GetResultsGuidResolver() => new PythonDetailedResultsGuidResolver();

@@ -129,8 +129,8 @@ namespace OxyPlot.Wpf
                 AddText(model.Title, ActualWidth / 2, 4, Brushes.Black, 14, center: true);
             }
 
-            // Copies of the point lists: lines may be added by a worker thread meanwhile.
-            var lines = model.Series.OfType<LineSeries>()
+            // Copies of the series and point lists: lines may be added by a worker thread meanwhile.
+            var lines = model.Series.ToArray().OfType<LineSeries>()
                 .Select((series, index) => (Series: series, Points: series.Points.ToArray(), Brush: ToBrush(series.Color, model, index)))
                 .ToList();
             var allPoints = lines.SelectMany(line => line.Points).Where(point => point.IsDefined()).ToList();

@@ -132,7 +132,7 @@ namespace Pelterix.EmbeddedTestBench.CLI.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to What to write after the run, several values allowed: SaveInputFileToOutputFolder (test plan with results), FastReport (PDF report), None..
+        ///   Looks up a localized string similar to What to write after the run, several values separated by commas: SaveInputFileToOutputFolder (test plan with results), FastReport (PDF report with -frt and -xsd)..
         /// </summary>
         internal static string ExportOptionArgumentDescription {
             get {

@@ -43,8 +43,10 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
             this.uiPluginLoader = uiPluginLoader ?? throw new ArgumentNullException(nameof(uiPluginLoader));
 
             // The texts the XAML asks for by key are put into the application resources before the
-            // window is built.
+            // window is built; the UI plugins add theirs too (else they stay blank until a language
+            // switch).
             MainWindowViewModel.AddLanguageResources(CultureInfo.CurrentUICulture);
+            uiPluginLoader.ChangeLanguage(CultureInfo.CurrentUICulture);
 
             var tabPageContentFactory = new TabPageContentFactory(
                 ServiceLocator.Get<ITestStepTypeProvider>() ?? uiPluginLoader.GetTestStepTypeProvider(),

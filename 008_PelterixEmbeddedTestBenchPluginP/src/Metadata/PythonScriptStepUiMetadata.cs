@@ -1,4 +1,3 @@
-using Pelterix.EmbeddedTestBench.Core.Model.Tests.Steps;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.UI.Tests;
 using Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes.Metadata;

@@ -21,7 +21,7 @@ namespace Pelterix.EmbeddedTestBench.Tests.Cli;
 /// The jobs of the command-line program, each run through the parser that Main builds, with the
 /// console answers given on standard input.
 /// </summary>
-[Collection("Console")]
+[Collection(nameof(CliJobTests))]
 public sealed class CliJobTests : IDisposable
 {
     // Answers to the example plan: confirm the manual step, then serial number and voltage.
@@ -266,4 +266,12 @@ public sealed class CliJobTests : IDisposable
             device.Dispose();
         }
     }
+}
+
+/// <summary>
+/// The program sets standard input and the process-wide culture, so its tests run alone.
+/// </summary>
+[CollectionDefinition(nameof(CliJobTests), DisableParallelization = true)]
+public sealed class CliJobTestsCollection
+{
 }

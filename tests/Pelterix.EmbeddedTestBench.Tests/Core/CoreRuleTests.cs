@@ -7,6 +7,7 @@ using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.Model.SelectableValues;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.Providers.CoreProviders;
 using Pelterix.EmbeddedTestBench.Core.TestExecutions;
 using Pelterix.EmbeddedTestBench.Core.Tools;
 using Xunit;
@@ -49,6 +50,19 @@ public sealed class CoreRuleTests
         await radio.ExecuteAsync(new TestContext { Pick = { pick } }, progress, CancellationToken.None);
 
         Assert.Equal(expected, progress.Last!.State);
+    }
+
+    [Fact]
+    public void PluginLoader_SkipsAFileThatIsNoAssembly_AndKeepsTheCoreTypes()
+    {
+        var plugins = Directory.CreateTempSubdirectory("etb-plugins").FullName;
+        Directory.CreateDirectory(Path.Combine(plugins, "Broken"));
+        File.WriteAllText(Path.Combine(plugins, "Broken", "Broken.dll"), "no assembly");
+
+        var pluginLoader = new PluginLoader(plugins);
+
+        Assert.Empty(pluginLoader.LoadedPlugins);
+        Assert.True(pluginLoader.GetTestStepTypeProvider().ExistsInCache(Guid.Parse(CoreTestStepTypeProvider.InfoTestStepTypeGuid)));
     }
 
     [Fact]

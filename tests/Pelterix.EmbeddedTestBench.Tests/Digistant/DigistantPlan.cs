@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
 using Pelterix.EmbeddedTestBench.Core;
 using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
@@ -113,7 +114,7 @@ internal sealed class DigistantPlan : IDisposable
     /// Closes the hardware after the steps, makes the plan, saves and loads it as the command-line program does, runs
     /// it and returns the steps between opening and closing the hardware.
     /// </summary>
-    public async Task<IReadOnlyList<TestStepExecution>> Run()
+    public async Task<IReadOnlyList<TestStepExecution>> Run([CallerMemberName] string name = "")
     {
         var close = new CloseHardwareConnectionTestStepType(Case.AddNewTestStep("Close"));
         close.HardwareList.First().Selected = true;
@@ -122,6 +123,14 @@ internal sealed class DigistantPlan : IDisposable
         using (var reference = new OpenedItemReference<TestPlan>(TestPlan.CreateFromTestProject(Project), path, ProjectFileSaveOptions.None, Loader))
         {
             reference.Save(true, false);
+        }
+
+        // ETB_EXAMPLES_DIR=<repo>/examples keeps the plans as examples for the command-line program (map the COM
+        // port with a hardware mapper file).
+        var examples = Environment.GetEnvironmentVariable("ETB_EXAMPLES_DIR");
+        if (!string.IsNullOrEmpty(examples))
+        {
+            File.Copy(path, Path.Combine(Path.GetFullPath(examples), $"digistant-{name.Split('_')[0].ToLowerInvariant()}{(name.Contains("Error") ? "-error" : string.Empty)}.etbtpl"), true);
         }
 
         using var loaded = new OpenedItemReference<TestPlan>(path, Loader);

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Xunit;
 
@@ -29,6 +30,8 @@ public sealed class KeySightJobTests : IDisposable
 
     private dynamic Status(string name) => Enum.Parse(((object)plan.Hardware).GetType().Assembly.GetType("Pelterix.EmbeddedTestBench.Plugin.KeySight.Enums.ChannelStatus")!, name);
 
+    private static string Examples([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file)!, "..", "..", "..", "examples"));
+
     private dynamic AddStep(string id, bool abortOnFailure = true)
     {
         var step = plan.AddStep(id, abortOnFailure);
@@ -46,7 +49,7 @@ public sealed class KeySightJobTests : IDisposable
         AddStep(GetMuxChannelStatus);
         plan.AddCloseHardware();
         plan.SaveExample("keysight-mux.etbtpl", "/tmp/ttyMUX");
-        var examples = Path.Combine(AppContext.BaseDirectory, "../../../../../examples");
+        var examples = Examples();
         using var standIn = Process.Start("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Mux34970AStandIn.dll")}\" {plan.DevicePath}");
 
         var (code, text) = await plan.RunCli("--ExportAs", "FastReport,SaveInputFileToOutputFolder", "-frt", Path.Combine(examples, "report.frx"), "-xsd", Path.Combine(examples, "testplan.xsd"));

@@ -29,7 +29,7 @@ internal sealed class PluginPlan : IDisposable
     public string Folder { get; } = Directory.CreateTempSubdirectory("etb-plugin").FullName;
     public string PortName => Path.Combine(Folder, "tty");
     public string DevicePath => Path.Combine(Folder, "ttyDEV");
-    public TestProject Project { get; } = new("P");
+    public TestProject Project { get; } = new("Plugin example");
     public ITestCase Case { get; }
     public dynamic Hardware { get; }
 
@@ -40,20 +40,21 @@ internal sealed class PluginPlan : IDisposable
         socat = Process.Start("socat", $"pty,raw,echo=0,link={PortName} pty,raw,echo=0,link={DevicePath}");
         for (int i = 0; i < 100 && !(File.Exists(PortName) && File.Exists(DevicePath)); i++) Thread.Sleep(50);
 
-        Project.AddEmptyHardware("HW");
+        Project.AddEmptyHardware("Device");
         ((EmbeddedTestBench.Core.Model.Hardwares.Hardware)Project.Hardwares[0]).HardwareTypeMetadata = Loader.GetHardwareTypeProvider().GetFromCache(Guid.Parse(hardwareTypeId));
         Hardware = Project.Hardwares[0].HardwareTypeObject;
         Hardware.ComPortName = PortName;
-        Project.AddEmptyTestSpecification("S");
-        Case = Project.TestSpecifications[0].AddNewTestCase("C");
+        Project.AddEmptyTestSpecification("Device check");
+        Case = Project.TestSpecifications[0].AddNewTestCase("Steps of the plugin");
     }
 
     /// <summary>Adds a step of the given plugin step type (metadata ID) and returns its step type object.</summary>
     public dynamic AddStep(string stepTypeId, bool abortOnFailure = true)
     {
-        var step = Case.AddNewTestStep("Step" + Case.TestSteps.Count);
+        var metadata = Loader.GetTestStepTypeProvider().GetFromCache(Guid.Parse(stepTypeId));
+        var step = Case.AddNewTestStep(metadata.DisplayName);
         step.IsAbortOnFailure = abortOnFailure;
-        step.StepTypeObject = Loader.GetTestStepTypeProvider().GetFromCache(Guid.Parse(stepTypeId)).CreateTestStepType(step);
+        step.StepTypeObject = metadata.CreateTestStepType(step);
         return step.StepTypeObject;
     }
 

@@ -730,10 +730,11 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
         ArgumentNullException.ThrowIfNull(mapper);
 
         // Only a mapper for this hardware changes the name. The field is set directly, so no
-        // property change is raised and no port is updated.
+        // property change is raised; a port already built from the old name takes the new one.
         if (HardwareContainer.ID == mapper.HardwareID)
         {
             this.comPortName = mapper.ComPortName;
+            CreateOrUpdateSerialPort(sp => sp.PortName = mapper.ComPortName);
         }
     }
 

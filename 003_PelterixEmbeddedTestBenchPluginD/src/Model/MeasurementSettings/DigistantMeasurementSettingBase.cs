@@ -167,8 +167,10 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
 
             if (string.IsNullOrEmpty(validationResult))
             {
+                // Without validation (EmptyValidator) there are no limits to mention.
+                string validationText = Validator is EmptyValidator<T> ? string.Empty : " " + StringLUT.ExportValidationResultsValueCorrect;
                 progress.Report(new TestExecutionProgress(1, Core.Enums.Enums.TestExecutionState.Passed,
-                    StringLUT.ProgressMessage_MeasurementSucessfullyFinished + " " + measurementDescription + " " + StringLUT.ExportValidationResultsValueCorrect));
+                    StringLUT.ProgressMessage_MeasurementSucessfullyFinished + " " + measurementDescription + validationText));
             }
             else
             {
@@ -226,7 +228,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings
 
             exporter.StartResults();
             exporter.CreateResultTextKeyValueCaptionEntries("MeasurementResult", ExportTexts.DigistantMeasurementDescription, DetailedMeasurementResultsDescription(), cancellationToken);
-            if (validationResult is not null)
+            if (validationResult is not null && Validator is not EmptyValidator<T>)
             {
                 exporter.CreateResultTextKeyValueCaptionEntries("ValidationResult", StringLUT.Validation,
                     validationResult.Length == 0 ? StringLUT.ExportValidationResultsValueCorrect : validationResult, cancellationToken);

@@ -219,15 +219,14 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
         public override IHardwareType? GetReferencedHardwareType() => muxHardware;
 
         /// <summary>
-        /// The hardware name is read without a null check, so the hardware must be set before it is
-        /// displayed.
+        /// A step without hardware yet shows an empty hardware name.
         /// </summary>
         public override string GetPropertyDisplayValue(ITestStepPropertyMetadata? propMetadata)
         {
             ArgumentNullException.ThrowIfNull(propMetadata, nameof(propMetadata));
             return propMetadata.Name switch
             {
-                "MultiplexerHardware" => MultiplexerHardware.HardwareContainer.DisplayName,
+                "MultiplexerHardware" => MultiplexerHardware?.HardwareContainer?.DisplayName ?? string.Empty,
                 "Modules" => GetModulesData(),
                 _ => base.GetPropertyDisplayValue(propMetadata),
             };

@@ -42,7 +42,9 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
             }
         }
 
-        [System.Runtime.Serialization.DataMember]
+        // Order 1: read after MultiplexerHardware, whose setter rebuilds Modules, so a loaded result
+        // keeps the channel states that were read.
+        [System.Runtime.Serialization.DataMember(Order = 1)]
         public ObservableCollection<Mux34970AModule> Modules
         {
             get;
@@ -106,8 +108,8 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
         {
             if (propMetadata?.Name == nameof(MultiplexerHardware))
             {
-                // Throws if the hardware or its container is null.
-                return MultiplexerHardware.HardwareContainer.DisplayName;
+                // A step without hardware yet shows an empty name.
+                return MultiplexerHardware?.HardwareContainer?.DisplayName ?? string.Empty;
             }
 
             return base.GetPropertyDisplayValue(propMetadata);

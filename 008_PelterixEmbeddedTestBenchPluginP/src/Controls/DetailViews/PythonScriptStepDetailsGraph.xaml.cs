@@ -24,10 +24,10 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
         public PythonScriptStepDetailsGraph( PythonDetailResult result ) : base( result )
         {
             InitializeComponent();
-            // Set before the model is created; the binding of Model to GraphPlotModel is read only
-            // once, so the model must exist before the view renders it.
-            DataContext    = this; // this is needed for correct binding
+            // The model is created before DataContext is set: the binding of Model to GraphPlotModel
+            // is read when DataContext is set (GraphPlotModel raises no change), so it must exist then.
             GraphPlotModel = new PlotModel { Title = "Graph" };
+            DataContext    = this; // this is needed for correct binding
             FillGraph( result );
         }
 

@@ -211,10 +211,10 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
 
         try
         {
-            // ConfigureAwait(false) lets the rest run off the UI thread, so the catch blocks may
-            // show their message boxes from a thread other than the window's.
+            // ConfigureAwait(true): the catch blocks show message boxes owned by this window, which
+            // only its own (UI) thread may do.
             await viewModel.ExportSelectionAsync(ExportType.TestProject, viewModel.ExportHardware, viewModel.ExportKeys)
-                           .ConfigureAwait(false);
+                           .ConfigureAwait(true);
         }
         catch (FileNotFoundException fnfEx)
         {
