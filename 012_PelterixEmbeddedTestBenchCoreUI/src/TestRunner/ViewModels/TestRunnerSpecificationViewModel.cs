@@ -77,6 +77,8 @@ internal sealed class TestRunnerSpecificationViewModel : INotifyPropertyChanged,
         this.uiPluginLoader = uiPluginLoader ?? throw new ArgumentNullException(nameof(uiPluginLoader));
         IsAutomationMode = isAutomationMode;
         IsSupportedLanguage.Update(CultureInfo.CurrentUICulture);
+        // The plugins' texts are resources of their own: load them for the start-up language.
+        this.uiPluginLoader.ChangeLanguage(CultureInfo.CurrentUICulture);
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ public abstract class TestStepTypeBase : ModelBase, ITestStepType
 	/// The parent test step.
 	/// </summary>
 	[DataMember]
-	protected ITestStep TestStep { get; private set; }
+	protected internal ITestStep TestStep { get; private set; }
 
 	/// <summary>
 	/// The display name of the parent step, used as title of the dialogs the step shows.
