@@ -239,7 +239,8 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper
             var symbolResult = result.FindResultFor(this);
             // The result for the root command has more than one child when anything else is given
             // with --version. In that case parsing fails with the version error message.
-            if (symbolResult?.Children.Count > 1)
+            // A --version given after a subcommand is not on its own either.
+            if (symbolResult?.Children.Count > 1 || result.Parent?.Parent != symbolResult)
             {
                 result.ErrorMessage = Resources.Texts.VersionErrorMessage;
                 return false;

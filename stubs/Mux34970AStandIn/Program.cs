@@ -49,17 +49,14 @@ while ((line = reader.ReadLine()) != null)
     switch (header)
     {
         case "ROUT:OPEN":
-        case "ROUTE:OPEN":
             closedChannels.ExceptWith(channels);
             break;
 
         case "ROUT:CLOS":
-        case "ROUTE:CLOSE":
             closedChannels.UnionWith(channels);
             break;
 
         case "ROUT:CLOS?":
-        case "ROUTE:CLOSE?":
             string answer = string.Join(",", channels.Select(channel => closedChannels.Contains(channel) ? "1" : "0"));
             byte[] bytes = Encoding.ASCII.GetBytes(answer + "\n");
             device.Write(bytes, 0, bytes.Length);

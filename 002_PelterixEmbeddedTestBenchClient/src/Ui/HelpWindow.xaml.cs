@@ -40,10 +40,10 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
 
         private void OpenHelpFile(string file = "Main.md")
         {
-            string folder = Path.Combine("help", "deutsch");
+            string folder = Path.Combine(AppContext.BaseDirectory, "help", "deutsch");
             
             // Paths already under help are used as given; other names resolve inside help\deutsch,
-            // so "Main.md" becomes "help\deutsch\Main.md", relative to the working directory.
+            // so "Main.md" becomes "help\deutsch\Main.md" in the program folder.
             if(!file.StartsWith("help/", true, System.Globalization.CultureInfo.InvariantCulture)
                 && !file.StartsWith("help\\", true, System.Globalization.CultureInfo.InvariantCulture))
             {

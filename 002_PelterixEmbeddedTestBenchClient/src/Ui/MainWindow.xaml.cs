@@ -49,9 +49,9 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
             uiPluginLoader.ChangeLanguage(CultureInfo.CurrentUICulture);
 
             var tabPageContentFactory = new TabPageContentFactory(
-                ServiceLocator.Get<ITestStepTypeProvider>() ?? uiPluginLoader.GetTestStepTypeProvider(),
+                ServiceLocator.Get<ITestStepTypeProvider>(),
                 uiPluginLoader.GetPropertyEditorProvider(),
-                ServiceLocator.Get<IHardwareTypeProvider>() ?? uiPluginLoader.GetHardwareTypeProvider());
+                ServiceLocator.Get<IHardwareTypeProvider>());
             vm = new MainWindowViewModel(uiPluginLoader, tabPageContentFactory);
 
             InitializeComponent();

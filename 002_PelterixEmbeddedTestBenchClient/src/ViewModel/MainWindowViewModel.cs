@@ -52,6 +52,8 @@ internal sealed class MainWindowViewModel : ModelBase, IDisposable
         this.tabPageContentFactory = tabPageContentFactory ?? throw new ArgumentNullException(nameof(tabPageContentFactory));
         Tabs = new ObservableCollection<ProjectTab>();
         project = new TestProject(StringLUT.MainWindow_NewProject);
+        // A new model object starts dirty; an untouched new project has nothing to save.
+        project.RemoveDirtyState();
     }
 
     /// <summary>
@@ -102,7 +104,11 @@ internal sealed class MainWindowViewModel : ModelBase, IDisposable
     /// <summary>
     /// Replaces the project with a new, empty one.
     /// </summary>
-    public void NewProject() => ReplaceProject(new TestProject(StringLUT.MainWindow_NewProject), null);
+    public void NewProject()
+    {
+        ReplaceProject(new TestProject(StringLUT.MainWindow_NewProject), null);
+        Project.RemoveDirtyState();
+    }
 
     /// <summary>
     /// Opens a project file (.etbprj). A file that can't be opened or read throws

@@ -96,7 +96,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.UI.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Sample plugin.
+        ///   Looks up a localized string similar to SamplePlugin.
         /// </summary>
         public static string SettingsWindow_TabItemText {
             get {

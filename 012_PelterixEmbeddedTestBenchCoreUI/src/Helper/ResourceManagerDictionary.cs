@@ -16,10 +16,11 @@ public sealed class ResourceManagerDictionary : ResourceDictionary
         ArgumentNullException.ThrowIfNull(resourceManager);
         ArgumentNullException.ThrowIfNull(culture);
 
-        // The neutral resources are read first, then the culture's own ones overwrite them.
+        // The neutral resources are read first, then the culture's own ones (or its parent's, such as
+        // "de" for "de-DE") overwrite them.
         foreach (var resourceCulture in new[] { CultureInfo.InvariantCulture, culture })
         {
-            var resourceSet = resourceManager.GetResourceSet(resourceCulture, true, false);
+            var resourceSet = resourceManager.GetResourceSet(resourceCulture, true, true);
 
             if (resourceSet is null)
             {

@@ -187,7 +187,6 @@ public sealed class TestCaseExecutionRun : ModelBase, ITestCaseExecutionRun
     }
 
     public IEnumerable<IHardwareType> GetReferencedHardwareTypes()
-        => this.testStepExecutions.Select(testStepExecution => testStepExecution.TestStep.GetReferencedHardwareType())
-            .Where(hardwareType => hardwareType is not null)!;
+        => this.testStepExecutions.SelectMany(testStepExecution => testStepExecution.GetReferencedHardwareTypes());
     #endregion
 }

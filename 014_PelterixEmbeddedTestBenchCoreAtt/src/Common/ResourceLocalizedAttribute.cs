@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Resources;
 
 namespace Pelterix.EmbeddedTestBench.Core.Attributes.Common;
@@ -34,10 +35,11 @@ public abstract class ResourceLocalizedAttribute : Attribute
     public string LocalizedDescription() => LookUp(DescriptionResourceKey);
 
     /// <summary>
-    /// The resource manager of <see cref="DisplayNameResourceType"/>, or null.
+    /// The resource manager of <see cref="DisplayNameResourceType"/>, or null; generated classes
+    /// may make it internal (e.g. the Digistant plugin's StringLUT).
     /// </summary>
     protected ResourceManager? GetResourceManager()
-        => DisplayNameResourceType?.GetProperty("ResourceManager")?.GetValue(null) as ResourceManager;
+        => DisplayNameResourceType?.GetProperty("ResourceManager", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as ResourceManager;
 
     private string LookUp(string? key)
     {

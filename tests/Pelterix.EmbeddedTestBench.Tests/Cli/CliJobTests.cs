@@ -94,16 +94,6 @@ public sealed class CliJobTests : IDisposable
     }
 
     [Fact]
-    public async Task Execute_RunsThePlanWithTheConsoleAnswers()
-    {
-        var (code, text, error) = await Run(Answers, "execute", "-t", plan, "-o", output, "-lang", "2");
-
-        Assert.True(code == 0, text + error);
-        Assert.Contains("Serial number", text);
-        Assert.Contains("Test step 4 of 4: Readings - Passed", text);
-    }
-
-    [Fact]
     public async Task Execute_SaveInputFile_WritesPlanWithResults()
     {
         var (code, text, error) = await Run(Answers, "execute", "-t", plan, "-o", output, "--ExportAs", "SaveInputFileToOutputFolder", "-lang", "2");
@@ -159,13 +149,14 @@ public sealed class CliJobTests : IDisposable
     }
 
     [Fact]
-    public async Task Execute_Language1_PrintsGerman()
+    public async Task Execute_Language1_RunsThePlanWithTheConsoleAnswersInGerman()
     {
         var (code, text, error) = await Run("\n4711\n3,3\n", "execute", "-t", plan, "-o", output, "-lang", "1");
 
         Assert.True(code == 0, text + error);
         Assert.Contains("Geladene Plugins:", text);
         Assert.Contains("Bitte die folgenden Werte eingeben:", text);
+        Assert.Contains("Testschritt 4 von 4: Readings - Passed", text);
     }
 
     [Fact]
@@ -196,6 +187,17 @@ public sealed class CliJobTests : IDisposable
     }
 
     [Fact]
+    public async Task Execute_PlanOfAnotherMajorVersion_ReturnsMinusTwo()
+    {
+        File.WriteAllText(plan, File.ReadAllText(plan).Replace($"<a:_Major>{VersionInfo.CurrentVersion.Major}<", $"<a:_Major>{VersionInfo.CurrentVersion.Major - 1}<"));
+
+        var (code, _, error) = await Run("", "execute", "-t", plan, "-o", output, "-lang", "2");
+
+        Assert.Equal(-2, code);
+        Assert.Contains("older", error);
+    }
+
+    [Fact]
     public async Task Execute_InvalidMapperFile_IsReportedAndNotUsed()
     {
         var mapper = Path.Combine(folder, "mapper.json");
@@ -219,7 +221,7 @@ public sealed class CliJobTests : IDisposable
     [Fact]
     public async Task Version_WithOtherArguments_IsAParseError()
     {
-        var (code, _, error) = await Run("", "--version", "execute", "-t", plan, "-o", output);
+        var (code, _, error) = await Run("", "execute", "-t", plan, "-o", output, "--version");
 
         Assert.Equal(1, code);
         Assert.Contains("--version", error);

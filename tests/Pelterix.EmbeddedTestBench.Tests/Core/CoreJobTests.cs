@@ -80,6 +80,20 @@ public sealed class CoreJobTests : IDisposable
         => ((TestCaseExecutionRun)plan.ExecutableElements[0].TestSpecificationExecutionRuns[0].TestCases[testCase].TestCaseExecutionRuns[0])
             .TestSteps.Cast<TestStepExecution>().ToList();
 
+    /// <summary>
+    /// Exports every element of the run plan through SimpleExporter, as the export windows do with all ticked.
+    /// </summary>
+    internal static Task Export(IInternalPluginLoader loader, TestPlan plan, ExportFormat format, List<KeyValuePair<string, string>> parameters)
+    {
+        var specRuns = plan.ExecutableElements.SelectMany(e => e.TestSpecificationExecutionRuns).ToList();
+        var cases = specRuns.SelectMany(r => r.TestCases).ToList();
+        var caseRuns = cases.SelectMany(c => c.TestCaseExecutionRuns).Cast<TestCaseExecutionRun>().ToList();
+        var decider = new BasicExportDecider(plan.ExecutableElements.Select(e => e.TestSpecification), plan.ExecutableElements, specRuns,
+            cases.Select(c => c.TestCase), cases, caseRuns, caseRuns.SelectMany(r => r.TestSteps.Select(s => s.TestStep)),
+            caseRuns.SelectMany(r => r.TestSteps), ExportType.TestPlan, true, true);
+        return new SimpleExporter().Export(loader, plan, format, decider, parameters, CancellationToken.None);
+    }
+
     private static ITestCaseExecution Case(TestPlan plan, int index) => plan.ExecutableElements[0].TestSpecificationExecutionRuns[0].TestCases[index];
 
     [Fact]
@@ -181,12 +195,6 @@ public sealed class CoreJobTests : IDisposable
     {
         var plan = TestPlan.CreateFromTestProject(CreateProject());
         await Run(plan, new TestContext { Pick = { "A" } });
-        var specRuns = plan.ExecutableElements.SelectMany(e => e.TestSpecificationExecutionRuns).ToList();
-        var cases = specRuns.SelectMany(r => r.TestCases).ToList();
-        var caseRuns = cases.SelectMany(c => c.TestCaseExecutionRuns).Cast<TestCaseExecutionRun>().ToList();
-        var decider = new BasicExportDecider(plan.ExecutableElements.Select(e => e.TestSpecification), plan.ExecutableElements, specRuns,
-            cases.Select(c => c.TestCase), cases, caseRuns, caseRuns.SelectMany(r => r.TestSteps.Select(s => s.TestStep)),
-            caseRuns.SelectMany(r => r.TestSteps), ExportType.TestPlan, true, true);
         var parameters = new List<KeyValuePair<string, string>>
         {
             new(ExportParameterKey.ExportFilePath, folder),
@@ -194,7 +202,7 @@ public sealed class CoreJobTests : IDisposable
             new(ExportParameterKey.XmlFileName, "data.xml"),
         };
 
-        await new SimpleExporter().Export(loader, plan, ExportFormat.Xml, decider, parameters, CancellationToken.None);
+        await Export(loader, plan, ExportFormat.Xml, parameters);
 
         var xml = System.Xml.Linq.XDocument.Load(Path.Combine(folder, "result.xml"));
         var steps = xml.Descendants("TestStepExecution").ToList();
@@ -204,5 +212,24 @@ public sealed class CoreJobTests : IDisposable
         Assert.Equal(TestExecutionState.Passed.GetDisplayName(),
             steps[2].Element("Results")!.Elements().First(r => r.Element("Key")!.Value == "State").Element("Value")!.Value);
         Assert.False(File.Exists(Path.Combine(folder, "data.xml")));
+    }
+
+    [Fact]
+    public void Project_OpenHardwareStepSelection_SurvivesSaveAndLoad()
+    {
+        var project = new TestProject("P");
+        project.AddEmptyHardware("HW");
+        var step = project.TestSpecificationsAdd().AddNewTestCase("C").AddNewTestStep("Open");
+        var open = new OpenHardwareConnectionTestStepType(step);
+        open.HardwareList.First().Selected = true;
+        step.StepTypeObject = open;
+
+        var loaded = SaveAndLoad(project, "hw.etbprj");
+
+        var loadedStep = loaded.TestSpecifications[0].TestCases[0].TestSteps[0];
+        var selection = Assert.Single(((OpenHardwareConnectionTestStepType)loadedStep.StepTypeObject).HardwareList);
+        Assert.True(selection.Selected);
+        Assert.Same(loaded.Hardwares[0], selection.Hardware);
+        Assert.Equal(Guid.Parse("{f61281cf-06a8-4db1-9475-4afbd9c20fc3}"), loadedStep.GetTestStepTypeMetadata().ID);
     }
 }

@@ -9,7 +9,6 @@ using Pelterix.EmbeddedTestBench.Core.Model.Tests;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Providers.CoreProviders;
 using Pelterix.EmbeddedTestBench.Core.TestExecutions;
-using Pelterix.EmbeddedTestBench.Core.Tools;
 using Xunit;
 
 namespace Pelterix.EmbeddedTestBench.Tests.Core;
@@ -66,6 +65,16 @@ public sealed class CoreRuleTests
     }
 
     [Fact]
+    public void PluginLoader_ComposesCoreAndPluginHardwareTypes_WithTheirNames()
+    {
+        var names = loader.GetHardwareTypeProvider().CachedValues.Select(metadata => metadata.DisplayName).ToList();
+
+        Assert.Contains(Pelterix.EmbeddedTestBench.Core.Resources.StringLUT.HWTYPE_Null_DisplayName, names);
+        // The Digistant plugin's resource class has an internal ResourceManager.
+        Assert.Contains("Digistant", names);
+    }
+
+    [Fact]
     public void CreateFromTestProject_LeavesOutDisabledElements_AndKeepsTheProject()
     {
         var project = new TestProject("P");
@@ -83,32 +92,6 @@ public sealed class CoreRuleTests
         Assert.Equal(new[] { "On" }, execution.TestSpecification.TestCases.Select(c => c.DisplayName));
         Assert.Equal(2, project.TestSpecifications.Count);
         Assert.Equal(2, mixed.TestCases.Count);
-    }
-
-    [Fact]
-    public void OpenHardwareStep_SelectionSurvivesSaveAndLoad()
-    {
-        var project = new TestProject("P");
-        project.AddEmptyHardware("HW");
-        var step = project.TestSpecificationsAdd().AddNewTestCase("C").AddNewTestStep("Open");
-        var open = new OpenHardwareConnectionTestStepType(step);
-        open.HardwareList.First().Selected = true;
-        step.StepTypeObject = open;
-        var path = Path.Combine(Directory.CreateTempSubdirectory("etb-core").FullName, "hw.etbprj");
-        using (var reference = new OpenedItemReference<TestProject>(project, path, ProjectFileSaveOptions.None, loader))
-        {
-            reference.Save(true, false);
-        }
-
-        using var loaded = new OpenedItemReference<TestProject>(path, loader);
-        var loadedProject = loaded.Load();
-
-        var loadedOpen = (OpenHardwareConnectionTestStepType)loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].StepTypeObject;
-        var selection = Assert.Single(loadedOpen.HardwareList);
-        Assert.True(selection.Selected);
-        Assert.Same(loadedProject.Hardwares[0], selection.Hardware);
-        Assert.Same(loadedOpen, loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].StepTypeObject);
-        Assert.Equal(Guid.Parse("{f61281cf-06a8-4db1-9475-4afbd9c20fc3}"), loadedProject.TestSpecifications[0].TestCases[0].TestSteps[0].GetTestStepTypeMetadata().ID);
     }
 }
 

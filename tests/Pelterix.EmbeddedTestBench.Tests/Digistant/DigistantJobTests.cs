@@ -60,8 +60,10 @@ public sealed class DigistantJobTests
         plan.Transmit(plan.New("TransmissionSettings.ThermocoupleSimulationSettings", Celsius(200), typeK));
         plan.Measure(plan.New("MeasurementSettings.InternalThermocoupleMeasurementSettings", typeK, celsius));
         plan.Measure(plan.New("MeasurementSettings.ManualThermocoupleMeasurementSettings", typeK, plan.E("UnitsNet.Units.TemperatureUnit", "DegreeFahrenheit"), Celsius(20)));
-        plan.Measure(plan.New("MeasurementSettings.ExternalThermocoupleMeasurementSettings", typeK, celsius));
-        plan.Measure(plan.New("MeasurementSettings.ThermocoupleVoltageTransducer4to20mAMeasurementSettings", Celsius(0), Celsius(400), typeK, celsius));
+        plan.Measure(plan.New("MeasurementSettings.ExternalThermocoupleMeasurementSettings", typeK, celsius,
+            plan.Validator("AbsoluteValuesValidator`1", "Temperature", Celsius(190), Celsius(210))));
+        plan.Measure(plan.New("MeasurementSettings.ThermocoupleVoltageTransducer4to20mAMeasurementSettings", Celsius(0), Celsius(400), typeK, celsius,
+            plan.New("Validation.TemperaturePercentageValidator", Celsius(210), 1.0, 1.0)));
         plan.Measure(plan.New("MeasurementSettings.ThermocoupleVoltageTransducer0to20mAMeasurementSettings", Celsius(0), Celsius(400), typeK, celsius,
             plan.Validator("AbsoluteValuesValidator`1", "Temperature", Celsius(150), Celsius(190))));
 
@@ -69,12 +71,13 @@ public sealed class DigistantJobTests
 
         var measurements = steps.Where((_, i) => i is 1 or 3 or 5 or 7 or >= 9).ToList();
         Assert.Equal(new[] { TestExecutionState.Passed, TestExecutionState.Failed, TestExecutionState.Passed, TestExecutionState.Passed, TestExecutionState.Passed,
-            TestExecutionState.Passed, TestExecutionState.Passed, TestExecutionState.Passed, TestExecutionState.Failed }, measurements.Select(s => s.State));
+            TestExecutionState.Passed, TestExecutionState.Passed, TestExecutionState.Failed, TestExecutionState.Failed }, measurements.Select(s => s.State));
         Assert.Contains("Measured voltage: 1,500 mV", measurements[0].ActualResult);
         Assert.Contains("above the upper limit", measurements[1].ActualResult);
         Assert.Contains("138.5 Ω", measurements[2].ActualResult);
         Assert.Contains("373.15 K", measurements[3].ActualResult);
         Assert.Contains("392 °F", measurements[5].ActualResult);
+        Assert.Contains("% below the set value", measurements[7].ActualResult);
         Assert.Contains("200 °C", measurements[8].ActualResult);
         Assert.Contains("SENS:TCO:REFJ:TMAN 20 CEL", plan.DeviceLog);
         Assert.Equal(9, plan.DeviceLog.Count(l => l == "FETC?"));

@@ -3,22 +3,13 @@ using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
-using Pelterix.EmbeddedTestBench.Core;
-using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Cases;
-using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
-using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
-using Pelterix.EmbeddedTestBench.Core.Model.Tests;
-using Pelterix.EmbeddedTestBench.Core.Model.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.TestExecutions;
-using Pelterix.EmbeddedTestBench.Core.Tools;
-using Pelterix.EmbeddedTestBench.Tests.Core;
+using Pelterix.EmbeddedTestBench.Tests.KeySight;
 
 namespace Pelterix.EmbeddedTestBench.Tests.Digistant;
 
 /// <summary>
-/// A project with one Digistant (group 1, user 2) on a socat pty pair whose far end is served by the stand-in
+/// A <see cref="PluginPlan"/> with one Digistant (group 1, user 2) whose far end is served by the stand-in
 /// (stubs/DigistantStandIn); steps and settings come from the plugin as the loader loads it from Plugins/.
 /// </summary>
 internal sealed class DigistantPlan : IDisposable
@@ -27,17 +18,11 @@ internal sealed class DigistantPlan : IDisposable
     private const string MeasurementStep = "{E173BCC1-F913-47E7-BCF3-54D4C0CD4583}";
     private const string TransmissionStep = "{3D1F6A52-8E0B-4C7A-9B61-2F4E5C8D7A19}";
 
-    private static readonly IInternalPluginLoader Loader = PluginLoaderProvider.GetPluginLoader();
-    private readonly Process socat;
+    private readonly PluginPlan plan = new(DigistantHardware, "COMPortName");
     private readonly Process standIn;
     private readonly List<string> deviceLog = new();
     private readonly Assembly plugin;
     private readonly Assembly unitsNet;
-
-    public string Folder { get; } = Directory.CreateTempSubdirectory("etb-digistant").FullName;
-    public TestProject Project { get; } = new("P");
-    public ITestCase Case { get; }
-    public dynamic Hardware { get; }
 
     /// <summary>The command lines the stand-in received.</summary>
     public IReadOnlyList<string> DeviceLog
@@ -47,12 +32,7 @@ internal sealed class DigistantPlan : IDisposable
 
     public DigistantPlan(bool blockCheck)
     {
-        ServiceLocator.Set<ITestStepTypeProvider>(Loader.GetTestStepTypeProvider());
-        ServiceLocator.Set<IHardwareTypeProvider>(Loader.GetHardwareTypeProvider());
-        string port = Path.Combine(Folder, "tty"), device = Path.Combine(Folder, "ttyDEV");
-        socat = Process.Start("socat", $"pty,raw,echo=0,link={port} pty,raw,echo=0,link={device}");
-        for (int i = 0; i < 100 && !(File.Exists(port) && File.Exists(device)); i++) Thread.Sleep(50);
-        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DigistantStandIn.dll")}\" {device} --group 1 --user 2 --blockcheck {(blockCheck ? "on" : "off")}")
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DigistantStandIn.dll")}\" {plan.DevicePath} --group 1 --user 2 --blockcheck {(blockCheck ? "on" : "off")}")
         {
             RedirectStandardOutput = true,
         };
@@ -62,21 +42,13 @@ internal sealed class DigistantPlan : IDisposable
         standIn.BeginOutputReadLine();
         ready.Wait(TimeSpan.FromSeconds(10));
 
-        Project.AddEmptyHardware("Digistant");
-        ((EmbeddedTestBench.Core.Model.Hardwares.Hardware)Project.Hardwares[0]).HardwareTypeMetadata = Loader.GetHardwareTypeProvider().GetFromCache(Guid.Parse(DigistantHardware));
-        Hardware = Project.Hardwares[0].HardwareTypeObject;
-        Hardware.COMPortName = port;
-        Hardware.GroupAddress = 1;
-        Hardware.UserAddress = 2;
-        Hardware.BlockCheck = blockCheck;
-        Hardware.CommandDelayMilliseconds = 0;
-        plugin = ((object)Hardware).GetType().Assembly;
+        plan.Hardware.GroupAddress = 1;
+        plan.Hardware.UserAddress = 2;
+        plan.Hardware.BlockCheck = blockCheck;
+        plan.Hardware.CommandDelayMilliseconds = 0;
+        plugin = ((object)plan.Hardware).GetType().Assembly;
         unitsNet = AssemblyLoadContext.GetLoadContext(plugin)!.LoadFromAssemblyName(new AssemblyName("UnitsNet"));
-        Project.AddEmptyTestSpecification("S");
-        Case = Project.TestSpecifications[0].AddNewTestCase("C");
-        var open = new OpenHardwareConnectionTestStepType(Case.AddNewTestStep("Open"));
-        open.HardwareList.First().Selected = true;
-        Case.TestSteps[0].StepTypeObject = open;
+        plan.AddOpenHardware();
     }
 
     /// <summary>A plugin object, e.g. New("MeasurementSettings.CurrentMeasurementSettings").</summary>
@@ -102,51 +74,34 @@ internal sealed class DigistantPlan : IDisposable
 
     private dynamic AddStep(string stepTypeId, bool abortOnFailure)
     {
-        var step = Case.AddNewTestStep("Step" + Case.TestSteps.Count);
-        step.IsAbortOnFailure = abortOnFailure;
-        step.StepTypeObject = Loader.GetTestStepTypeProvider().GetFromCache(Guid.Parse(stepTypeId)).CreateTestStepType(step);
-        dynamic stepType = step.StepTypeObject;
-        stepType.DigistantHardware = Hardware;
+        var stepType = plan.AddStep(stepTypeId, abortOnFailure);
+        stepType.DigistantHardware = plan.Hardware;
         return stepType;
     }
 
     /// <summary>
-    /// Closes the hardware after the steps, makes the plan, saves and loads it as the command-line program does, runs
-    /// it and returns the steps between opening and closing the hardware.
+    /// Closes the hardware after the steps, saves the plan, loads and runs it as the command-line program does and
+    /// returns the steps between opening and closing the hardware.
     /// </summary>
     public async Task<IReadOnlyList<TestStepExecution>> Run([CallerMemberName] string name = "")
     {
-        var close = new CloseHardwareConnectionTestStepType(Case.AddNewTestStep("Close"));
-        close.HardwareList.First().Selected = true;
-        Case.TestSteps[^1].StepTypeObject = close;
-        var path = Path.Combine(Folder, "plan.etbtpl");
-        using (var reference = new OpenedItemReference<TestPlan>(TestPlan.CreateFromTestProject(Project), path, ProjectFileSaveOptions.None, Loader))
-        {
-            reference.Save(true, false);
-        }
+        plan.AddCloseHardware();
 
-        // ETB_EXAMPLES_DIR=<repo>/examples keeps the plans as examples for the command-line program (map the COM
-        // port with a hardware mapper file).
+        // ETB_EXAMPLES_DIR=<dir> keeps the plans as examples for the command-line program (map the COM port with a
+        // hardware mapper file).
         var examples = Environment.GetEnvironmentVariable("ETB_EXAMPLES_DIR");
         if (!string.IsNullOrEmpty(examples))
         {
-            File.Copy(path, Path.Combine(Path.GetFullPath(examples), $"digistant-{name.Split('_')[0].ToLowerInvariant()}{(name.Contains("Error") ? "-error" : string.Empty)}.etbtpl"), true);
+            plan.Save(Path.Combine(Path.GetFullPath(examples), $"digistant-{name.Split('_')[0].ToLowerInvariant()}{(name.Contains("Error") ? "-error" : string.Empty)}.etbtpl"));
         }
 
-        using var loaded = new OpenedItemReference<TestPlan>(path, Loader);
-        var plan = loaded.Load();
-        var context = new TestContext();
-        await plan.ExecuteAsync(context, context, new TestExecutionTraceWriter(), new CurrentThreadProgressReporter(), CancellationToken.None);
-        var run = (TestCaseExecutionRun)plan.ExecutableElements[0].TestSpecificationExecutionRuns[0].TestCases[0].TestCaseExecutionRuns[0];
-        return run.TestSteps.Cast<TestStepExecution>().Skip(1).SkipLast(1).ToList();
+        return (await plan.Run()).Skip(1).SkipLast(1).ToList();
     }
 
     public void Dispose()
     {
         standIn.Kill();
         standIn.WaitForExit();
-        socat.Kill();
-        socat.WaitForExit();
-        Directory.Delete(Folder, true);
+        plan.Dispose();
     }
 }

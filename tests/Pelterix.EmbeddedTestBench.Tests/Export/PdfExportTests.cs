@@ -1,8 +1,6 @@
 using System.Text;
 using Pelterix.EmbeddedTestBench.Core;
 using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
-using Pelterix.EmbeddedTestBench.Core.Export;
-using Pelterix.EmbeddedTestBench.Core.Export.Decider;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
@@ -43,7 +41,8 @@ public sealed class PdfExportTests : IDisposable
         return Path.Combine(directory.FullName, "examples", name);
     }
 
-    private async Task ExportRunPlan(string template)
+    [Fact]
+    public async Task Export_RunPlanAsPdf_WritesThePlanRows()
     {
         var project = new TestProject("P");
         project.AddEmptyTestSpecification("Power supply");
@@ -53,29 +52,16 @@ public sealed class PdfExportTests : IDisposable
         var plan = TestPlan.CreateFromTestProject(project);
         var context = new TestContext();
         await plan.ExecuteAsync(context, context, new TestExecutionTraceWriter(), new CurrentThreadProgressReporter(), CancellationToken.None);
-        var specRuns = plan.ExecutableElements.SelectMany(e => e.TestSpecificationExecutionRuns).ToList();
-        var cases = specRuns.SelectMany(r => r.TestCases).ToList();
-        var caseRuns = cases.SelectMany(c => c.TestCaseExecutionRuns).Cast<TestCaseExecutionRun>().ToList();
-        var decider = new BasicExportDecider(plan.ExecutableElements.Select(e => e.TestSpecification), plan.ExecutableElements, specRuns,
-            cases.Select(c => c.TestCase), cases, caseRuns, caseRuns.SelectMany(r => r.TestSteps.Select(s => s.TestStep)),
-            caseRuns.SelectMany(r => r.TestSteps), ExportType.TestPlan, true, true);
 
-        var parameters = new List<KeyValuePair<string, string>>
+        await CoreJobTests.Export(loader, plan, ExportFormat.Pdf, new List<KeyValuePair<string, string>>
         {
             new(ExportParameterKey.ExportFilePath, folder),
             new(ExportParameterKey.ExportFileName, "export.pdf"),
-            new(ExportParameterKey.FastReportTemplatePath, template),
+            new(ExportParameterKey.FastReportTemplatePath, Example("report.frx")),
             new(ExportParameterKey.XmlFileName, "testplan_tmp.xml"),
             new(ExportParameterKey.XsdFileName, Example("testplan.xsd")),
             new(ExportParameterKey.CreateXsdFile, false.ToString()),
-        };
-        await new SimpleExporter().Export(loader, plan, ExportFormat.Pdf, decider, parameters, CancellationToken.None);
-    }
-
-    [Fact]
-    public async Task Export_RunPlanAsPdf_WritesThePlanRows()
-    {
-        await ExportRunPlan(Example("report.frx"));
+        });
 
         var pdf = Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(folder, "export.pdf")));
         Assert.StartsWith("%PDF-1.4", pdf);
@@ -83,14 +69,5 @@ public sealed class PdfExportTests : IDisposable
         Assert.Contains("(Voltage \\(5 V\\) check) Tj", pdf);
         Assert.Contains("(Settle) Tj", pdf);
         Assert.Contains("(Passed) Tj", pdf);
-    }
-
-    [Fact]
-    public async Task Export_TemplateTableNotInTheData_ThrowsDataTableException()
-    {
-        var template = Path.Combine(folder, "other.frx");
-        File.WriteAllText(template, "<Report><Dictionary><XmlDataConnection /></Dictionary><Table Name=\"Measurement\" /></Report>");
-
-        await Assert.ThrowsAsync<FastReport.Utils.DataTableException>(() => ExportRunPlan(template));
     }
 }

@@ -33,7 +33,8 @@ internal sealed class PluginPlan : IDisposable
     public ITestCase Case { get; }
     public dynamic Hardware { get; }
 
-    public PluginPlan(string hardwareTypeId)
+    /// <param name="portProperty">The hardware type's property that takes the COM port name.</param>
+    public PluginPlan(string hardwareTypeId, string portProperty = "ComPortName")
     {
         ServiceLocator.Set<ITestStepTypeProvider>(Loader.GetTestStepTypeProvider());
         ServiceLocator.Set<IHardwareTypeProvider>(Loader.GetHardwareTypeProvider());
@@ -43,7 +44,7 @@ internal sealed class PluginPlan : IDisposable
         Project.AddEmptyHardware("Device");
         ((EmbeddedTestBench.Core.Model.Hardwares.Hardware)Project.Hardwares[0]).HardwareTypeMetadata = Loader.GetHardwareTypeProvider().GetFromCache(Guid.Parse(hardwareTypeId));
         Hardware = Project.Hardwares[0].HardwareTypeObject;
-        Hardware.ComPortName = PortName;
+        ((object)Hardware).GetType().GetProperty(portProperty)!.SetValue(Hardware, PortName);
         Project.AddEmptyTestSpecification("Device check");
         Case = Project.TestSpecifications[0].AddNewTestCase("Steps of the plugin");
     }

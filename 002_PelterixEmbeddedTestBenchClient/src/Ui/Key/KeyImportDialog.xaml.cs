@@ -34,7 +34,7 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui.Key
         {
             // The file is read first; the existing keys are only deleted once it has been read.
             vm.LoadFile(vm.FilePath);
-            if (vm.DeleteExistingKeys)
+            if (vm.DeleteExistingKeys && vm.ColumnNames.Count > 0)
             {
                 vm.DeleteKeys();
             }

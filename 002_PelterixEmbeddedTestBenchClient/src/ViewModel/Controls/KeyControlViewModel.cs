@@ -41,11 +41,6 @@ public sealed class KeyControlViewModel : ModelBase
     }
 
     /// <summary>
-    /// The project whose keys are edited.
-    /// </summary>
-    public ITestProject Project => testProject;
-
-    /// <summary>
     /// The key list.
     /// </summary>
     public KeyListControlViewModel KeyListVM { get; }

@@ -41,9 +41,9 @@ internal sealed class PropertyEditorMetadata : IPropertyEditorMetadata
 
         var editor = (FrameworkElement)Activator.CreateInstance(editorType)!;
 
-        // A property without a setter can only be shown; its collection content is still edited in
-        // place.
-        var canWrite = source.GetType().GetProperty(propertyName)?.CanWrite ?? false;
+        // A property without a public setter can only be shown (a two-way binding to it throws); its
+        // collection content is still edited in place.
+        var canWrite = source.GetType().GetProperty(propertyName)?.SetMethod?.IsPublic ?? false;
         var binding = new Binding(propertyName)
         {
             Source = source,

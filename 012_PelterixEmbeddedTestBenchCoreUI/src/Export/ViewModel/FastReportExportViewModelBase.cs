@@ -21,7 +21,7 @@ internal abstract class FastReportExportViewModelBase : INotifyPropertyChanged, 
     private string exportFilePath;
     private string templateFilePath = string.Empty;
     private string xsdFilePath = string.Empty;
-    private ExportFormat exportFileFormat = ExportFormat.Pdf;
+    private ExportFormat exportFileFormat = ExportFormat.Xml; // the windows' default target is an .xml file
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
@@ -145,8 +145,9 @@ internal abstract class FastReportExportViewModelBase : INotifyPropertyChanged, 
             new(ExportParameterKey.ExportFilePath, folder),
             new(ExportParameterKey.ExportFileName, fileName),
             new(ExportParameterKey.FastReportTemplatePath, TemplateFilePath),
-            // The PDF is made from this XML file beside it; an XML export is this file.
-            new(ExportParameterKey.XmlFileName, ExportFileFormat == ExportFormat.Xml ? fileName : Path.ChangeExtension(fileName, ".xml")),
+            // The data XML beside the target: the PDF is made from it, an XML export copies it to the target and deletes
+            // it, so it must never be the target itself.
+            new(ExportParameterKey.XmlFileName, Path.GetFileNameWithoutExtension(fileName) + "_data.xml"),
             new(ExportParameterKey.XsdFileName, XsdFilePath),
             new(ExportParameterKey.CreateXsdFile, false.ToString()),
         };

@@ -373,9 +373,11 @@ internal sealed class TestRunnerLanguageSelection : INotifyPropertyChanged
 {
     public event PropertyChangedEventHandler? PropertyChanged;
 
-    public bool German { get; private set; }
+    // Public setters: the menu items' IsChecked binds two-way by default, and a two-way binding
+    // throws on a property without a public setter.
+    public bool German { get; set; }
 
-    public bool English { get; private set; }
+    public bool English { get; set; }
 
     public void Update(CultureInfo culture)
     {

@@ -397,7 +397,7 @@ public abstract class RequestableValue<T> : IRequestableValue, IXmlExportable, I
             _ = sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, pattern,
                 StringLUT.ExportCaption_Maximum, MaximumValue);
         }
-        // The entered value is written only for step catalog exports.
+        // The entered value is written only for test plan exports.
         if (decider.CurrentExportType == ExportType.TestPlan)
         {
             _ = sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, pattern,

@@ -162,7 +162,7 @@ public sealed class SelectableValue : ModelBase, ISelectableValue, IXmlExportabl
         sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_DisplayedText, DisplayText);
         sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_ExpectedSelection, expectedSelectionSelectionString);
         
-        // The actual selection is written only for AllData exports; other export types list only
+        // The actual selection is written only for test plan exports; other export types list only
         // the text and the expectation.
         if (decider.CurrentExportType == Enums.Enums.ExportType.TestPlan)
             sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_Selection, IsSelected ? Resources.StringLUT.Yes : Resources.StringLUT.No);

@@ -27,6 +27,6 @@ internal abstract partial class FileWriterBase<T>
         outputStream.Write(aes.IV, 0, aes.IV.Length);
 
         using var cryptoStream = new CryptoStream(outputStream, aes.CreateEncryptor(), CryptoStreamMode.Write, leaveOpen: true);
-        inputStream.CopyTo(cryptoStream);
+        CopyStream(inputStream, cryptoStream);
     }
 }
