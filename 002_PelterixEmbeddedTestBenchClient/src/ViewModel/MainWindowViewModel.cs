@@ -113,11 +113,18 @@ internal sealed class MainWindowViewModel : ModelBase, IDisposable
     /// <summary>
     /// Opens a project file (.etbprj). A file that can't be opened or read throws
     /// <see cref="ArgumentException"/> or <see cref="InvalidDataException"/>; the current project
-    /// then stays open.
+    /// then stays open (without a file, if its own file was opened again).
     /// </summary>
     public void OpenProject(string filePath)
     {
-        var reference = new OpenedItemReference<TestProject>(Path.GetFullPath(filePath), uiPluginLoader);
+        filePath = Path.GetFullPath(filePath);
+        if (string.Equals(FilePath, filePath, StringComparison.OrdinalIgnoreCase))
+        {
+            // The open project keeps its file open: let it go, else the file can't be opened again.
+            ReplaceProject(Project, null);
+        }
+
+        var reference = new OpenedItemReference<TestProject>(filePath, uiPluginLoader);
         try
         {
             var loadedProject = reference.Load();

@@ -1,5 +1,8 @@
 using System;
 using System.Windows.Controls;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Cases;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Specifications;
+using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Steps;
 
 namespace Pelterix.EmbeddedTestBench.Client.ViewModel;
 
@@ -22,6 +25,11 @@ public sealed class ProjectTab
     /// display name.
     /// </summary>
     public object Item { get; }
+
+    /// <summary>
+    /// Whether the item has an IsEnabled flag (test specifications, test cases and test steps; hardware has none).
+    /// </summary>
+    public bool ItemCanBeEnabled => Item is ITestSpecification or ITestCase or ITestStep;
 
     /// <summary>
     /// The page made by the tab page factory.

@@ -94,7 +94,17 @@ internal sealed class TestRunnerSpecificationViewModel : INotifyPropertyChanged,
             throw new InvalidOperationException(Resources.EditorText.TestRunnerRunning);
         }
 
-        var reference = new OpenedItemReference<TestPlan>(Path.GetFullPath(fileName), uiPluginLoader);
+        var filePath = Path.GetFullPath(fileName);
+        if (string.Equals(testPlanReference?.FilePath, filePath, StringComparison.OrdinalIgnoreCase))
+        {
+            // The open plan keeps its file open: let it go, else the file can't be opened again.
+            testPlanReference!.Dispose();
+            testPlanReference = null;
+            RebuildRows();
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TestPlan)));
+        }
+
+        var reference = new OpenedItemReference<TestPlan>(filePath, uiPluginLoader);
         try
         {
             reference.Load();
