@@ -84,6 +84,18 @@ public sealed class DigistantJobTests
     }
 
     [Fact]
+    public async Task CommandsWithoutOpenHardwareStep_OpenThePortThemselves()
+    {
+        using var plan = new DigistantPlan(blockCheck: false, openHardware: false);
+        plan.Transmit(plan.New("TransmissionSettings.VoltageTransmissionSettings", plan.Q("ElectricPotential", "1.5 V"), false, false, plan.Q("ElectricPotential", "10 V")));
+
+        var steps = await plan.Run();
+
+        Assert.Equal(TestExecutionState.Passed, steps[0].State);
+        Assert.Contains("SOUR:VOLT 1.5 V", plan.DeviceLog);
+    }
+
+    [Fact]
     public async Task Transmission_ValueOutsideTheManualRange_ReportsTheDeviceError()
     {
         using var plan = new DigistantPlan(blockCheck: false);

@@ -23,6 +23,7 @@ internal sealed class DigistantPlan : IDisposable
     private readonly List<string> deviceLog = new();
     private readonly Assembly plugin;
     private readonly Assembly unitsNet;
+    private readonly bool openHardware;
 
     /// <summary>The command lines the stand-in received.</summary>
     public IReadOnlyList<string> DeviceLog
@@ -30,7 +31,8 @@ internal sealed class DigistantPlan : IDisposable
         get { lock (deviceLog) return deviceLog.Where(l => l.StartsWith("received: ", StringComparison.Ordinal)).Select(l => l[10..]).ToList(); }
     }
 
-    public DigistantPlan(bool blockCheck)
+    /// <param name="openHardware">Whether the plan starts with an "open hardware" step.</param>
+    public DigistantPlan(bool blockCheck, bool openHardware = true)
     {
         var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DigistantStandIn.dll")}\" {plan.DevicePath} --group 1 --user 2 --blockcheck {(blockCheck ? "on" : "off")}")
         {
@@ -48,7 +50,11 @@ internal sealed class DigistantPlan : IDisposable
         plan.Hardware.CommandDelayMilliseconds = 0;
         plugin = ((object)plan.Hardware).GetType().Assembly;
         unitsNet = AssemblyLoadContext.GetLoadContext(plugin)!.LoadFromAssemblyName(new AssemblyName("UnitsNet"));
-        plan.AddOpenHardware();
+        this.openHardware = openHardware;
+        if (openHardware)
+        {
+            plan.AddOpenHardware();
+        }
     }
 
     /// <summary>A plugin object, e.g. New("MeasurementSettings.CurrentMeasurementSettings").</summary>
@@ -81,7 +87,7 @@ internal sealed class DigistantPlan : IDisposable
 
     /// <summary>
     /// Closes the hardware after the steps, saves the plan, loads and runs it as the command-line program does and
-    /// returns the steps between opening and closing the hardware.
+    /// returns the steps between opening (where the plan has that step) and closing the hardware.
     /// </summary>
     public async Task<IReadOnlyList<TestStepExecution>> Run([CallerMemberName] string name = "")
     {
@@ -95,7 +101,7 @@ internal sealed class DigistantPlan : IDisposable
             plan.Save(Path.Combine(Path.GetFullPath(examples), $"digistant-{name.Split('_')[0].ToLowerInvariant()}{(name.Contains("Error") ? "-error" : string.Empty)}.etbtpl"));
         }
 
-        return (await plan.Run()).Skip(1).SkipLast(1).ToList();
+        return (await plan.Run()).Skip(openHardware ? 1 : 0).SkipLast(1).ToList();
     }
 
     public void Dispose()

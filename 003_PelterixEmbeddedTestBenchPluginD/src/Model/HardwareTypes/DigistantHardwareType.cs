@@ -603,6 +603,15 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
             throw new ArgumentOutOfRangeException(nameof(maximumRetries), maximumRetries, ExceptionMessages.RetriesNotPositive);
         }
 
+        this.serialPort ??= new(this.COMPortName, this.BaudRate, this.Parity, this.DataBits, this.StopBits)
+        {
+            ReadTimeout = 5000
+        };
+        if (!this.serialPort.IsOpen)
+        {
+            this.serialPort.Open();
+        }
+
         // Every command in the sequence shares one selection and one closing EOT. A failing
         // command stops the rest of the sequence, but EOT is still sent.
         try
@@ -713,7 +722,7 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
             characterDelay = this.characterDelay,
             blockCheck = this.blockCheck,
             delayTimespan = this.delayTimespan,
-            serialPort = this.serialPort
+            serialPort = null
         };
     }
 
