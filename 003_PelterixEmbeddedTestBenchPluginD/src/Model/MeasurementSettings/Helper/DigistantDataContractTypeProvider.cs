@@ -233,9 +233,8 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.
 
         public DigistantDataContractTypeProvider()
         {
-            // GetCallingAssembly returns the assembly of the method that called this constructor,
-            // so the result depends on where the provider is created.
-            containingAssembly = System.Reflection.Assembly.GetCallingAssembly();
+            // The assembly that defines this provider, regardless of where the provider is created.
+            containingAssembly = typeof(DigistantDataContractTypeProvider).Assembly;
         }
 
         #endregion
