@@ -226,7 +226,17 @@ public abstract class MuxHardwareTypeBase : HardwareTypeBase, IMuxHardwareType
         if (!comPort.IsOpen)
         {
             Trace.TraceWarning("Open ComPort for Mux: " + comPort.PortName);
-            comPort.Open();
+            try
+            {
+                comPort.Open();
+            }
+            catch
+            {
+                // A port that failed to open is dropped so the next open uses the current ComPortName.
+                comPort.Dispose();
+                comPort = null;
+                throw;
+            }
         }
     }
 
