@@ -38,14 +38,16 @@ public sealed class PythonJobTests : IDisposable
 
     private static IPluginSettings Settings => Loader.GetPluginSettings().Single(s => s.GetType().Name == "PythonPluginSettings");
 
-    private async Task<(TestPlan Plan, TestStepExecution Step)> Run(params string[] arguments)
+    private Task<(TestPlan Plan, TestStepExecution Step)> Run(params string[] arguments) => Run("python/measure.py", Loader.GetPluginSettings(), arguments);
+
+    private async Task<(TestPlan Plan, TestStepExecution Step)> Run(string script, IReadOnlyList<IPluginSettings> settings, params string[] arguments)
     {
         var project = new TestProject("P");
         project.AddEmptyTestSpecification("S");
         var step = project.TestSpecifications[0].AddNewTestCase("C").AddNewTestStep("Measure");
         step.IsAbortOnFailure = false;
         dynamic python = Loader.GetTestStepTypeProvider().GetFromCache(Guid.Parse(PythonScriptStep)).CreateTestStepType(step);
-        python.PythonScript = "python/measure.py";
+        python.PythonScript = script;
         python.DetailResultViewType = (dynamic)Enum.Parse(((object)python).GetType().Assembly.GetType("Pelterix.EmbeddedTestBench.Plugin.Python.Enums.DetailViewType")!, "TableAndGraph");
         for (int i = 0; i < arguments.Length; i++) python.ArgumentList.Add(new SingleArgumentWrapper("argument", arguments[i], i));
         step.StepTypeObject = python;
@@ -60,7 +62,7 @@ public sealed class PythonJobTests : IDisposable
         var plan = loaded.Load();
         var reporter = new CurrentThreadProgressReporter();
         reporter.ProgressChanged += (_, progress) => { lock (messages) messages.Add(progress.StatusMessage); };
-        var context = new Context();
+        var context = new Context(settings);
         await plan.ExecuteAsync(context, context, new TestExecutionTraceWriter(), reporter, CancellationToken.None);
         var run = (TestCaseExecutionRun)plan.ExecutableElements[0].TestSpecificationExecutionRuns[0].TestCases[0].TestCaseExecutionRuns[0];
         return (plan, (TestStepExecution)run.TestSteps[0]);
@@ -88,6 +90,27 @@ public sealed class PythonJobTests : IDisposable
 
         Assert.Equal(TestExecutionState.Failed, step.State);
         Assert.Contains("measurement failed on purpose (exit code 2)", step.ActualResult);
+    }
+
+    [Fact]
+    public async Task Script_WritingMoreErrorOutputThanAPipeHolds_EndsAndFailsWithIt()
+    {
+        var script = Path.Combine(folder, "flood.py");
+        File.WriteAllText(script, "import sys\nsys.stderr.write('e' * 200000 + 'end')\nsys.exit(1)\n");
+
+        var (_, step) = await Run(script, Loader.GetPluginSettings()).WaitAsync(TimeSpan.FromSeconds(60));
+
+        Assert.Equal(TestExecutionState.Failed, step.State);
+        Assert.Contains("eend", step.ActualResult);
+    }
+
+    [Fact]
+    public async Task Plan_RunWithoutPythonPluginSettings_UsesTheInterpreterFound()
+    {
+        var (_, step) = await Run("python/measure.py", Array.Empty<IPluginSettings>(), "2");
+
+        Assert.Equal(TestExecutionState.Passed, step.State);
+        Assert.Contains("Measured 2 points up to 1.0 V", messages);
     }
 
     [Fact]
@@ -123,11 +146,11 @@ public sealed class PythonJobTests : IDisposable
         return File.ReadAllText(Path.Combine(folder, "result.xml"));
     }
 
-    /// <summary>Runs with the loader's plugin settings in examples/, the project folder the command line gives examples/python/*.etbtpl.</summary>
-    private sealed class Context : ITestExecutionContext, ISignalAwaiter
+    /// <summary>Runs with the given plugin settings in examples/, the project folder the command line gives examples/python/*.etbtpl.</summary>
+    private sealed class Context(IReadOnlyList<IPluginSettings> settings) : ITestExecutionContext, ISignalAwaiter
     {
         public string ProjectFolder { get; } = Path.Combine(AppContext.BaseDirectory, "../../../../../examples");
-        public IReadOnlyList<IPluginSettings> Settings => Loader.GetPluginSettings();
+        public IReadOnlyList<IPluginSettings> Settings => settings;
         public ISignalAwaiter GetAwaiter() => this;
         public Task Wait(CancellationToken cancellationToken) => Task.CompletedTask;
         public void RequestValues(string title, IEnumerable<IRequestableValue> valuesToRequest, CancellationToken cancellationToken) { }

@@ -319,9 +319,8 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
                 UseShellExecute = false,
             };
 
-            // pythonSetting is dereferenced here without a null check, so a context without Python
-            // plugin settings throws at this point.
-            if (!pythonSetting.ShowTerminal)
+            // Without Python plugin settings the terminal stays hidden.
+            if (pythonSetting == null || !pythonSetting.ShowTerminal)
             {
                 start.WindowStyle = ProcessWindowStyle.Hidden;
                 start.CreateNoWindow = true;
@@ -353,7 +352,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
                     PythonScriptExitCode exitCode;
                     using (Process exeProcess = Process.Start(start))
                     {
-                        StreamReader errorOutputReader = exeProcess.StandardError;
+                        Task<string> errorOutputTask = exeProcess.StandardError.ReadToEndAsync();
 
                         // Busy-waits until the script exits or the step is cancelled; either way
                         // the pipe readers are stopped next.
@@ -402,9 +401,9 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
                         // message.
                         string exitCodeString = typeof(PythonScriptExitCode).GetField(exitCode.ToString()).GetCustomAttribute<DisplayNameResourceAttribute>()?.LocalizedDisplayName();
                         string finalMessage = string.Format(Thread.CurrentThread.CurrentCulture, StringLUT.STEP_PythonScriptStep_ExecutionEndedWith, exitCodeString);
-                        // Standard error is read only after the process has ended or been killed,
-                        // and its text is appended to the final progress message.
-                        string errorContent = errorOutputReader.ReadToEnd();
+                        // Standard error is drained while the process runs, and its text is
+                        // appended to the final progress message.
+                        string errorContent = errorOutputTask.GetAwaiter().GetResult();
 
                         if (!string.IsNullOrWhiteSpace(errorContent))
                         {
