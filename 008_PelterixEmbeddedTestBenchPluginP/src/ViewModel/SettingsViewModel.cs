@@ -83,7 +83,10 @@ internal sealed class SettingsViewModel : INotifyPropertyChanged
         pythonPluginSettings.ShowTerminal = showExtraTerminal;
         // The SysVersion stored here is what GetStartingPythonSelectionComboBoxIndex matches on
         // the next load.
-        pythonPluginSettings.PythonVersion = currentPythonInstallations[selectedPythonInstallationIndex].SysVersion;
+        if (selectedPythonInstallationIndex >= 0 && selectedPythonInstallationIndex < currentPythonInstallations.Count)
+        {
+            pythonPluginSettings.PythonVersion = currentPythonInstallations[selectedPythonInstallationIndex].SysVersion;
+        }
     }
 
     private int GetStartingPythonSelectionComboBoxIndex(IPythonPluginSettings pythonPluginSettings)
