@@ -129,7 +129,17 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.HardwareTypes
             if (!this.comPort.IsOpen)
             {
                 Trace.TraceWarning("Open ComPort for Sample Hardware: " + this.comPort.PortName);
-                this.comPort.Open();
+                try
+                {
+                    this.comPort.Open();
+                }
+                catch
+                {
+                    // A port that failed to open is dropped so the next open uses the current ComPortName.
+                    this.comPort.Dispose();
+                    this.comPort = null;
+                    throw;
+                }
             }
         }
 
@@ -138,10 +148,14 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.HardwareTypes
         /// </summary>
         public void CloseComPort()
         {
-            if (this.comPort is not null && this.comPort.IsOpen)
+            if (this.comPort is not null)
             {
-                Trace.TraceWarning("Close ComPort for Sample Hardware: " + this.comPort.PortName);
-                this.comPort.Close();
+                if (this.comPort.IsOpen)
+                {
+                    Trace.TraceWarning("Close ComPort for Sample Hardware: " + this.comPort.PortName);
+                    this.comPort.Close();
+                }
+
                 // The port is disposed and cleared so that the next open builds a new instance
                 // using the current ComPortName.
                 this.comPort.Dispose();
