@@ -60,7 +60,7 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
         {
             if (!disposedValue)
             {
-                if (disposing)
+                if (disposing && !ReferenceEquals(SelectedImage, ImageSelectionValueDependencyProperty.DefaultMetadata.DefaultValue))
                 {
                     SelectedImage?.Dispose();
                 }
@@ -107,7 +107,14 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
                 return;
             }
 
-            SelectedImage = LoadBitmapFromFile(ofd.FileName);
+            try
+            {
+                SelectedImage = LoadBitmapFromFile(ofd.FileName);
+            }
+            catch (Exception ex) when (ex is ArgumentException or IOException or UnauthorizedAccessException)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void ClearImageButtonClicked(object sender, RoutedEventArgs e)
@@ -117,7 +124,10 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
             {
                 // The old bitmap is disposed before the property is cleared, because nothing else
                 // holds it afterwards.
-                SelectedImage.Dispose();
+                if (!ReferenceEquals(SelectedImage, ImageSelectionValueDependencyProperty.DefaultMetadata.DefaultValue))
+                {
+                    SelectedImage.Dispose();
+                }
                 SelectedImage = null;
             }
         }
