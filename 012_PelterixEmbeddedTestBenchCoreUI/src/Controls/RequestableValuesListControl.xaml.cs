@@ -65,6 +65,7 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
         public RequestableValuesListControl()
         {
             InitializeComponent();
+            SetCurrentValue(RequestableValuesDependencyProperty, new ObservableCollection<IRequestableValue>());
         }
 
         #endregion Constructors
@@ -232,7 +233,7 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
         private void CommandPaste_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // Pastes are appended at the end of the list, not at the selection.
-            copiedRequestableValues?.ForEach(RequestableValues.Add);
+            copiedRequestableValues?.ForEach(value => RequestableValues.Add(value.CreateDeepCopy()));
         }
 
         private void CommandDelete_CanExecute(object sender, CanExecuteRoutedEventArgs e)
