@@ -61,6 +61,7 @@ public sealed partial class ButtonValuesListControl
     public ButtonValuesListControl()
     {
         InitializeComponent();
+        SetCurrentValue(ButtonsValuesDependencyProperty, new ObservableCollection<ISelectableValue>());
     }
 
     #endregion Construction
@@ -126,9 +127,8 @@ public sealed partial class ButtonValuesListControl
 
     private void CommandPaste_Executed(object sender, ExecutedRoutedEventArgs e)
     {
-        // The same copies are added on every paste, so pasting twice adds the same instances
-        // twice.
-        copiedSelectableValues?.ForEach(SelectableValues.Add);
+        // Fresh copies are added on every paste, so pasting twice adds distinct instances.
+        copiedSelectableValues?.ForEach(value => SelectableValues.Add(value.CreateDeepCopy()));
     }
 
     private void CommandDelete_CanExecute(object sender, CanExecuteRoutedEventArgs e)
