@@ -333,9 +333,10 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
                 {
                     if (e.FileName != null)
                     {
-                        var assemblyName = e.FileName.Substring(
-                            0,
-                            e.FileName.IndexOf(",", StringComparison.OrdinalIgnoreCase));
+                        var commaIndex = e.FileName.IndexOf(",", StringComparison.OrdinalIgnoreCase);
+                        var assemblyName = commaIndex < 0
+                            ? e.FileName
+                            : e.FileName.Substring(0, commaIndex);
                         MessageBox.Show(
                             string.Format(
                                 CultureInfo.InvariantCulture,
