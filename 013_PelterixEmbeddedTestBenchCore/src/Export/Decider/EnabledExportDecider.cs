@@ -38,15 +38,17 @@ internal sealed class EnabledExportDecider : IExportElementDecider
     }
 
     /// <summary>
-    /// Only specification, case and step executions are routed here. Run objects fall to the
-    /// default arm and throw, even though a specification-run overload exists below.
+    /// Specification and case runs and specification, case and step executions are routed here.
+    /// Other objects fall to the default arm and throw.
     /// </summary>
     public bool ShouldBeExported(ITestExecutable testExecutable)
     {
         var result = testExecutable switch
         {
+            ITestSpecificationExecutionRun testSpecificationExecutionRun => ShouldBeExported(testSpecificationExecutionRun),
             ITestSpecificationExecution testSpecificationExecution => ShouldBeExported(testSpecificationExecution),
             ITestCaseExecution testCaseExecution => ShouldBeExported(testCaseExecution),
+            ITestCaseExecutionRun testCaseExecutionRun => ShouldBeExported(testCaseExecutionRun.TestCaseExecution),
             ITestStepExecution testStepExecution => ShouldBeExported(testStepExecution),
 
             _ => throw new NotImplementedException()
