@@ -202,14 +202,14 @@ public class SimpleExporter : IExporter
                         .FirstOrDefault(x => x.Key == Enums.ExportParameterKey.XsdFileName)
                         .Value;
                     ArgumentException.ThrowIfNullOrEmpty(xsdFileName, "scheme file");
+                    xsdFileName = Path.Combine(exportFilePath, xsdFileName);
                     if (!File.Exists(xmlFileFullName))
                     {
                         throw new FileNotFoundException("File not found", xmlFileFullName);
                     }
 
-                    // The XSD file name is checked as given and is not combined with
-                    // exportFilePath. A relative name is resolved against the current directory,
-                    // not the export folder.
+                    // The XSD file name is combined with exportFilePath. A relative name is
+                    // resolved against the export folder; a full path is used as given.
                     if (!File.Exists(xsdFileName))
                     {
                         throw new FileNotFoundException("File not found", xsdFileName);
