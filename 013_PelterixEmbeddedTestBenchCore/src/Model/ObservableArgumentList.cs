@@ -98,7 +98,13 @@ namespace Pelterix.EmbeddedTestBench.Core.Model
 				{
 					throw new ArgumentOutOfRangeException(nameof(index), index, ExceptionMessages.IndexGreaterThanCount);
 				}
+				SingleArgumentWrapper oldItem = internalList[index];
+				oldItem.PropertyChanged -= OnPropertyChanged;
+				value.Index = index + 1;
+				value.PropertyChanged += OnPropertyChanged;
 				internalList[index] = value;
+				SetDirty();
+				RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldItem, index));
 			}
 		}
 
@@ -394,7 +400,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model
 			item.PropertyChanged += OnPropertyChanged;
 
 			SetDirty();
-			RaiseCollectionChangedDueToAdd(item);
+			RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
 		}
 
 
