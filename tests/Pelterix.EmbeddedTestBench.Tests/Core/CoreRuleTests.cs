@@ -3,6 +3,7 @@ using Pelterix.EmbeddedTestBench.Core.Enums.Enums;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Hardwares.Types;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests;
 using Pelterix.EmbeddedTestBench.Core.Interfaces.Tests.Types;
+using Pelterix.EmbeddedTestBench.Core.Model.Keys;
 using Pelterix.EmbeddedTestBench.Core.Model.Plugin;
 using Pelterix.EmbeddedTestBench.Core.Model.SelectableValues;
 using Pelterix.EmbeddedTestBench.Core.Model.Tests;
@@ -92,6 +93,22 @@ public sealed class CoreRuleTests
         Assert.Equal(new[] { "On" }, execution.TestSpecification.TestCases.Select(c => c.DisplayName));
         Assert.Equal(2, project.TestSpecifications.Count);
         Assert.Equal(2, mixed.TestCases.Count);
+    }
+
+    [Fact]
+    public void AddAsCopy_KeysAddedToTheCopiedCaseOrStep_StayOffTheOriginal()
+    {
+        var specification = new TestProject("P").TestSpecificationsAdd();
+        var original = specification.AddNewTestCase("C");
+        var step = original.AddNewTestStep("S");
+        specification.AddAsCopy(original);
+        original.AddAsCopy(step);
+
+        specification.TestCases[1].SelectedKeys.Add(new Key());
+        original.TestSteps[1].SelectedKeys.Add(new Key());
+
+        Assert.Empty(original.SelectedKeys);
+        Assert.Empty(step.SelectedKeys);
     }
 }
 

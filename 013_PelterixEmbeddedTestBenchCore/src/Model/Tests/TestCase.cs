@@ -372,9 +372,9 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             this.notificationCollection = new NotificationCollection<ITestStep>(formerTestCase.TestSteps.Select(
                                                                  testStep => (testStep as ICompositeDeepCopyable<ITestStep, ITestCase>).CreateDeepCopy(this)));
 
-            // The key collection instance is shared with the former case and not copied. A change
-            // to one case's SelectedKeys collection shows up in the other.
-            selectedKeys = formerTestCase.selectedKeys;
+            // The key collection is copied, so a change to one case's SelectedKeys collection does
+            // not show up in the other. The key instances themselves are shared.
+            selectedKeys = formerTestCase.selectedKeys == null ? null : new ObservableCollection<IKey>(formerTestCase.selectedKeys);
             // The stop flag and the lock state are runtime state and start fresh on a copy.
             stopRepeating = false;
         }
