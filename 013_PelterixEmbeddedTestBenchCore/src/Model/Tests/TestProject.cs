@@ -278,6 +278,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             }
 
             Version = testProject.Version;
+            exportSettings = testProject.exportSettings;
             
             notificationCollectionKey = new ObservableCollection<IKey>(testProject.notificationCollectionKey.Select(key => key.CreateDeepCopy()));
             notificationCollectionKeyTypes = new ObservableCollection<IKeyType>(testProject.notificationCollectionKeyTypes.Select(kt => kt.CreateDeepCopy()));
