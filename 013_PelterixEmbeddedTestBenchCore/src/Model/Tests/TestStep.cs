@@ -239,9 +239,9 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             // The step type is copied with this new step as its parent, so the copy does not point
             // back to the former step.
             stepTypeObject = formerTestStep.stepTypeObject.CreateDeepCopy(this);
-            // The collection instance is shared with the former step, not duplicated, so adding or
-            // removing a key on either step is visible on both.
-            selectedKeys = formerTestStep.selectedKeys;
+            // The collection instance is duplicated, so adding or removing a key on either step
+            // does not affect the other. The keys themselves are shared.
+            selectedKeys = formerTestStep.selectedKeys == null ? null : new ObservableCollection<IKey>(formerTestStep.selectedKeys);
             openDetailWindowOnExecution = formerTestStep.openDetailWindowOnExecution;
         }
 
