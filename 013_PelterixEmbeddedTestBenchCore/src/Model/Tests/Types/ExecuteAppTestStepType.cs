@@ -149,7 +149,7 @@ public sealed class ExecuteAppTestStepType : TestStepTypeBase
 
 			progress.Report(new TestExecutionProgress(1, TestExecutionState.Passed, StringLUT.Success));
 		}
-		catch (System.IO.FileNotFoundException ex)
+		catch (Exception ex) when (ex is System.IO.FileNotFoundException or System.ComponentModel.Win32Exception)
 		{
 			progress.Report(new TestExecutionProgress(1, TestExecutionState.Failed, ex.Message));
 		}
