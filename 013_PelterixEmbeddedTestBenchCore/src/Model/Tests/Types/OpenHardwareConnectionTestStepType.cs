@@ -54,11 +54,16 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 	/// <param name="testStep">The parent test step.</param>
 	public OpenHardwareConnectionTestStepType([NotNull]ITestStep testStep) : base(testStep)
 	{
-		// Null-conditional access can give null here, and the foreach and the event subscription
-		// that follow would then throw.
+		// Null-conditional access can give null here when the step is not yet attached to a
+		// project; the list then stays empty.
 		var taList = testStep.TestCase?.TestSpecification?.TestProject?.Hardwares;
 
 		hardwareList = new ObservableHardwareList();
+		if (taList == null)
+		{
+			return;
+		}
+
 		foreach (var hardware in taList)
 		{
 			AddToList(hardware);
