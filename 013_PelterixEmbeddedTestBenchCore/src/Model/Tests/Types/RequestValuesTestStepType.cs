@@ -76,6 +76,10 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             // The caller's sequence is copied into a collection this instance owns, so later
             // changes to the source do not reach this step.
             this.requestableValueCollection = new ObservableCollection<IRequestableValue>(collection);
+            foreach (var item in this.requestableValueCollection)
+            {
+                ((INotifyPropertyChanged)item).PropertyChanged += this.RequestValuePropertyChanged;
+            }
             // Any add, remove or replace in the collection re-wires child listeners and marks the
             // step dirty.
             this.requestableValueCollection.CollectionChanged += this.RequestValueCollectionChanged;
@@ -230,9 +234,13 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
         [RequiresUnreferencedCode("Needed for the DataContractSerializer to set up the collection changed event handler.")]
         private void OnDeserialized(StreamingContext context)
         {
-            // DataContractSerializer does not run the constructors, so the collection handler has
-            // to be attached again after deserialization.
+            // DataContractSerializer does not run the constructors, so the collection and value
+            // handlers have to be attached again after deserialization.
             this.requestableValueCollection.CollectionChanged += this.RequestValueCollectionChanged!;
+            foreach (var item in this.requestableValueCollection)
+            {
+                ((INotifyPropertyChanged)item).PropertyChanged += this.RequestValuePropertyChanged;
+            }
         }
 
         /// <inheritdoc/>
