@@ -108,6 +108,10 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             // The source sequence is copied so this instance owns the collection it listens to.
             this.selectableValueCollection = new ObservableCollection<ISelectableValue>(collection);
             this.selectedImage = image;
+            foreach (var item in this.selectableValueCollection)
+            {
+                ((INotifyPropertyChanged)item).PropertyChanged += this.SelectableValuePropertyChanged;
+            }
             this.selectableValueCollection.CollectionChanged += this.SelectableValueCollectionChanged;
         }
 
@@ -221,9 +225,13 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
         [RequiresUnreferencedCode("Needed for the DataContractSerializer to set up the collection changed event handler.")]
         private void OnDeserialized(StreamingContext context)
         {
-            // Deserialization skips the constructors, so the collection handler is attached again
-            // here.
+            // Deserialization skips the constructors, so the collection and value handlers are
+            // attached again here.
             this.selectableValueCollection.CollectionChanged += this.SelectableValueCollectionChanged!;
+            foreach (var item in this.selectableValueCollection)
+            {
+                ((INotifyPropertyChanged)item).PropertyChanged += this.SelectableValuePropertyChanged;
+            }
         }
 
         /// <inheritdoc/>
