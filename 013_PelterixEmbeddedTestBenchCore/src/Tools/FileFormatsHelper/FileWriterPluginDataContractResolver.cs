@@ -162,6 +162,15 @@ internal sealed class FileWriterPluginDataContractResolver : DataContractResolve
     /// <returns>The core type.</returns>
     private static Type ResolveCoreType(string fullTypeName)
     {
+        foreach (Assembly assembly in coreTypeAssemblies)
+        {
+            Type? foundType = assembly.GetType(fullTypeName, throwOnError: false, ignoreCase: true);
+            if (foundType is not null)
+            {
+                return foundType;
+            }
+        }
+
         return coreAssembly.GetType(fullTypeName, throwOnError: true, ignoreCase: true)!;
     }
 
