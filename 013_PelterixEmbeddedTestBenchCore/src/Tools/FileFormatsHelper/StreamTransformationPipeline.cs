@@ -178,6 +178,8 @@ internal sealed class StreamTransformationPipeline : IDisposable
             else
             {
                 currentOutput = intermediateStreams[i];
+                currentOutput.SetLength(0);
+                currentOutput.Seek(0, SeekOrigin.Begin);
             }
 
             // The pipeline never disposes the caller's input or output; only the intermediate
