@@ -34,10 +34,9 @@ public sealed class PythonDetailDataContractTypeProvider : IAdditionalDataContra
     /// </summary>
     public PythonDetailDataContractTypeProvider()
     {
-        // GetCallingAssembly returns the assembly that invoked the constructor, and SourcePlugin
-        // uses that assembly to resolve the plugin. The result depends on who creates this
-        // provider.
-        this.containingAssembly = Assembly.GetCallingAssembly();
+        // The assembly that defines this provider, regardless of where the provider is created;
+        // SourcePlugin uses it to resolve the plugin.
+        this.containingAssembly = typeof(PythonDetailDataContractTypeProvider).Assembly;
     }
 
     /// <inheritdoc/>
