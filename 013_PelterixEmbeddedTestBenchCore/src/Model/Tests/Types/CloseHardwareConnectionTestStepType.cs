@@ -61,9 +61,13 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
         public CloseHardwareConnectionTestStepType([DisallowNull] ITestStep testStep) : base(testStep)
         {
             // The list is taken from the project that owns the parent test step, through its test
-            // case and specification.
+            // case and specification. A step not yet attached to a project gets an empty list.
             var initialHardware = testStep.TestCase?.TestSpecification?.TestProject?.Hardwares;
             hardwareList = new ObservableHardwareList();
+            if (initialHardware == null)
+            {
+                return;
+            }
 
             //Fill the HardwarList
             foreach (var hw in initialHardware)
