@@ -18,7 +18,7 @@ public sealed class PluginUiFolderTests
         var testBin = new DirectoryInfo(AppContext.BaseDirectory); // tests/<project>/bin/<Configuration>/net10.0/
         var root = testBin.Parent!.Parent!.Parent!.Parent!.Parent!.FullName;
 
-        foreach (var program in new[] { "002_PelterixEmbeddedTestBenchClient", "011_ETB" })
+        foreach (var program in new[] { "Pelterix.EmbeddedTestBench.Client", "Pelterix.EmbeddedTestBench.TestRunner" })
         foreach (var name in new[] { "Digistant", "KeySight", "Python", "SamplePlugin" })
         {
             var folder = Path.Combine(root, program, "bin", testBin.Parent.Name, "net10.0-windows", "Plugins", name);
