@@ -34,8 +34,7 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
 
         private static MarkdownPipeline BuildPipeline()
         {
-            var pipeline = new MarkdownPipelineBuilder().UseSupportedExtensions().Build();
-            return pipeline;
+            return new MarkdownPipelineBuilder().UseSupportedExtensions().Build();
         }
 
         private void OpenHelpFile(string file = "Main.md")

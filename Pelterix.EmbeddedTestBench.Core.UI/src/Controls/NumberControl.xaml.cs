@@ -33,7 +33,7 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
         /// </summary>
         public object EditValue
         {
-            get { return (object)GetValue(EditValueDependencyProperty); }
+            get { return GetValue(EditValueDependencyProperty); }
             set { SetValue(EditValueDependencyProperty, value); }
         }
 

@@ -384,7 +384,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
     private IReadOnlyCollection<ITestStepTypeUiProvider> CreateTestStepTypeUiProvidersFromPlugins()
     {
         var testStepTypeUiProviders = new List<ITestStepTypeUiProvider>(
-            this.loadedUiPlugins.Values.Cast<IUiPlugin>()
+            this.loadedUiPlugins.Values
                 .Select(uiPlugin => new
                 {
                     uiPlugin,
@@ -397,7 +397,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
 
     private IReadOnlyCollection<ITestStepTypeProvider> CreateTestStepTypeProvidersFromPlugins()
     {
-        var testStepTypeProviders = this.loadedPlugins.Values.Cast<IPlugin>()
+        var testStepTypeProviders = this.loadedPlugins.Values
             .Select(plugin => new
             {
                 plugin,
@@ -419,7 +419,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
     private IReadOnlyCollection<IHardwareTypeProvider> CreateHardwareTypeProvidersFromPlugin()
     {
         var hardwareTypeProviderFromPlugin = new List<IHardwareTypeProvider>(
-            this.LoadedPlugins.Cast<IPlugin>()
+            this.LoadedPlugins
                 .Select(plugin => new
                 {
                     plugin,
@@ -434,7 +434,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
     private IReadOnlyCollection<IAdditionalDataContractTypeProvider> CreateAdditionalTypeProvidersFromPlugin()
     {
         var additionalTypeProvidersFromPlugin = new List<IAdditionalDataContractTypeProvider>(
-            this.LoadedPlugins.Cast<IPlugin>()
+            this.LoadedPlugins
                 .Select(plugin => new
                 {
                     plugin,
@@ -472,8 +472,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
             return plugin;
         }
 
-        string message = ExceptionMessages.AssemblyNotLoaded;
-        throw new ArgumentException(message, nameof(assembly));
+        throw new ArgumentException(ExceptionMessages.AssemblyNotLoaded, nameof(assembly));
     }
 
     /// <inheritdoc />
@@ -489,8 +488,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
             return uiPlugin;
         }
 
-        string message = ExceptionMessages.AssemblyNotLoaded;
-        throw new ArgumentException(message, nameof(assembly));
+        throw new ArgumentException(ExceptionMessages.AssemblyNotLoaded, nameof(assembly));
     }
 
     /// <inheritdoc />
@@ -541,7 +539,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
             new CoreDetailedResultsGuidResolver(),
         };
 
-        var resultsGuidResolver = this.LoadedUiPlugins.Cast<IUiPlugin>()
+        var resultsGuidResolver = this.LoadedUiPlugins
             .Select(plugin => new
             {
                 plugin,
@@ -565,7 +563,7 @@ internal sealed class UiPluginLoader : IInternalLoadedUiPluginsManager
             additionalSurrogates ?? new PrimitiveSurrogateProvider(),
         };
 
-        var surrogateProviders = this.LoadedPlugins.Cast<IPlugin>()
+        var surrogateProviders = this.LoadedPlugins
             .Select(plugin => new
             {
                 plugin,

@@ -16,7 +16,7 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls.SelectableValues;
 /// <summary>
 /// Interaction logic for ButtonValuesListControl.xaml
 /// </summary>
-[PropertyEditor("{629e9413-2df8-4b73-aec6-d59332fcf97d}")]
+[PropertyEditor(CoreEditorGuids.SelectableButtonEditor)]
 [PropertyEditor(CoreEditorGuids.SelectableValueCheckboxListEditor)]
 [PropertyEditor(CoreEditorGuids.SelectableRadiobuttonEditor)]
 public sealed partial class ButtonValuesListControl

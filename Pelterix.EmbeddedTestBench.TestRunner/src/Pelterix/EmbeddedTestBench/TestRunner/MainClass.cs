@@ -66,8 +66,7 @@
       			{
       				// Returns when this window closes, per ShutdownMode; the value becomes the
       				// process exit code.
-      				int errorlevel = app.Run(window);
-      				return errorlevel;
+      				return app.Run(window);
       			}
       		}
       	}
