@@ -35,7 +35,7 @@ namespace Pelterix.EmbeddedTestBench.Client.Ui
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            var duplicatedKeys = vm.KeyListVM.GetListOfDuplicatedKeyIdentifers();
+            var duplicatedKeys = vm.KeyListVM.GetListOfDuplicatedKeyIdentifiers();
             // The dialog only appears when duplicates exist; answering No cancels the close, while
             // Yes or an empty list lets the window close with duplicates left in place.
             if (duplicatedKeys.Count > 0 && MessageBox.Show(

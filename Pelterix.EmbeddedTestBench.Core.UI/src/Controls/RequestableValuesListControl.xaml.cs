@@ -144,33 +144,33 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
                 {
                     // Tag is bound to the list item, so rv is the value shown in that row. Each
                     // value type opens its own settings window, owned by the main window.
-                    case BasicRequestableValue srv:
-                        var setvm = new EditRequestableValueSettingsViewModel<string>((BasicRequestableValue)rv);
+                    case BasicRequestableValue basicValue:
+                        var stringViewModel = new EditRequestableValueSettingsViewModel<string>(basicValue);
 
-                        using (var setw = new EditRequestableStringValueSettingsWindow(Application.Current.MainWindow, setvm))
+                        using (var stringWindow = new EditRequestableStringValueSettingsWindow(Application.Current.MainWindow, stringViewModel))
                         {
-                            setw.ShowDialog();
+                            stringWindow.ShowDialog();
                         }
                         break;
-                    case IntegerRequestableValue irv:
-                        var eirvvm = new EditRequestableIntegerValueSettingsViewModel(irv);
-                        using (var eirvw = new EditRequestableIntegerValueSettingsWindow(Application.Current.MainWindow, eirvvm))
+                    case IntegerRequestableValue integerValue:
+                        var integerViewModel = new EditRequestableIntegerValueSettingsViewModel(integerValue);
+                        using (var integerWindow = new EditRequestableIntegerValueSettingsWindow(Application.Current.MainWindow, integerViewModel))
                         {
-                            eirvw.ShowDialog();
+                            integerWindow.ShowDialog();
                         }
                         break;
-                    case DoubleRequestableValue drv:
-                        var edrvvm = new EditRequestableDoubleValueSettingsViewModel(drv);
-                        using (var edrvw = new EditRequestableDoubleValueSettingsWindow(Application.Current.MainWindow, edrvvm))
+                    case DoubleRequestableValue doubleValue:
+                        var doubleViewModel = new EditRequestableDoubleValueSettingsViewModel(doubleValue);
+                        using (var doubleWindow = new EditRequestableDoubleValueSettingsWindow(Application.Current.MainWindow, doubleViewModel))
                         {
-                            edrvw.ShowDialog();
+                            doubleWindow.ShowDialog();
                         }
                         break;
-                    case Model.RequestableValues.DateTimeRequestableValue drv:
-                        var eDaTdrvvm = new EditRequestableDateTimeValueSettingsViewModel(drv);
-                        using (var eDaTdrvw = new EditRequestableDateTimeValueSettingsWindow(Application.Current.MainWindow, eDaTdrvvm))
+                    case Model.RequestableValues.DateTimeRequestableValue dateTimeValue:
+                        var dateTimeViewModel = new EditRequestableDateTimeValueSettingsViewModel(dateTimeValue);
+                        using (var dateTimeWindow = new EditRequestableDateTimeValueSettingsWindow(Application.Current.MainWindow, dateTimeViewModel))
                         {
-                            eDaTdrvw.ShowDialog();
+                            dateTimeWindow.ShowDialog();
                         }
                         break;
                     default:
@@ -252,14 +252,9 @@ namespace Pelterix.EmbeddedTestBench.Core.UI.Controls
         /// </summary>
         protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
         {
-            bool newValue;
-            if (e.NewValue is bool newValueBool)
+            if (e.NewValue is bool isFocusWithin && !isFocusWithin)
             {
-                newValue = newValueBool;
-                if (!newValue)
-                {
-                    mainValuesListView.UnselectAll();
-                }
+                mainValuesListView.UnselectAll();
             }
 
             base.OnIsKeyboardFocusWithinChanged(e);

@@ -84,7 +84,7 @@ public sealed class KeyListControlViewModel : ModelBase
     /// <summary>
     /// The identifiers that more than one key uses (empty identifiers are not counted).
     /// </summary>
-    internal IList<string> GetListOfDuplicatedKeyIdentifers() => Keys
+    internal IList<string> GetListOfDuplicatedKeyIdentifiers() => Keys
         .Where(key => !string.IsNullOrWhiteSpace(key.Identifier))
         .GroupBy(key => key.Identifier)
         .Where(group => group.Count() > 1)

@@ -131,7 +131,7 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
     {
         // The save dialog filter and extension follow the current format; any other format gets an
         // empty filter and extension.
-        var filter = viewModel.ExportFileFormat switch
+        var fileType = viewModel.ExportFileFormat switch
         {
             ExportFormat.Pdf => (filter: EditorText.FastReportExportWindowGeneralPdfFilter,
                                  fileExtension: ".pdf"),
@@ -140,7 +140,7 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
             _ => (filter: string.Empty, fileExtension: string.Empty),
         };
 
-        if (DisplaySaveFileDialogForExportFile(out var result, filter.filter, filter.fileExtension))
+        if (DisplaySaveFileDialogForExportFile(out var result, fileType.filter, fileType.fileExtension))
         {
             viewModel.ExportFilePath = result;
         }
@@ -172,7 +172,7 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
         viewModel.SetSelectedToAllElements(true);
     }
 
-    private void OnDeselctAllButtonClick(object sender, RoutedEventArgs e)
+    private void OnDeselectAllButtonClick(object sender, RoutedEventArgs e)
     {
         viewModel.SetSelectedToAllElements(false);
     }
@@ -243,10 +243,10 @@ internal sealed partial class FastReportTestPlanExportWindow : Window, IDisposab
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);
         }
-        catch (InvalidOperationException ioEx)
+        catch (InvalidOperationException invalidOperationException)
         {
             MessageBox.Show(this,
-                            ioEx.Message,
+                            invalidOperationException.Message,
                             EditorText.FastReportExportWindowGeneralCannotExportTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);

@@ -132,7 +132,7 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
     {
         // The save dialog filter and extension follow the current format; any other format gets an
         // empty filter and extension.
-        var filter = viewModel.ExportFileFormat switch
+        var fileType = viewModel.ExportFileFormat switch
         {
             ExportFormat.Pdf => (filter: EditorText.FastReportExportWindowGeneralPdfFilter,
                                  fileExtension: ".pdf"),
@@ -141,7 +141,7 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
             _ => (filter: string.Empty, fileExtension: string.Empty),
         };
 
-        if (DisplaySaveFileDialogForExportFile(out var result, filter.filter, filter.fileExtension))
+        if (DisplaySaveFileDialogForExportFile(out var result, fileType.filter, fileType.fileExtension))
         {
             viewModel.ExportFilePath = result;
         }
@@ -173,7 +173,7 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
         viewModel.SetSelectedToAllElements(true);
     }
 
-    private void OnDeselctAllButtonClick(object sender, RoutedEventArgs e)
+    private void OnDeselectAllButtonClick(object sender, RoutedEventArgs e)
     {
         viewModel.SetSelectedToAllElements(false);
     }
@@ -244,10 +244,10 @@ internal sealed partial class FastReportTestProjectExportWindow : Window, IDispo
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);
         }
-        catch (InvalidOperationException ioEx)
+        catch (InvalidOperationException invalidOperationException)
         {
             MessageBox.Show(this,
-                            ioEx.Message,
+                            invalidOperationException.Message,
                             EditorText.FastReportExportWindowGeneralCannotExportTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);

@@ -134,15 +134,15 @@ internal sealed class CoreTestStepTypeUiProvider : ITestStepTypeUiProvider
 
         // A missing type gives a default tuple whose metadata is null, which the check below
         // detects.
-        ITestStepTypeMetadata? maybewurst = cache.Values.FirstOrDefault(t => t.TestStepType == type).TestStepTypeUi;
+        ITestStepTypeMetadata? metadata = cache.Values.FirstOrDefault(t => t.TestStepType == type).TestStepTypeUi;
 
-        if(maybewurst is null)
+        if(metadata is null)
         {
             resolvedKey = Guid.Empty;
             return false;
         }
 
-        resolvedKey = maybewurst.ID;
+        resolvedKey = metadata.ID;
         return true;
     }
 

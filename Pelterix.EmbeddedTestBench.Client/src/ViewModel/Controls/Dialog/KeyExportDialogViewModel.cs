@@ -57,10 +57,10 @@ public sealed class KeyExportDialogViewModel : ModelBase
     /// <summary>
     /// Initializes a new instance of the <see cref="KeyExportDialogViewModel"/> class.
     /// </summary>
-    /// <param name="k"></param>
-    public KeyExportDialogViewModel(IList<IKey> k)
+    /// <param name="keys"></param>
+    public KeyExportDialogViewModel(IList<IKey> keys)
     {
-        keys = k;
+        this.keys = keys;
         relevantKeyPropertiesNames = new ObservableCollection<IKeyPropertyWithNames>();
         foreach (IKeyPropertyWithNames csvColumn in Key.GetCsvRelevantProperties())
         {
