@@ -47,8 +47,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.UI
 
 			// Version comes from this UI assembly. DisplayName and Vendor come from the model
 			// plugin instead.
-			Assembly sa = Assembly.GetExecutingAssembly();
-			Version = sa.GetName().Version;
+			Version = Assembly.GetExecutingAssembly().GetName().Version;
 			Icon = ImageLUT.Digistant;
 		}
 

@@ -56,8 +56,7 @@ public sealed class PythonUiPlugin : UiPluginBase
         basePlugin = new PythonPlugin();
         // The version and the menu, editor and type providers use this UI assembly, while
         // pythonAssembly is the assembly of PythonPlugin.
-        Assembly Assembly = Assembly.GetExecutingAssembly();
-        Version = Assembly.GetName().Version;
+        Version = Assembly.GetExecutingAssembly().GetName().Version;
         // Read once here, so a later change of Images.Culture does not change the icon this plugin
         // reports.
         Icon = Images.PythonLogo;

@@ -19,23 +19,23 @@ internal sealed class UiSettings : ApplicationSettingsBase, ISamplePluginPluginS
     {
         // The cast cannot fail for a value read from the default "0", which the settings provider
         // converts to Int32 from the property type.
-        get { return (Int32)((SettingsBase)this)["SamplePluginSettingNumber"]; }
-        set { ((SettingsBase)this)["SamplePluginSettingNumber"] = value; }
+        get { return (Int32)this["SamplePluginSettingNumber"]; }
+        set { this["SamplePluginSettingNumber"] = value; }
     }
 
     [UserScopedSetting]
     [DefaultSettingValue("true")]
     public Boolean SamplePluginSettingBool
     {
-        get { return (Boolean)((SettingsBase)this)["SamplePluginSettingBool"]; }
-        set { ((SettingsBase)this)["SamplePluginSettingBool"] = value; }
+        get { return (Boolean)this["SamplePluginSettingBool"]; }
+        set { this["SamplePluginSettingBool"] = value; }
     }
 
     [UserScopedSetting]
     [DefaultSettingValue("this is a string")]
     public String SamplePluginSettingString
     {
-        get { return (String)((SettingsBase)this)["SamplePluginSettingString"]; }
-        set { ((SettingsBase)this)["SamplePluginSettingString"] = value; }
+        get { return (String)this["SamplePluginSettingString"]; }
+        set { this["SamplePluginSettingString"] = value; }
     }
 }

@@ -164,7 +164,7 @@ public sealed class DigistantTransmissionTestStepType : TestStepTypeBase
 
         // Properties:
         exporter.CreateStepPropertyKeyValueCaptionEntries(nameof(IDigistantTestStepType.DigistantHardware), StringLUT.PropertyDigistantHardware, DigistantHardware?.HardwareContainer?.DisplayName ?? string.Empty, cancellationToken);
-        ((IXmlExportable?) digistantTransmissionSetting)?.WriteToXml(decider, parameters, exporter, cancellationToken);
+        digistantTransmissionSetting?.WriteToXml(decider, parameters, exporter, cancellationToken);
     }
 
     public override string GetTestStepTypeName() => StringLUT.DigistantTransmissionStep_DisplayName;

@@ -113,8 +113,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
             GraphPlotModel.Legends.Clear();
             GraphPlotModel.Series.Clear();
 
-            IReadOnlyList<ColumnHeader> headers = e.Headers;
-            CreateLineSeries( headers );
+            CreateLineSeries( e.Headers );
             CreateGraphLegend();
 
             GraphPlotModel.InvalidatePlot( true ); // necessary to update graph 

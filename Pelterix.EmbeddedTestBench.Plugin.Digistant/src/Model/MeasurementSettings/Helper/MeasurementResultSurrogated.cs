@@ -86,7 +86,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.
 
                 // The value string carries its unit abbreviation, which Quantity.Parse needs to
                 // rebuild the unit as well as the number.
-                var quantity = (IQuantity)Quantity.Parse(CultureInfo.InvariantCulture, quantityType, quantityValue);
+                var quantity = Quantity.Parse(CultureInfo.InvariantCulture, quantityType, quantityValue);
 
                 // The generic response type is closed over the resolved quantity type at run time,
                 // since the type argument is known only from the stored name.

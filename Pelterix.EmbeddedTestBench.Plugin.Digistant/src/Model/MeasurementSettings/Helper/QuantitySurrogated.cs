@@ -74,9 +74,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.
                 // InvalidDataContractException.
                 Type quantityType = unitsNetAssembly.ExportedTypes.First(
                     type => string.Equals(type.Name, quantityName, StringComparison.OrdinalIgnoreCase));
-                var quantity = (IQuantity)Quantity.Parse(CultureInfo.InvariantCulture, quantityType, quantityValue);
-
-                return quantity;
+                return Quantity.Parse(CultureInfo.InvariantCulture, quantityType, quantityValue);
             }
             catch (Exception e)
             {
