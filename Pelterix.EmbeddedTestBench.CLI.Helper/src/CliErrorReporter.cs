@@ -9,11 +9,11 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper;
 /// <summary>
 /// Reports errors on the standard error stream of the console.
 /// </summary>
-internal sealed class ClIErrorReporter : IErrorReporter
+internal sealed class CliErrorReporter : IErrorReporter
 {
     private readonly IConsole console;
 
-    public ClIErrorReporter(IConsole console)
+    public CliErrorReporter(IConsole console)
     {
         this.console = console ?? throw new ArgumentNullException(nameof(console));
     }

@@ -6,7 +6,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant;
 /// Temporary extensions for UnitsNet classes that introduce AlmostEquals()
 /// since the default Equals() does not work as expected. 
 /// </summary>
-public static class UnitNetExtensions
+public static class UnitsNetExtensions
 {
     /// <summary>
     /// Checks whether temperature1 is approximately equal to another temperature with precision of 1%.

@@ -22,7 +22,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight
         {
             get
             {
-                return assemblyTileAttribute.Title;
+                return assemblyTitleAttribute.Title;
             }
         }
 
@@ -58,7 +58,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight
         /// </summary>
         private readonly Guid identifier = new Guid("{f3a6308b-16aa-4631-be96-49c7d067320e}");
         private readonly Assembly thisAssembly;
-        private readonly AssemblyTitleAttribute assemblyTileAttribute;
+        private readonly AssemblyTitleAttribute assemblyTitleAttribute;
         private readonly AssemblyCompanyAttribute assemblyCompanyAttribute;
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight
 
             // GetCustomAttribute returns null when the assembly has no such attribute, and
             // DisplayName would then throw on access.
-            this.assemblyTileAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
+            this.assemblyTitleAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
             this.assemblyCompanyAttribute = thisAssembly.GetCustomAttribute<AssemblyCompanyAttribute>();
 
             // The null-forgiving operator assumes the executing assembly's name always carries a

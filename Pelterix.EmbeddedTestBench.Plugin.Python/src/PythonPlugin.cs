@@ -20,18 +20,18 @@ public sealed class PythonPlugin : PluginBase
     public PythonPlugin()
     {
         thisAssembly = Assembly.GetExecutingAssembly();
-        assemblyTileAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
+        assemblyTitleAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
         assemblyCompanyAttribute = thisAssembly.GetCustomAttribute<AssemblyCompanyAttribute>();
         Version = thisAssembly.GetName().Version;
     }
 
     private readonly Assembly thisAssembly;
 
-    private readonly AssemblyTitleAttribute assemblyTileAttribute;
+    private readonly AssemblyTitleAttribute assemblyTitleAttribute;
 
     private readonly AssemblyCompanyAttribute assemblyCompanyAttribute;
 
-    public override string DisplayName => assemblyTileAttribute.Title;
+    public override string DisplayName => assemblyTitleAttribute.Title;
 
     public override string Vendor => assemblyCompanyAttribute.Company;
 

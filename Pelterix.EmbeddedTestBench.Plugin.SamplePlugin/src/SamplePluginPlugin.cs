@@ -15,7 +15,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin
         /// different one.
         /// </summary>
         private readonly Guid identifier = new("{592a14d9-fe84-4c16-93ea-d9c622efc561}");
-        private readonly AssemblyTitleAttribute assemblyTileAttribute;
+        private readonly AssemblyTitleAttribute assemblyTitleAttribute;
         private readonly AssemblyCompanyAttribute assemblyCompanyAttribute;
         private readonly Assembly thisAssembly;
 
@@ -27,13 +27,13 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin
 
             // GetCustomAttribute returns null when the attribute is absent; DisplayName and Vendor
             // then throw on access rather than here.
-            assemblyTileAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
+            assemblyTitleAttribute = thisAssembly.GetCustomAttribute<AssemblyTitleAttribute>();
             assemblyCompanyAttribute = thisAssembly.GetCustomAttribute<AssemblyCompanyAttribute>();
             Version = thisAssembly.GetName().Version;
         }
 
         /// <inheritdoc />
-        public override string DisplayName => assemblyTileAttribute.Title;
+        public override string DisplayName => assemblyTitleAttribute.Title;
 
         /// <inheritdoc />
         public override string Vendor => assemblyCompanyAttribute.Company;

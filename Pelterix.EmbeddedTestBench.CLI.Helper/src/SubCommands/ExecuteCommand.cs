@@ -362,9 +362,9 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
             }
 
             var filename = "Results_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss", CultureInfo.InvariantCulture) + ".etbtpl";
-            var fileInfo = Path.Combine(outputFolder.FullName, filename);
+            var filePath = Path.Combine(outputFolder.FullName, filename);
 
-            using var fileReference = new OpenedItemReference<TestPlan>(testPlan, fileInfo, 0, pluginLoader);
+            using var fileReference = new OpenedItemReference<TestPlan>(testPlan, filePath, 0, pluginLoader);
             fileReference.Save(true, false);
         }
 
@@ -445,7 +445,7 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
                 fileReference?.Dispose();
             }
 
-            var errorReporter = new ClIErrorReporter(console);
+            var errorReporter = new CliErrorReporter(console);
             // Exit code -2 is kept apart from -1 so callers can tell a test plan version mismatch
             // from a parameter, load or cancellation failure.
             if (!VersionInfo.CheckTestPlanVersion(errorReporter, testPlan.Version))

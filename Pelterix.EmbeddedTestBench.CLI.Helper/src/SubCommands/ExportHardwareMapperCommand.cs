@@ -69,18 +69,18 @@ internal sealed class ExportHardwareMapperCommand : Command
     {
         string testPlanFullPath = testPlanFile.FullName;
         OpenedItemReference<TestPlan>? testPlanItem = null;
-        TestPlan t; // TestPlan instance
+        TestPlan testPlan;
         try
         {
             // The reference is disposed in the finally block on both success and failure; only
             // InvalidDataException is reported here, other load errors propagate.
             testPlanItem = new OpenedItemReference<TestPlan>(testPlanFullPath, internalPluginLoader);
-            t = testPlanItem.Load();
+            testPlan = testPlanItem.Load();
         }
-        catch (InvalidDataException idx)
+        catch (InvalidDataException invalidDataException)
         {
-            Trace.TraceError(idx.ToString());
-            console.Error.Write(idx.Message);
+            Trace.TraceError(invalidDataException.ToString());
+            console.Error.Write(invalidDataException.Message);
             return -1;
         }
         finally
@@ -91,7 +91,7 @@ internal sealed class ExportHardwareMapperCommand : Command
         // CreateMapperIfAvailable may yield null; Cast passes nulls through and Where removes them
         // before Distinct drops duplicates by default equality.
         List<HardwareComPortMapper> mapperList = new(
-            t.GetReferencedHardwareTypes().Cast<IHardwareType>().Select(
+            testPlan.GetReferencedHardwareTypes().Select(
                 (hardwareType) => hardwareType.CreateMapperIfAvailable()
                 ).Cast<HardwareComPortMapper>().Where((mapper) => mapper is not null).Distinct());
 
@@ -110,9 +110,9 @@ internal sealed class ExportHardwareMapperCommand : Command
                 await JsonSerializer.SerializeAsync(jsonFileStream, mapperList, jsonOptions, cancellationToken).ConfigureAwait(false);
             }
         }
-        catch (IOException idx)
+        catch (IOException ioException)
         {
-            Trace.TraceError($"No export was possible: {idx}");
+            Trace.TraceError($"No export was possible: {ioException}");
             return -1;
         }
         catch (OperationCanceledException)

@@ -45,7 +45,7 @@ internal sealed class DigistantTestStepTypeUiProvider : ITestStepTypeUiProvider
     {
         // This is the assembly holding the model test step types, not the UI assembly scanned
         // below.
-        var executingAssembly = typeof(DigistantMeasurementTestStepType).Assembly;
+        var modelAssembly = typeof(DigistantMeasurementTestStepType).Assembly;
 
         // Only sealed subclasses of the UI metadata base count. Any other type deriving from it is
         // skipped.
@@ -61,7 +61,7 @@ internal sealed class DigistantTestStepTypeUiProvider : ITestStepTypeUiProvider
             var testStepTypeTypeName = "Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.TestStepTypes." + currentTestStepUiMetadataType.Name.Replace("UiMetadata", string.Empty, StringComparison.Ordinal);
             // With throwOnError set, a missing model type throws instead of returning null, so the
             // null-forgiving operator holds. The match ignores case.
-            var testStepTypeType = executingAssembly.GetType(testStepTypeTypeName, true, true)!;
+            var testStepTypeType = modelAssembly.GetType(testStepTypeTypeName, true, true)!;
             // This calls the first public constructor with no arguments, so each metadata type
             // must expose a parameterless constructor there.
             var testStepUiMetadata = (ITestStepTypeUiMetadata)currentTestStepUiMetadataType.GetConstructors()[0].Invoke(null);

@@ -5,7 +5,6 @@ using Pelterix.EmbeddedTestBench.Core.UI.Tests;
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Args = System.ArgumentNullException;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
 {
@@ -30,19 +29,19 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         {
             // All five arguments are required. Any null throws before a window is built.
             if (testStepType is null)
-                throw new Args(nameof(testStepType));
+                throw new ArgumentNullException(nameof(testStepType));
 
             if (testStepExecution is null)
-                throw new Args(nameof(testStepExecution));
+                throw new ArgumentNullException(nameof(testStepExecution));
 
             if (resolver is null)
-                throw new Args(nameof(resolver));
+                throw new ArgumentNullException(nameof(resolver));
 
             if (owner is null)
-                throw new Args(nameof(owner));
+                throw new ArgumentNullException(nameof(owner));
 
             if (windowTitle is null)
-                throw new Args(nameof(windowTitle));
+                throw new ArgumentNullException(nameof(windowTitle));
 
             var windowCreator = new Controls.Helper.MuxDetailedResultsGuidResolver();
             // The fixed GUID and the detail control's dependency property choose the

@@ -1,7 +1,6 @@
 using Pelterix.EmbeddedTestBench.Core.Interfaces;
 using System;
 using System.Reflection;
-using ArgNullEx = System.ArgumentNullException;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
 {
@@ -21,7 +20,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         public override IPlugin SourcePlugin(IPluginResolver pluginResolver)
         {
             if (pluginResolver is null)
-                throw new ArgNullEx(nameof(pluginResolver));
+                throw new ArgumentNullException(nameof(pluginResolver));
 
             // Resolution is by assembly, so this class must stay in the UI assembly.
             return pluginResolver.GetPluginFromLoadedAssembly(keySightUiAssembly);

@@ -10,7 +10,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using ArgNullEx = System.ArgumentNullException;
 
 namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
 {
@@ -18,7 +17,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
     /// Provides access to the test step providers of the <see cref="KeySightUiPlugin"/>.
     /// </summary>
     /// <seealso cref="ITestStepTypeUiProvider"/>
-    /// <seealso cref="Model.StepTypes.Metadata.KeySightTestStepProvider"/>.
+    /// <seealso cref="Model.StepTypes.Metadata.KeySightTestStepTypeProvider"/>.
     internal sealed class KeySightTestStepTypeUiProvider :
         ITestStepTypeUiProvider
     {
@@ -82,11 +81,11 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         /// </summary>
         /// <param name="value">The object to locate the <see cref="ITestStepTypeUiProvider"/>.</param>
         /// <returns><c>true</c> if the <see cref="ITestStepTypeUiProvider"/> contains an element with the specified value; otherwise, <c>false</c>.</returns>
-        /// <exception cref="ArgNullEx"><paramref name="value"/></exception>
+        /// <exception cref="ArgumentNullException"><paramref name="value"/></exception>
         public bool HasType(Type value)
         {
             if (value is null)
-                throw new ArgNullEx(nameof(value));
+                throw new ArgumentNullException(nameof(value));
 
             // Exact type match only; derived types do not count.
             return cache.Values.Any(t => t.type == value);
@@ -113,17 +112,17 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         public bool TryResolveKey(Type type, out Guid resolvedKey)
         {
             if (type is null)
-                throw new ArgNullEx(nameof(type));
+                throw new ArgumentNullException(nameof(type));
 
             // With no match, FirstOrDefault gives a default tuple whose uiType is null. That null
             // marks absence.
-            var resolvedType = cache.Values.FirstOrDefault(t => t.type == type).uiType;
-            if (resolvedType is null)
+            var uiMetadata = cache.Values.FirstOrDefault(t => t.type == type).uiType;
+            if (uiMetadata is null)
             {
                 resolvedKey = Guid.Empty;
                 return false;
             }
-            resolvedKey = resolvedType.ID;
+            resolvedKey = uiMetadata.ID;
             return true;
         }
 
@@ -146,11 +145,11 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         /// </summary>
         /// <param name="pluginResolver">The <see cref="IUiPluginResolver"/> instance resolving the <see cref="IUiPlugin"/>.</param>
         /// <returns>A <see cref="IUiPlugin"/> instance.</returns>
-        /// <exception cref="ArgNullEx"><paramref name="pluginResolver"/></exception>
+        /// <exception cref="ArgumentNullException"><paramref name="pluginResolver"/></exception>
         public IUiPlugin SourceUiPlugin(IUiPluginResolver pluginResolver)
         {
             if (pluginResolver is null)
-                throw new ArgNullEx(nameof(pluginResolver));
+                throw new ArgumentNullException(nameof(pluginResolver));
 
             return pluginResolver.GetUiPluginFromLoadedAssembly(uiAssembly);
         }
@@ -159,7 +158,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.UI.Metadata
         public IPlugin SourcePlugin(IPluginResolver pluginResolver)
         {
             if (pluginResolver is null)
-                throw new ArgNullEx(nameof(pluginResolver));
+                throw new ArgumentNullException(nameof(pluginResolver));
 
             // UI-aware resolvers return the UI plug-in. Others fall back to a plain plug-in lookup
             // for the same assembly.

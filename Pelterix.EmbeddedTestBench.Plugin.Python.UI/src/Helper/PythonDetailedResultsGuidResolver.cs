@@ -55,7 +55,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Helper
                 throw new ArgumentNullException(nameof(windowTitle));
             }
 
-            var pythonTransferData = new PythonScriptStepDetailParent();
+            var detailParent = new PythonScriptStepDetailParent();
             // The binding is OneTime, so the detail view copies the value from the step once and
             // does not follow later property changes on it.
             var binding = new Binding
@@ -65,14 +65,14 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Helper
             };
             // The dependency property comes from the caller. It is expected to be the one returned
             // by GetDetailsValueDependencyProperty for the same ID.
-            _ = BindingOperations.SetBinding(pythonTransferData, resultDetailsValueDependencyProperty, binding);
-            pythonTransferData.HorizontalAlignment = HorizontalAlignment.Stretch;
-            pythonTransferData.VerticalAlignment = VerticalAlignment.Stretch;
+            _ = BindingOperations.SetBinding(detailParent, resultDetailsValueDependencyProperty, binding);
+            detailParent.HorizontalAlignment = HorizontalAlignment.Stretch;
+            detailParent.VerticalAlignment = VerticalAlignment.Stretch;
             var window = new Window
             {
                 Title = windowTitle,
                 Owner = owner,
-                Content = pythonTransferData,
+                Content = detailParent,
                 Width = 800,
                 Height = 500,
                 Style = Application.Current.FindResource("theme_WindowStyle") as Style,

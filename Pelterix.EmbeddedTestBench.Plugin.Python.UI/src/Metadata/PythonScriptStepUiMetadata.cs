@@ -41,10 +41,10 @@ internal sealed class PythonScriptStepUiMetadata : TestStepTypeUiMetadataBase
         ArgumentNullException.ThrowIfNull(owner);
         ArgumentNullException.ThrowIfNull(windowTitle);
 
-        PythonDetailedResultsGuidResolver lturesolver = new();
+        PythonDetailedResultsGuidResolver resultsResolver = new();
         // ParseExact with "B" accepts only the braced, hyphenated form of 32 hex digits, so
         // editing the literal out of that form throws FormatException at run time.
-        return lturesolver.CreateDetailedResultsWindow(Guid.ParseExact("{F44E57FA-218C-43DA-967C-7CC1804759D7}", "B"),
+        return resultsResolver.CreateDetailedResultsWindow(Guid.ParseExact("{F44E57FA-218C-43DA-967C-7CC1804759D7}", "B"),
             PythonScriptStepDetailParent.DetailsValueDependencyProperty,
                 testStepType,
                 owner,

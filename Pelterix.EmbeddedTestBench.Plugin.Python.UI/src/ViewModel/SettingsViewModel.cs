@@ -94,14 +94,14 @@ internal sealed class SettingsViewModel : INotifyPropertyChanged
         Version selectedPythonVersion = pythonPluginSettings.PythonVersion;
         // If no installation matches the stored version, the last one found is preselected; with 3
         // installations this is index 2.
-        int startingPythonVersion = currentPythonInstallations.Count - 1;
+        int lastInstallationIndex = currentPythonInstallations.Count - 1;
 
         // The version must match exactly. When several installations share it, the first is
         // chosen.
         IPythonInformation? startingPythonInformation = currentPythonInstallations.FirstOrDefault(information => information.SysVersion == selectedPythonVersion);
         if (startingPythonInformation is null)
         {
-            return startingPythonVersion;
+            return lastInstallationIndex;
         }
 
         return currentPythonInstallations.ToList().IndexOf(startingPythonInformation);

@@ -58,7 +58,7 @@ public partial class ElectricPotentialValidationControl : ValidationControlBase<
     protected override ElectricPotentialPercentageValidator CreatePercentageValidator(ElectricPotential setValue,
         double lowerPercentage, double upperPercentage)
     {
-        // Returns the resistance-specific type, so the percentage check keeps this quantity's
+        // Returns the potential-specific type, so the percentage check keeps this quantity's
         // type.
         return new ElectricPotentialPercentageValidator(setValue, lowerPercentage, upperPercentage);
     }

@@ -291,9 +291,9 @@ public class ValidationControlBase<T> : UserControl, INotifyPropertyChanged wher
     {
         // A null new value matches no case, so clearing Validator leaves the control's state
         // unchanged.
-        if (d is ValidationControlBase<T> validationTextBoxBase && e.NewValue is IMeasurementValidator<T> validator)
+        if (d is ValidationControlBase<T> validationControl && e.NewValue is IMeasurementValidator<T> validator)
         {
-            validationTextBoxBase.OnValidatorChanged(validator);
+            validationControl.OnValidatorChanged(validator);
         }
     }
 }

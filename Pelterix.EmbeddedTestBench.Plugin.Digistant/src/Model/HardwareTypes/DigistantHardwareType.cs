@@ -407,8 +407,8 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
             await TransmitBytesInternal(messageBytes).ConfigureAwait(false);
             // A read timeout comes back as -1, not as an exception. A silent device therefore uses
             // up one attempt and then leads to a resend.
-            Int32 x = ReadByteInternal();
-            if (x == (Byte)(TelegramCodes.ACK))
+            Int32 response = ReadByteInternal();
+            if (response == (Byte)(TelegramCodes.ACK))
             {
                 ackReceived = true;
                 break;
@@ -417,7 +417,7 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
             // On NAK the selection is closed with EOT first. The error buffer is then read through
             // a full enquiry, so the exception can carry the device's own error status. This
             // enquiry uses the same retry budget and can throw on its own.
-            if (x == (Byte)(TelegramCodes.NAK))
+            if (response == (Byte)(TelegramCodes.NAK))
             {
                 await SendEndOfTransmission().ConfigureAwait(false);
                 ErrorBufferContent status = await SendEnquiryCommand(new EnquiryErrorBufferCommand(), maximumRetries).ConfigureAwait(false);
@@ -426,9 +426,9 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
 
             // Any byte other than ACK, NAK or a timeout is kept for the NoAck exception as a
             // diagnostic. The loop then retransmits the whole message.
-            if (x != -1)
+            if (response != -1)
             {
-                Byte receivedByte = (Byte)x;
+                Byte receivedByte = (Byte)response;
                 receivedBytes.Add(receivedByte);
             }
         }

@@ -11,9 +11,9 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.TestStepTypes;
 public sealed class DigistantTestStepTypeProvider : ITestStepTypeProvider
 {
     /// <summary>
-    /// Despite the name, this is the plugin's own assembly, which is scanned for metadata types.
+    /// The plugin's own assembly, which is scanned for metadata types.
     /// </summary>
-    private static readonly Assembly coreAssembly = typeof(DigistantTestStepTypeProvider).Assembly;
+    private static readonly Assembly digistantAssembly = typeof(DigistantTestStepTypeProvider).Assembly;
     private readonly Dictionary<Guid, (ITestStepTypeMetadata Metadata, Type StepType)> cache;
 
     public IEnumerable<ITestStepTypeMetadata> CachedValues => cache.Values.Select(t => t.Metadata);
@@ -32,14 +32,14 @@ public sealed class DigistantTestStepTypeProvider : ITestStepTypeProvider
         // excluded.
         bool predicate(Type type) => typeof(TestStepTypeMetadataBase).IsAssignableFrom(type) && type.IsSealed;
 
-        foreach (var entryType in coreAssembly.DefinedTypes.Cast<Type>().Where(predicate))
+        foreach (var entryType in digistantAssembly.DefinedTypes.Cast<Type>().Where(predicate))
         {
             // For example, DigistantMeasurementTestStepTypeMetadata maps to
             // DigistantMeasurementTestStepType in this namespace.
             string typeName = $"Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.TestStepTypes.{entryType.Name.Replace("Metadata", string.Empty, StringComparison.Ordinal)}";
 
             // Get the actual test step type
-            var typeOfStep = coreAssembly.GetType(typeName, true, true)!;
+            var typeOfStep = digistantAssembly.GetType(typeName, true, true)!;
             // Assumes the first constructor takes no arguments; any other signature makes Invoke
             // fail.
             var metadata = (ITestStepTypeMetadata) entryType.GetConstructors()[0].Invoke(null);
@@ -111,6 +111,6 @@ public sealed class DigistantTestStepTypeProvider : ITestStepTypeProvider
     {
         ArgumentNullException.ThrowIfNull(pluginResolver);
 
-        return pluginResolver.GetPluginFromLoadedAssembly(coreAssembly);
+        return pluginResolver.GetPluginFromLoadedAssembly(digistantAssembly);
     }
 }

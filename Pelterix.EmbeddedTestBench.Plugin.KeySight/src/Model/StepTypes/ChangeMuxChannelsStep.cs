@@ -159,7 +159,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
         /// </summary>
         string GetModulesData()
         {
-            var modules = new StringBuilder();
+            var modulesText = new StringBuilder();
 
             const string channelOutputFormat = "{0} -> {1,-10}";
             foreach (var module in Modules)
@@ -177,24 +177,24 @@ namespace Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes
                         _ => StringLUT.Channel_Ignore,
                     };
 
-                    modules.AppendFormat(CultureInfo.InvariantCulture, channelOutputFormat, channel.Name, statusString);
+                    modulesText.AppendFormat(CultureInfo.InvariantCulture, channelOutputFormat, channel.Name, statusString);
 
                     // After five channels the counter resets, so the next line begins without a
                     // separator.
                     if (currentChannel == 5)
                     {
                         currentChannel = 0;
-                        modules.AppendLine();
+                        modulesText.AppendLine();
                     }
                     else
                     {
-                        modules.Append("  |  ");
+                        modulesText.Append("  |  ");
                     }
                 }
-                modules.AppendLine();
+                modulesText.AppendLine();
             }
 
-            return modules.ToString().TrimEnd();
+            return modulesText.ToString().TrimEnd();
         }
 
         /// <summary>

@@ -45,8 +45,8 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
         private void FillTable( PythonDetailResult result )
         {
             AddColumns( result.Headers );
-            foreach ( string[] column in result.AllCurrentLineValues() )
-                DataRows.Add( column );
+            foreach ( string[] row in result.AllCurrentLineValues() )
+                DataRows.Add( row );
         }
 
         protected override void OnLineAdded( object sender, LineAddedEventArgs e )

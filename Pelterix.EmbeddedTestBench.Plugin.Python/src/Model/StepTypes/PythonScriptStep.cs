@@ -499,12 +499,12 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
 
             // One line series per header column, in header order, coloured with the header's graph
             // colour.
-            foreach (ColumnHeader netPythonColumnHeader in this.detailResult.Headers)
+            foreach (ColumnHeader columnHeader in this.detailResult.Headers)
             {
                 var series = new LineSeries
                 {
-                    Title = netPythonColumnHeader.Header,
-                    Color = OxyColor.FromArgb(netPythonColumnHeader.GraphColor.A, netPythonColumnHeader.GraphColor.R, netPythonColumnHeader.GraphColor.G, netPythonColumnHeader.GraphColor.B),
+                    Title = columnHeader.Header,
+                    Color = OxyColor.FromArgb(columnHeader.GraphColor.A, columnHeader.GraphColor.R, columnHeader.GraphColor.G, columnHeader.GraphColor.B),
                 };
 
                 model.Series.Add(series);

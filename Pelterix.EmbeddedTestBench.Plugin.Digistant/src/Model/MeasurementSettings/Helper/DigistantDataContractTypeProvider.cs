@@ -133,15 +133,12 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.
                 "{A40C2BAF-CD1D-4163-8682-37238C968F40}",
                 GuidFormat);
 
-        /// <summary>
-        /// This field and the next lack the Guid suffix but hold GUIDs like the others.
-        /// </summary>
-        private static readonly Guid electricResistancePercentageValidator =
+        private static readonly Guid electricResistancePercentageValidatorGuid =
             Guid.ParseExact(
                 "{16A6DBB4-AEA9-43C2-A63F-F3078932F7D6}",
                 GuidFormat);
 
-        private static readonly Guid temperaturePercentageValidator =
+        private static readonly Guid temperaturePercentageValidatorGuid =
             Guid.ParseExact(
                 "{12B38198-163B-4C2D-BE83-10CD550C8BF1}",
                 GuidFormat);
@@ -213,8 +210,8 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.MeasurementSettings.
             { emptyValidatorSurrogatedGuid, typeof(EmptyValidatorSurrogated) },
             { electricCurrentPercentageValidatorGuid, typeof(ElectricCurrentPercentageValidator) },
             { electricPotentialPercentageValidatorGuid, typeof(ElectricPotentialPercentageValidator) },
-            { electricResistancePercentageValidator, typeof(ElectricResistancePercentageValidator) },
-            { temperaturePercentageValidator, typeof(TemperaturePercentageValidator) },
+            { electricResistancePercentageValidatorGuid, typeof(ElectricResistancePercentageValidator) },
+            { temperaturePercentageValidatorGuid, typeof(TemperaturePercentageValidator) },
             { absoluteValuesValidatorSurrogatedGuid, typeof(AbsoluteValuesValidatorSurrogated) }
         };
 

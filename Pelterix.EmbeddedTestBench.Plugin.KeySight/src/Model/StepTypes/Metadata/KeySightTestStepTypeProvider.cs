@@ -16,7 +16,7 @@ public sealed class KeySightTestStepTypeProvider : ITestStepTypeProvider
     /// The assembly holding this provider is scanned for metadata types and is also the one handed
     /// to the plugin resolver.
     /// </summary>
-    private static readonly Assembly coreAssembly = typeof(KeySightTestStepTypeProvider).Assembly;
+    private static readonly Assembly keySightAssembly = typeof(KeySightTestStepTypeProvider).Assembly;
     /// <summary>
     /// Keyed by metadata ID, and each entry pairs the metadata with the step type it describes.
     /// </summary>
@@ -35,7 +35,7 @@ public sealed class KeySightTestStepTypeProvider : ITestStepTypeProvider
     {
         // Only sealed subclasses of the metadata base are picked up; abstract or open intermediate
         // classes are skipped.
-        IEnumerable<Type> metadataTypes = coreAssembly.DefinedTypes.Cast<Type>()
+        IEnumerable<Type> metadataTypes = keySightAssembly.DefinedTypes.Cast<Type>()
                                                       .Where(type => (typeof(Core.Model.Tests.Types.TestStepTypeMetadataBase).IsAssignableFrom(type) &&
                                                                       type.IsSealed));
 
@@ -45,7 +45,7 @@ public sealed class KeySightTestStepTypeProvider : ITestStepTypeProvider
             // removed, in the StepTypes namespace. A metadata class with no matching step type
             // makes GetType throw, so construction fails.
             string targetTypeName = "Pelterix.EmbeddedTestBench.Plugin.KeySight.Model.StepTypes." + metadataType.Name.Replace(nameof(Metadata), string.Empty, StringComparison.Ordinal);
-            Type resolvedType = coreAssembly.GetType(targetTypeName, true, true)!;
+            Type resolvedType = keySightAssembly.GetType(targetTypeName, true, true)!;
 
             // The first public constructor is invoked with no arguments, so every metadata class
             // must have a parameterless constructor listed first.
@@ -123,6 +123,6 @@ public sealed class KeySightTestStepTypeProvider : ITestStepTypeProvider
     {
         ArgumentNullException.ThrowIfNull(pluginResolver);
 
-        return pluginResolver.GetPluginFromLoadedAssembly(coreAssembly);
+        return pluginResolver.GetPluginFromLoadedAssembly(keySightAssembly);
     }
 }

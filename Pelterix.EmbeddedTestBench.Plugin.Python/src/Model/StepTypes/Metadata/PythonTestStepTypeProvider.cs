@@ -9,7 +9,7 @@ internal sealed class PythonTestStepTypeProvider : ITestStepTypeProvider
     /// The executing assembly is both the place scanned for metadata types and the assembly used to
     /// resolve the owning plugin.
     /// </summary>
-    private static readonly Assembly coreAssembly = Assembly.GetExecutingAssembly();
+    private static readonly Assembly pythonAssembly = Assembly.GetExecutingAssembly();
     private readonly Dictionary<Guid, (ITestStepTypeMetadata Metadata, Type Type)> cache;
 
     /// <summary>
@@ -101,7 +101,7 @@ internal sealed class PythonTestStepTypeProvider : ITestStepTypeProvider
             throw new ArgumentNullException(nameof(pluginResolver));
         }
 
-        return pluginResolver.GetPluginFromLoadedAssembly(coreAssembly);
+        return pluginResolver.GetPluginFromLoadedAssembly(pythonAssembly);
     }
 
     /// <summary>
@@ -110,24 +110,24 @@ internal sealed class PythonTestStepTypeProvider : ITestStepTypeProvider
     /// </summary>
     private void InitializeCache()
     {
-        var typeNames = coreAssembly.DefinedTypes
+        var metadataTypes = pythonAssembly.DefinedTypes
             .Cast<Type>()
             .Where(type => typeof(TestStepTypeMetadataBase).IsAssignableFrom(type) && type.IsSealed);
 
-        foreach (var typeName in typeNames)
+        foreach (var metadataType in metadataTypes)
         {
             // This naming convention is required: the step type must sit in the StepTypes
             // namespace under the metadata class name minus "Metadata". PythonScriptStepMetadata
             // therefore resolves to StepTypes.PythonScriptStep. Replace strips every occurrence of
             // the word, not just a suffix.
-            var stepTypeString = $"Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes.{typeName.Name.Replace(nameof(Metadata), string.Empty, StringComparison.Ordinal)}";
+            var stepTypeString = $"Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes.{metadataType.Name.Replace(nameof(Metadata), string.Empty, StringComparison.Ordinal)}";
             // With throwOnError true, a missing step type throws here rather than returning null;
             // the lookup ignores case.
-            var stepType = coreAssembly.GetType(stepTypeString, true, true)!;
+            var stepType = pythonAssembly.GetType(stepTypeString, true, true)!;
 
             // This takes the first public constructor and calls it with no arguments, so every
             // metadata class needs a single public parameterless constructor.
-            var metadata = (ITestStepTypeMetadata)typeName.GetConstructors()[0].Invoke(null);
+            var metadata = (ITestStepTypeMetadata)metadataType.GetConstructors()[0].Invoke(null);
 
             // A duplicate ID is treated as a fatal error and names both classes, instead of
             // letting one entry silently replace the other.

@@ -89,14 +89,14 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.HardwareTypes.Met
             ArgumentNullException.ThrowIfNull(type);
             // A default tuple has a null metadata item when no entry matches the type, which
             // signals failure below.
-            var test = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
-            if (test is null)
+            var metadata = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
+            if (metadata is null)
             {
                 resolvedKey = Guid.Empty;
                 return false;
             }
 
-            resolvedKey = test.ID;
+            resolvedKey = metadata.ID;
             return true;
         }
 

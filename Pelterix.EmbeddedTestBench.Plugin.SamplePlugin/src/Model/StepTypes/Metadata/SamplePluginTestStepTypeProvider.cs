@@ -12,7 +12,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
     /// </summary>
     public sealed class SamplePluginTestStepTypeProvider : ITestStepTypeProvider
     {
-        private static readonly Assembly coreAssembly = Assembly.GetExecutingAssembly();
+        private static readonly Assembly samplePluginAssembly = Assembly.GetExecutingAssembly();
         private readonly Dictionary<Guid, (ITestStepTypeMetadata, Type)> cache;
 
         /// <inheritdoc/>
@@ -31,7 +31,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
         {
             // Only sealed subclasses are picked up, so the abstract base in this assembly is
             // skipped; any new sealed metadata type is registered automatically.
-            var types = coreAssembly.DefinedTypes.Cast<Type>().Where(type => typeof(TestStepTypeMetadataBase).IsAssignableFrom(type) && type.IsSealed);
+            var types = samplePluginAssembly.DefinedTypes.Cast<Type>().Where(type => typeof(TestStepTypeMetadataBase).IsAssignableFrom(type) && type.IsSealed);
 
             foreach (var type in types)
             {
@@ -42,7 +42,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
 
                 // Throws when no matching step type exists, so a metadata class without its step
                 // class fails the whole provider construction; the lookup ignores case.
-                var pluginTestStepType = coreAssembly.GetType(pluginTestStepTypeName, true, true);
+                var pluginTestStepType = samplePluginAssembly.GetType(pluginTestStepTypeName, true, true);
                 // Relies on the first constructor being parameterless; a metadata type whose first
                 // constructor takes arguments fails here.
                 var metadata = (ITestStepTypeMetadata)type.GetConstructors()[0].Invoke(null);
@@ -86,14 +86,14 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
             ArgumentNullException.ThrowIfNull(type);
             // FirstOrDefault on a value tuple yields a default tuple whose metadata item is null
             // when nothing matches, which the null check below relies on.
-            var test = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
-            if (test is null)
+            var metadata = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
+            if (metadata is null)
             {
                 resolvedKey = Guid.Empty;
                 return false;
             }
 
-            resolvedKey = test.ID;
+            resolvedKey = metadata.ID;
             return true;
         }
 
@@ -112,7 +112,7 @@ namespace Pelterix.EmbeddedTestBench.Plugin.SamplePlugin.Model.StepTypes.Metadat
         public IPlugin? SourcePlugin(IPluginResolver pluginResolver)
         {
             ArgumentNullException.ThrowIfNull(pluginResolver);
-            return pluginResolver.GetPluginFromLoadedAssembly(coreAssembly);
+            return pluginResolver.GetPluginFromLoadedAssembly(samplePluginAssembly);
         }
     }
 }
