@@ -40,8 +40,8 @@ public static class TestExecutionStateExtension
     public static string GetDisplayName(this TestExecutionState executionState)
     {
         // Finds the field by member name; a cast integer with no member, such as 99, finds none.
-        var m = typeof(TestExecutionState).GetField(executionState.ToString());
-        var ad = m?.GetCustomAttribute<DisplayNameResourceAttribute>();
-        return ad?.LocalizedDisplayName() ?? string.Empty;
+        var field = typeof(TestExecutionState).GetField(executionState.ToString());
+        var displayNameAttribute = field?.GetCustomAttribute<DisplayNameResourceAttribute>();
+        return displayNameAttribute?.LocalizedDisplayName() ?? string.Empty;
     }
 }

@@ -287,10 +287,10 @@ public class SimpleExporter : IExporter
             // The value parameter is used as the base directory, and images go into an
             // Export_Images subfolder beneath it.
             var imageFullFileName = Path.Combine(value, StringLUT.Export_Images, imageFileName);
-            var mFI = Path.GetDirectoryName(imageFullFileName);
+            var imageDirectory = Path.GetDirectoryName(imageFullFileName);
             // GetDirectoryName is not null here because the combined path always has a directory
             // part. CreateDirectory does nothing if the folder already exists.
-            Directory.CreateDirectory(mFI!);
+            Directory.CreateDirectory(imageDirectory!);
             image.Save(imageFullFileName);
             writer.WriteElementString(StringLUT.Export_Image, imageFullFileName);
         }

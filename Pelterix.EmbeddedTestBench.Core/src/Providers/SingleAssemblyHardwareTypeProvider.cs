@@ -130,16 +130,16 @@ public class SingleAssemblyHardwareTypeProvider : IHardwareTypeProvider
         }
 
         // On no match FirstOrDefault yields a default tuple, so Item1 is null and marks the miss.
-        var knownTestStepType = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
+        var knownHardwareTypeMetadata = this.cache.Values.FirstOrDefault(t => t.Item2 == type).Item1;
 
-        if (knownTestStepType is null)
+        if (knownHardwareTypeMetadata is null)
         {
             resolvedKey = Guid.Empty;
 
             return false;
         }
 
-        resolvedKey = knownTestStepType.ID;
+        resolvedKey = knownHardwareTypeMetadata.ID;
 
         return true;
     }

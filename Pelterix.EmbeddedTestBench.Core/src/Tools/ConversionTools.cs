@@ -34,7 +34,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToMilliseconds(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromMilliseconds(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value,
             Enums.Enums.TimeUnit.Seconds => value / MillisecondsPerSecond,
@@ -54,7 +54,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToSeconds(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromSeconds(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value * MillisecondsPerSecond,
             Enums.Enums.TimeUnit.Seconds => value,
@@ -74,7 +74,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToMinutes(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromMinutes(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value * Base60 * MillisecondsPerSecond,
             Enums.Enums.TimeUnit.Seconds => value * Base60,
@@ -94,7 +94,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToHours(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromHours(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value * Base60 * Base60 * MillisecondsPerSecond,
             Enums.Enums.TimeUnit.Seconds => value * Base60 * Base60,
@@ -114,7 +114,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToDays(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromDays(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value * HoursPerDay * Base60 * Base60 * MillisecondsPerSecond,
             Enums.Enums.TimeUnit.Seconds => value * HoursPerDay * Base60 * Base60,
@@ -134,7 +134,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
         /// <param name="value">
         /// The value to be converted.
         /// </param>
-        private static int ConvertToYears(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
+        private static int ConvertFromYears(Enums.Enums.TimeUnit timeUnit, int value) => timeUnit switch
         {
             Enums.Enums.TimeUnit.Milliseconds => value * DaysPerYear * HoursPerDay * Base60 * Base60 * MillisecondsPerSecond,
             Enums.Enums.TimeUnit.Seconds => value * DaysPerYear * HoursPerDay * Base60 * Base60,
@@ -172,12 +172,12 @@ namespace Pelterix.EmbeddedTestBench.Core.Tools
             // 60 × 60 = 7200.
             return originTimeUnit switch
             {
-                Enums.Enums.TimeUnit.Milliseconds => ConvertToMilliseconds(destinationTimeUnit, value),
-                Enums.Enums.TimeUnit.Seconds => ConvertToSeconds(destinationTimeUnit, value),
-                Enums.Enums.TimeUnit.Minutes => ConvertToMinutes(destinationTimeUnit, value),
-                Enums.Enums.TimeUnit.Hours => ConvertToHours(destinationTimeUnit, value),
-                Enums.Enums.TimeUnit.Days => ConvertToDays(destinationTimeUnit, value),
-                Enums.Enums.TimeUnit.Years => ConvertToYears(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Milliseconds => ConvertFromMilliseconds(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Seconds => ConvertFromSeconds(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Minutes => ConvertFromMinutes(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Hours => ConvertFromHours(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Days => ConvertFromDays(destinationTimeUnit, value),
+                Enums.Enums.TimeUnit.Years => ConvertFromYears(destinationTimeUnit, value),
                 _ => throw new NotImplementedException(),
             };
         }

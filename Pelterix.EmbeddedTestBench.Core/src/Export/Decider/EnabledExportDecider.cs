@@ -17,9 +17,9 @@ internal sealed class EnabledExportDecider : IExportElementDecider
     public bool ExportHardware { get; private set; }
     public bool ExportKeys { get; private set; }
 
-    public EnabledExportDecider(Core.Enums.Enums.ExportType currentExpoType, bool exportHardware, bool exportKeys)
+    public EnabledExportDecider(Core.Enums.Enums.ExportType currentExportType, bool exportHardware, bool exportKeys)
     {
-        CurrentExportType = currentExpoType;
+        CurrentExportType = currentExportType;
         ExportHardware = exportHardware;
         ExportKeys = exportKeys;
     }

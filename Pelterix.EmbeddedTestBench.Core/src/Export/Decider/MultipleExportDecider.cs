@@ -28,12 +28,12 @@ namespace Pelterix.EmbeddedTestBench.Core.Export.Decider
 
     public bool ExportKeys => deciders.All(decider => decider.ExportKeys);
 
-    public MultipleExportDecider(Enums.Enums.ExportType currentExpoType, params IExportElementDecider[] deciderCollection)
+    public MultipleExportDecider(Enums.Enums.ExportType currentExportType, params IExportElementDecider[] deciderCollection)
     {
       // Copies the params array, so later changes to the caller's array do not alter the vote. A
       // null array makes this constructor throw.
       deciders = new List<IExportElementDecider>((IEnumerable<IExportElementDecider>)deciderCollection);
-      CurrentExportType = currentExpoType;
+      CurrentExportType = currentExportType;
     }
 
     /// <summary>

@@ -304,10 +304,10 @@ public abstract class RequestableValue<T> : IRequestableValue, IXmlExportable, I
     {
         if (TryParseValue(value, out var parsedValue))
         {
-            var test = EnsureValueIsInRange(parsedValue);
-            if (!string.IsNullOrEmpty(test))
+            var outOfRangeResult = EnsureValueIsInRange(parsedValue);
+            if (!string.IsNullOrEmpty(outOfRangeResult))
             {
-                throw new ArgumentException(test, nameof(value));
+                throw new ArgumentException(outOfRangeResult, nameof(value));
             }
 
             var validationResult = ValidateValue(parsedValue);

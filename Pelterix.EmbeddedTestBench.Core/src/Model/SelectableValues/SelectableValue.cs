@@ -157,10 +157,10 @@ public sealed class SelectableValue : ModelBase, ISelectableValue, IXmlExportabl
         var keyValuePairString = "{0}: {1}" + Environment.NewLine;
 
         // Maps the three states of ExpectedSelection to Yes, No or NotRelevant.
-        var expectedSelectionSelectionString = ExpectedSelection.HasValue ? (ExpectedSelection.Value ? Resources.StringLUT.Yes : Resources.StringLUT.No) : Resources.StringLUT.NotRelevant;
+        var expectedSelectionString = ExpectedSelection.HasValue ? (ExpectedSelection.Value ? Resources.StringLUT.Yes : Resources.StringLUT.No) : Resources.StringLUT.NotRelevant;
             
         sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_DisplayedText, DisplayText);
-        sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_ExpectedSelection, expectedSelectionSelectionString);
+        sb.AppendFormat(CultureInfo.InvariantCulture, keyValuePairString, Resources.StringLUT.ExportCaption_ExpectedSelection, expectedSelectionString);
         
         // The actual selection is written only for test plan exports; other export types list only
         // the text and the expectation.

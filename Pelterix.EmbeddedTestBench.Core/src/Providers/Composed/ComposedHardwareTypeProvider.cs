@@ -75,9 +75,9 @@ internal sealed class ComposedHardwareTypeProvider : IHardwareTypeProvider
 
 	/// <inheritdoc/>
 	public IHardwareTypeMetadata GetFromCache(Guid key) =>
-		savedHardwareTypeProviders.FirstOrDefault(provider => provider.ExistsInCache(key)) is not { } poffered
+		savedHardwareTypeProviders.FirstOrDefault(provider => provider.ExistsInCache(key)) is not { } matchingProvider
 		? throw new KeyNotFoundException(ExceptionMessages.GuidInCacheNotFound)
-		: poffered.GetFromCache(key);
+		: matchingProvider.GetFromCache(key);
 
 	/// <inheritdoc/>
 	/// <remarks>

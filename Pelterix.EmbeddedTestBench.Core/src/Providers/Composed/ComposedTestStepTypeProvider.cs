@@ -71,9 +71,9 @@ internal sealed class ComposedTestStepTypeProvider : ITestStepTypeProvider
 	}
 
 	public ITestStepTypeMetadata GetFromCache(Guid key) =>
-		savedTestStepTypeProviders.FirstOrDefault(provider => provider.ExistsInCache(key)) is not { } poffered
+		savedTestStepTypeProviders.FirstOrDefault(provider => provider.ExistsInCache(key)) is not { } matchingProvider
 		? throw new KeyNotFoundException(ExceptionMessages.GuidInCacheNotFound)
-		: poffered.GetFromCache(key);
+		: matchingProvider.GetFromCache(key);
 
 	/// <summary>
 	/// Always throws NotSupportedException, as the hardware type provider does.

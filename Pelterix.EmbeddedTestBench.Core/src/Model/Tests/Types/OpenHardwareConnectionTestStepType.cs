@@ -56,22 +56,22 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 	{
 		// Null-conditional access can give null here when the step is not yet attached to a
 		// project; the list then stays empty.
-		var taList = testStep.TestCase?.TestSpecification?.TestProject?.Hardwares;
+		var projectHardwares = testStep.TestCase?.TestSpecification?.TestProject?.Hardwares;
 
 		hardwareList = new ObservableHardwareList();
-		if (taList == null)
+		if (projectHardwares == null)
 		{
 			return;
 		}
 
-		foreach (var hardware in taList)
+		foreach (var hardware in projectHardwares)
 		{
 			AddToList(hardware);
 		}
 
 		// The step follows additions and removals in the project hardware list so that its
 		// selection list stays aligned with it.
-		taList.CollectionChanged += TestProjectHardwareListCollectionChanged;
+		projectHardwares.CollectionChanged += TestProjectHardwareListCollectionChanged;
 	}
 
 	/// <inheritdoc />
@@ -84,9 +84,9 @@ public sealed class OpenHardwareConnectionTestStepType : TestStepTypeBase
 	{
 		// Zip pairs the entries by position and stops at the shorter list, so selections copy
 		// correctly only while both lists keep the same hardware order.
-		foreach (var (h, h1) in this.hardwareList.Zip(hardwareList))
+		foreach (var (selection, sourceSelection) in this.hardwareList.Zip(hardwareList))
 		{
-			h.Selected = h1.Selected;
+			selection.Selected = sourceSelection.Selected;
 		}
 	}
 

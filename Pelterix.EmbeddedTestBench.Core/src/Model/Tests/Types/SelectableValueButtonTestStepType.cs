@@ -171,19 +171,19 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             Enums.Enums.TestExecutionState executionState = Enums.Enums.TestExecutionState.Passed;
             StringBuilder stringBuilder = new StringBuilder();
             // Only the first selected option counts; any later selected options are ignored.
-            ISelectableValue? expectedSelect = this.SelectableValues.FirstOrDefault(o=> o.IsSelected == true);
+            ISelectableValue? selectedValue = this.SelectableValues.FirstOrDefault(o=> o.IsSelected == true);
 
             // No selection is taken to mean the operator cancelled, so the step is Aborted rather
             // than Failed.
-            if (expectedSelect == null)
+            if (selectedValue == null)
             {
                 executionState = Enums.Enums.TestExecutionState.Cancelled;
                 stringBuilder.AppendFormat(CultureInfo.InvariantCulture, StringLUT.TestStep_Aborted.Format());
              }
-            else if (expectedSelect.IsSelected && expectedSelect.ExpectedSelection == false)
+            else if (selectedValue.IsSelected && selectedValue.ExpectedSelection == false)
             {
                 executionState = Enums.Enums.TestExecutionState.Failed;
-                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, expectedSelect.DisplayText.Format());
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, selectedValue.DisplayText.Format());
             }
             else
             {
