@@ -125,11 +125,10 @@ public class SimpleExporter : IExporter
         ArgumentException.ThrowIfNullOrEmpty(xmlFileName, nameof(xmlFileName));
         using (var reader = XmlReader.Create(Path.Combine(filePath, xmlFileName)))
         {
-            XmlSchemaSet schemaSet = new();
             XmlSchemaInference schemaInference = new();
             // Inference can return several schemas, for example one per namespace. The loop below
             // writes all of them, one after another, into the same file.
-            schemaSet = schemaInference.InferSchema(reader);
+            XmlSchemaSet schemaSet = schemaInference.InferSchema(reader);
             // For example, "report.xml" becomes "report.xsd". The PDF branch does not use this
             // derived name; it reads the XsdFileName parameter instead.
             var xsdFileName = Path.ChangeExtension(xmlFileName, ".xsd");

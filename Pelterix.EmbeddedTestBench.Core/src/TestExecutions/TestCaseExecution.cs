@@ -191,8 +191,7 @@ public sealed class TestCaseExecution : ModelBase, ITestCaseExecution
 
         exporter.CreateKeyValue(nameof(ID), ID.ToString(), cancellationToken);
 
-        string stateString = state.GetDisplayName();
-        exporter.CreateKeyValue(nameof(State), stateString, cancellationToken);
+        exporter.CreateKeyValue(nameof(State), state.GetDisplayName(), cancellationToken);
         exporter.CreateKeyValue(nameof(ActualResult), ActualResult.ToString(), cancellationToken);
 
         TestCase.WriteToXml(decider, parameters, exporter, cancellationToken);

@@ -203,8 +203,7 @@ public sealed class TestSpecificationExecution : ModelBase, ITestSpecificationEx
         // The ID and ActualResult keys are written before the specification and its runs, so they
         // come first in the exported element.
         exporter.CreateKeyValue("ID", ID.ToString(), cancellationToken);
-        string displayName = State.GetDisplayName();
-        exporter.CreateKeyValue("ActualResult", displayName, cancellationToken);
+        exporter.CreateKeyValue("ActualResult", State.GetDisplayName(), cancellationToken);
 
         TestSpecification.WriteToXml(decider, parameters, exporter, cancellationToken);
 

@@ -202,8 +202,7 @@ public sealed class TestSpecificationExecutionRun : ModelBase, ITestSpecificatio
         exporter.CreateKeyValue("DisplayName", DisplayName, cancellationToken);
         exporter.CreateKeyValue("ID", ID.ToString(), cancellationToken);
 
-        string displayName = State.GetDisplayName();
-        exporter.CreateKeyValue("ActualResult", displayName, cancellationToken);
+        exporter.CreateKeyValue("ActualResult", State.GetDisplayName(), cancellationToken);
 
         exporter.StartElement(StringLUT.Export_TestCaseExecutions);
         // Only cases accepted by the decider are written, inside a container element that is

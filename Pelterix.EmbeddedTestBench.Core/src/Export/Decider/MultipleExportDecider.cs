@@ -32,7 +32,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Export.Decider
     {
       // Copies the params array, so later changes to the caller's array do not alter the vote. A
       // null array makes this constructor throw.
-      deciders = new List<IExportElementDecider>((IEnumerable<IExportElementDecider>)deciderCollection);
+      deciders = new List<IExportElementDecider>(deciderCollection);
       CurrentExportType = currentExportType;
     }
 

@@ -272,8 +272,8 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Keys
             var kType = GetValueByPropertyNameMapping(idxForProperties, splittedKeys, nameof(KeyType));
             var kCategory = GetValueByPropertyNameMapping(idxForProperties, splittedKeys, nameof(Category));
 
-            return new Tuple<IKey, string, string>((new Key(kIdentifier, kLink, kComment, kName,
-                kDescription) as IKey), kType, kCategory);
+            return new Tuple<IKey, string, string>(new Key(kIdentifier, kLink, kComment, kName,
+                kDescription), kType, kCategory);
         }
 
         #endregion

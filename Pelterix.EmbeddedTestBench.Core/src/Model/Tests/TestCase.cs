@@ -370,7 +370,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             // Each step is deep-copied with the new case as its parent, so the steps of the copy
             // never point back to the former case.
             this.notificationCollection = new NotificationCollection<ITestStep>(formerTestCase.TestSteps.Select(
-                                                                 testStep => (testStep as ICompositeDeepCopyable<ITestStep, ITestCase>).CreateDeepCopy(this)));
+                                                                 testStep => testStep.CreateDeepCopy(this)));
 
             // The key collection is copied, so a change to one case's SelectedKeys collection does
             // not show up in the other. The key instances themselves are shared.
@@ -463,7 +463,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             }
             // The step is re-parented to this case by the copy. The caller's instance is never
             // added itself.
-            ITestStep testStepCopy = (testStep as ICompositeDeepCopyable<ITestStep, ITestCase>).CreateDeepCopy(this);
+            ITestStep testStepCopy = testStep.CreateDeepCopy(this);
             this.notificationCollection.Add(testStepCopy);
         }
 

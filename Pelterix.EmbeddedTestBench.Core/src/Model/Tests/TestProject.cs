@@ -191,11 +191,11 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
 
 
         /// <inheritdoc cref="ICanBeDirty.IsDirty"/>
-        public override bool IsDirty => TestSpecifications.Any(x => ((ICanBeDirty)x).IsDirty)
-                                    || Hardwares.Any(x => ((ICanBeDirty)x).IsDirty)
-                                    || Keys.Any(x => ((ICanBeDirty)x).IsDirty)
-                                    || KeyCategories.Any(x => ((ICanBeDirty)x).IsDirty)
-                                    || KeyTypes.Any(x => ((ICanBeDirty)x).IsDirty)
+        public override bool IsDirty => TestSpecifications.Any(x => x.IsDirty)
+                                    || Hardwares.Any(x => x.IsDirty)
+                                    || Keys.Any(x => x.IsDirty)
+                                    || KeyCategories.Any(x => x.IsDirty)
+                                    || KeyTypes.Any(x => x.IsDirty)
                                     || base.IsDirty;
 
         #endregion Properties

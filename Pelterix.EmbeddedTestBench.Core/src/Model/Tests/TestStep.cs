@@ -268,7 +268,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests
             MatchCollection matches = regex.Matches(text);
             int lastIndexInOriginalString = 0;
 
-            foreach (Match match in matches.Cast<Match>())
+            foreach (Match match in matches)
             {
                 if (match.Success)
                 {

@@ -45,7 +45,7 @@ public class HardwareTypeMetadata : IHardwareTypeMetadata
         hardwareTypeAttribute = hardwareType.GetCustomAttribute<HardwareTypeAttribute>() ?? throw new ArgumentException(ExceptionMessages.HardwareTypeWithoutAttribute, nameof(hardwareType));
 
         // Extract properties:
-        HardwareProperties = hardwareType.GetProperties().Cast<PropertyInfo>()
+        HardwareProperties = hardwareType.GetProperties()
             .Where(propertyInfo => propertyInfo.IsDefined(typeof(HardwarePropertyAttribute)))
             .Select(propertyInfo => new HardwarePropertyMetadata(propertyInfo));
     }

@@ -78,7 +78,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             this.requestableValueCollection = new ObservableCollection<IRequestableValue>(collection);
             foreach (var item in this.requestableValueCollection)
             {
-                ((INotifyPropertyChanged)item).PropertyChanged += this.RequestValuePropertyChanged;
+                item.PropertyChanged += this.RequestValuePropertyChanged;
             }
             // Any add, remove or replace in the collection re-wires child listeners and marks the
             // step dirty.
@@ -239,7 +239,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             this.requestableValueCollection.CollectionChanged += this.RequestValueCollectionChanged!;
             foreach (var item in this.requestableValueCollection)
             {
-                ((INotifyPropertyChanged)item).PropertyChanged += this.RequestValuePropertyChanged;
+                item.PropertyChanged += this.RequestValuePropertyChanged;
             }
         }
 

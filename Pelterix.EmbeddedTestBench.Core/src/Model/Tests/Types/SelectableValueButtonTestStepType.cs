@@ -110,7 +110,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             this.selectedImage = image;
             foreach (var item in this.selectableValueCollection)
             {
-                ((INotifyPropertyChanged)item).PropertyChanged += this.SelectableValuePropertyChanged;
+                item.PropertyChanged += this.SelectableValuePropertyChanged;
             }
             this.selectableValueCollection.CollectionChanged += this.SelectableValueCollectionChanged;
         }
@@ -230,7 +230,7 @@ namespace Pelterix.EmbeddedTestBench.Core.Model.Tests.Types
             this.selectableValueCollection.CollectionChanged += this.SelectableValueCollectionChanged!;
             foreach (var item in this.selectableValueCollection)
             {
-                ((INotifyPropertyChanged)item).PropertyChanged += this.SelectableValuePropertyChanged;
+                item.PropertyChanged += this.SelectableValuePropertyChanged;
             }
         }
 
