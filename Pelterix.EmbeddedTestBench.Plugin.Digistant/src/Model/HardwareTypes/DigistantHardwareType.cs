@@ -603,14 +603,8 @@ public sealed class DigistantHardwareType : HardwareTypeBase, IDigistantHardware
             throw new ArgumentOutOfRangeException(nameof(maximumRetries), maximumRetries, ExceptionMessages.RetriesNotPositive);
         }
 
-        this.serialPort ??= new(this.COMPortName, this.BaudRate, this.Parity, this.DataBits, this.StopBits)
-        {
-            ReadTimeout = 5000
-        };
-        if (!this.serialPort.IsOpen)
-        {
-            this.serialPort.Open();
-        }
+        // Opens the port if no "open hardware" step or earlier send has opened it.
+        Initialize();
 
         // Every command in the sequence shares one selection and one closing EOT. A failing
         // command stops the rest of the sequence, but EOT is still sent.
