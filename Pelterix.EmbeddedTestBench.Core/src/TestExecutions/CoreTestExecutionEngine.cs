@@ -171,14 +171,14 @@ internal sealed class CoreTestExecutionEngine : ModelBase, ISignalAwaiter, IDisp
         ArgumentNullException.ThrowIfNull(context, nameof(context));
         ArgumentNullException.ThrowIfNull(progressReporter, nameof(progressReporter));
 
-        // A cancelled source cannot be reset, so each start needs a new one. Otherwise a Stop from
-        // an earlier run would cancel this one at once.
-        cancellationTokenSource = new CancellationTokenSource();
-
         if (IsRunning)
         {
             throw new InvalidOperationException(ExceptionMessages.TestExecutionEngineAlreadyRunning);
         }
+
+        // A cancelled source cannot be reset, so each start needs a new one. Otherwise a Stop from
+        // an earlier run would cancel this one at once. It is replaced only once no run holds it.
+        cancellationTokenSource = new CancellationTokenSource();
 
         testPlan.Reset();
         // Stopwatch.Start adds to the time already measured, so the previous run's elapsed time is

@@ -110,6 +110,22 @@ public sealed class CoreRuleTests
         Assert.Empty(original.SelectedKeys);
         Assert.Empty(step.SelectedKeys);
     }
+
+    [Fact]
+    public async Task Engine_StartedAgainWhileRunning_RefusesAndStopStillEndsTheRunningPlan()
+    {
+        var project = new TestProject("P");
+        var step = project.TestSpecificationsAdd().AddNewTestCase("C").AddNewTestStep("Wait");
+        step.StepTypeObject = new WaitTestStepType(TimeUnit.Seconds, 60, step);
+        using var engine = new CoreTestExecutionEngine(TestPlan.CreateFromTestProject(project));
+        var run = engine.StartAsync(new TestContext(), new CurrentThreadProgressReporter());
+
+        Assert.Throws<InvalidOperationException>(() => { _ = engine.StartAsync(new TestContext(), new CurrentThreadProgressReporter()); });
+        engine.Stop();
+
+        await run.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.False(engine.IsRunning);
+    }
 }
 
 internal static class ProjectExtensions
