@@ -132,6 +132,42 @@ namespace Pelterix.EmbeddedTestBench.CLI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The data source of the report template doesn't fit the exported data..
+        /// </summary>
+        internal static string ExportDataSourceIncorrect {
+            get {
+                return ResourceManager.GetString("ExportDataSourceIncorrect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The export file can't be written. It may be open in another program..
+        /// </summary>
+        internal static string ExportFileNotAccessible {
+            get {
+                return ResourceManager.GetString("ExportFileNotAccessible", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A path for the export is missing..
+        /// </summary>
+        internal static string ExportFilePathMissing {
+            get {
+                return ResourceManager.GetString("ExportFilePathMissing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The export is not possible..
+        /// </summary>
+        internal static string ExportNotPossible {
+            get {
+                return ResourceManager.GetString("ExportNotPossible", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to What to write after the run, several values separated by commas: SaveInputFileToOutputFolder (test plan with results), FastReport (PDF report with -frt and -xsd)..
         /// </summary>
         internal static string ExportOptionArgumentDescription {

@@ -489,27 +489,34 @@ namespace Pelterix.EmbeddedTestBench.CLI.Helper.SubCommands
                 // check also demands a template and XSD for FastReportAndSave.
                 if (exportOptions.HasFlag(ExportOptions.FastReport))
                 {
-                    // These export failures only print a message, and the run still reports
-                    // success and exits with 0; only cancellation makes the export step return -1.
+                    // An export failure prints what went wrong and that the export was cancelled,
+                    // and the run exits with -1, as a cancelled export does.
+                    int ExportFailed(string message)
+                    {
+                        console.Out.WriteLine(message);
+                        consoleWriter.WriteExportTestResultsFailed();
+                        return -1;
+                    }
+
                     try
                     {
                         await this.ExportTestPlanAsPdf(testPlan, outputFolder, templateFileName, xsdFileName, cancellationToken).ConfigureAwait(false);
                     }
                     catch (IOException)
                     {
-                        console.Out.WriteLine("TODO exportfile not accessible.");
+                        return ExportFailed(Texts.ExportFileNotAccessible);
                     }
                     catch (ArgumentNullException)
                     {
-                        console.Out.WriteLine("TODO filepath missing.");
+                        return ExportFailed(Texts.ExportFilePathMissing);
                     }
                     catch (InvalidOperationException)
                     {
-                        console.Out.WriteLine("TODO Export not possible.");
+                        return ExportFailed(Texts.ExportNotPossible);
                     }
                     catch (FastReport.Utils.DataTableException)
                     {
-                        console.Out.WriteLine("TODO Export datasource not found or template incompatible to exported data.");
+                        return ExportFailed(Texts.ExportDataSourceIncorrect);
                     }
                 }
 

@@ -187,6 +187,21 @@ public sealed class CliJobTests : IDisposable
     }
 
     [Fact]
+    public async Task Execute_FastReportTemplateNotFittingTheData_ReportsTheFailedExportAndReturnsMinusOne()
+    {
+        var template = Path.Combine(folder, "other.frx");
+        File.WriteAllText(template, "<Report><Dictionary><XmlDataConnection /></Dictionary><Table Name=\"NoSuchTable\"><Column Name=\"A\" /></Table></Report>");
+
+        var (code, text, error) = await Run(Answers, "execute", "-t", plan, "-o", output, "--ExportAs", "FastReport",
+            "-frt", template, "-xsd", Path.Combine(Examples(), "testplan.xsd"), "-lang", "2");
+
+        Assert.Equal(-1, code);
+        Assert.Contains("The data source of the report template doesn't fit the exported data.", text);
+        Assert.Contains("Export cancelled.", error);
+        Assert.DoesNotContain("Export finished.", text);
+    }
+
+    [Fact]
     public async Task Execute_PlanOfAnotherMajorVersion_ReturnsMinusTwo()
     {
         File.WriteAllText(plan, File.ReadAllText(plan).Replace($"<a:_Major>{VersionInfo.CurrentVersion.Major}<", $"<a:_Major>{VersionInfo.CurrentVersion.Major - 1}<"));
