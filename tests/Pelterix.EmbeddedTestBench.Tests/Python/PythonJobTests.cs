@@ -114,6 +114,30 @@ public sealed class PythonJobTests : IDisposable
     }
 
     [Fact]
+    public void Discovery_InterpreterWithAReleaseCandidateVersion_IsTreatedAsNotFound()
+    {
+        var bin = Directory.CreateDirectory(Path.Combine(folder, "bin")).FullName;
+        foreach (var name in new[] { "python3", "python" })
+        {
+            File.WriteAllText(Path.Combine(bin, name), "#!/bin/sh\necho Python 3.12.0rc1\n");
+            File.SetUnixFileMode(Path.Combine(bin, name), UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        }
+
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+        try
+        {
+            var retriever = Activator.CreateInstance(Settings.GetType().Assembly.GetType("Pelterix.EmbeddedTestBench.Plugin.Python.Model.Helper.PythonInformationRetriever")!)!;
+
+            Assert.Empty((System.Collections.IEnumerable)retriever.GetType().GetMethod("GetPythonEnvironments")!.Invoke(retriever, null)!);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
+    [Fact]
     public async Task PythonExecutableArgument_NamingTheInterpreterOnPath_PicksItsVersion()
     {
         var argument = Loader.LoadedPlugins.Single(p => p.Identifier == Guid.Parse("ced9b404-846f-4883-8da0-ac2ff566c736")).GetCliProvider().GetCommandLineArguments().Single();

@@ -104,9 +104,12 @@ public sealed class PythonInformationRetriever
                     continue;
                 }
 
-                // Version.Parse throws on a subkey name such as "3.11-32", so one such key aborts
-                // the whole enumeration.
-                var sysVersion = Version.Parse(currentVersionSubKeyName);
+                // A 32-bit install's subkey name carries an architecture suffix, e.g. "3.11-32";
+                // the version is read before it, and a name that is no version is skipped.
+                if (!Version.TryParse(currentVersionSubKeyName.Split('-')[0], out var sysVersion))
+                {
+                    continue;
+                }
 
                 using (RegistryKey? installPathSubKey = currentVersionSubKey.OpenSubKey(RegistrySubKeyNameInstallPath))
                 {
@@ -184,10 +187,13 @@ public sealed class PythonInformationRetriever
                                     displayName = "Python " + sysversion;
                                 }
 
-                                // Both strings must parse as System.Version. A value such as
-                                // "3.11.0b1" makes Version.Parse throw.
-                                var environmentVersion = Version.Parse(version);
-                                var sysVersion = Version.Parse(sysversion);
+                                // Both strings must parse as System.Version; an entry with a
+                                // value such as "3.11.0b1" is skipped.
+                                if (!Version.TryParse(version, out var environmentVersion) || !Version.TryParse(sysversion, out var sysVersion))
+                                {
+                                    continue;
+                                }
+
                                 var executableArguments = currentVersionSubKey.GetValue(RegistrySubKeyExecutableArguments) as string;
                                 using (RegistryKey? installPathSubKey = currentVersionSubKey.OpenSubKey(RegistrySubKeyNameInstallPath))
                                 {
@@ -303,9 +309,12 @@ public sealed class PythonInformationRetriever
             // The bare name is resolved against PATH, so the install path is the full path that
             // "--PythonExecutable" compares with.
             string installPath = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).Select(directory => Path.Combine(directory, pythonExecutable)).FirstOrDefault(File.Exists) ?? pythonExecutable;
-            // For example, "3.11.4" gives Version 3.11.4 for both fields. A suffix such as
-            // "3.12.0rc1" makes the Version constructor throw.
-            return new PythonInformation(new Version(versionString), new Version(versionString), "Python " + versionString, installPath, null);
+            // For example, "3.11.4" gives Version 3.11.4 for both fields. A version with a suffix
+            // such as "3.12.0rc1" is no System.Version, so the interpreter is treated as not found.
+            if (Version.TryParse(versionString, out var version))
+            {
+                return new PythonInformation(version, version, "Python " + versionString, installPath, null);
+            }
         }
 
         return null;
