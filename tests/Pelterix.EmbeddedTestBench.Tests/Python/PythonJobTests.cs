@@ -105,6 +105,28 @@ public sealed class PythonJobTests : IDisposable
     }
 
     [Fact]
+    public async Task Rows_ShortOrNotNumbers_AreLeftOutOfTheGraphAndTheExportGoesOn()
+    {
+        var script = Path.Combine(folder, "rows.py");
+        File.WriteAllText(script, $$"""
+            import sys
+            sys.path.insert(0, "{{Path.Combine(new Context([]).ProjectFolder, "python")}}")
+            from measure import connect, send, drain
+            actual, detail = (connect(name) for name in sys.argv[1].strip("[]").split(","))
+            send(detail, "[Voltage, V, Red][Current, A, Blue]\n1.000\t0.100\n2.000\nn/a\t0.300\n4.000\t0.400\n")
+            drain(actual)
+            drain(detail)
+            """);
+
+        var (plan, step) = await Run(script, Loader.GetPluginSettings());
+
+        Assert.Equal(TestExecutionState.Passed, step.State);
+        var xml = await Export(plan);
+        Assert.Contains("svg", xml);
+        Assert.Contains("4.000", xml);
+    }
+
+    [Fact]
     public async Task Plan_RunWithoutPythonPluginSettings_UsesTheInterpreterFound()
     {
         var (_, step) = await Run("python/measure.py", Array.Empty<IPluginSettings>(), "2");

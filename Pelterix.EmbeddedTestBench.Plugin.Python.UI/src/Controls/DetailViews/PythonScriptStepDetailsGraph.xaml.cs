@@ -55,16 +55,19 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
             ElementCollection<Series> series = GraphPlotModel.Series;
             for ( int j = 0; j < pythonDataLines.Count; j++ )
             {
+                // Blank lines, lines with fewer values than series and lines with a value that is
+                // no number are left out, as on the live path, without shifting the X positions.
+                if ( !pythonDataLines[j].HasGraphValues( series.Count ) )
+                    continue;
                 string[] valuesPerRow = pythonDataLines[j].IndividualLineValues();
                 for ( int i = 0; i < GraphPlotModel.Series.Count; i++ )
                 {
                     if ( series[i] is LineSeries lineSeries )
                     {
                         // Parsed with the invariant culture, so the script must write a dot as
-                        // decimal separator; a value that is not a number throws a
-                        // FormatException.
+                        // decimal separator.
                         double y = Convert.ToDouble( valuesPerRow[i], CultureInfo.InvariantCulture );
-                        lineSeries.Points.Add( new DataPoint( j, y ) );
+                        lineSeries.Points.Add( new DataPoint( lineSeries.Points.Count, y ) );
                     }
                 }
             }
@@ -85,8 +88,9 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.UI.Controls.DetailViews
         protected override void OnLineAdded( object sender, LineAddedEventArgs e )
         {
             SinglePythonDataLine value = e?.Line;
-            // Blank lines are skipped so they neither throw on parsing nor shift the X positions.
-            if ( value is null || value.IsNullOrWhiteSpace )
+            // Blank lines, lines with fewer values than series and lines with a value that is no
+            // number are skipped so they neither throw on parsing nor shift the X positions.
+            if ( value is null || value.IsNullOrWhiteSpace || !value.HasGraphValues( GraphPlotModel.Series.Count ) )
                 return;
             string[]        values = value.IndividualLineValues();
             var elementCollection = GraphPlotModel.Series;

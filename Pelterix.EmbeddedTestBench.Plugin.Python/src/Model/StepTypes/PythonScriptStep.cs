@@ -510,11 +510,16 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Python.Model.StepTypes
                 model.Series.Add(series);
             }
 
-            // The row index is the x value. Each row needs at least as many values as there are
-            // headers, and each must parse as an invariant-culture number, or the export throws.
+            // The row index is the x value. A row with fewer values than headers, or with a value
+            // that is no invariant-culture number, is left out of the graph; the table keeps it.
             for (int i = 0; i < this.detailResult.Data.Count; i++)
             {
                 SinglePythonDataLine data = this.detailResult.Data[i];
+                if (!data.HasGraphValues(model.Series.Count))
+                {
+                    continue;
+                }
+
                 string[] dataArray = data.IndividualLineValues();
                 for (int j = 0; j < model.Series.Count; j++)
                 {
