@@ -3,8 +3,7 @@ using System;
 namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.StatusRegisters
 {
     /// <summary>
-    /// 0x401 shares bit 0x400 and bit 0x1 with other flags, so HasFlag(TareValueAvailable) is true
-    /// only when both of those bits are set.
+    /// Each flag has a bit of its own, so HasFlag tests one bit.
     /// </summary>
     [Flags]
     public enum OperationStatusRegisters
@@ -14,6 +13,6 @@ namespace Pelterix.EmbeddedTestBench.Plugin.Digistant.Model.StatusRegisters
         MeasurementValueAvailable = 0x100,
         MeasurementPressureValueAvailable = 0x200,
         MeasurementBatteryVoltageValueAvailable = 0x400,
-        TareValueAvailable = 0x401
+        TareValueAvailable = 0x800
     }
 }
